@@ -9,12 +9,12 @@ public class HeadTilt : BaseScript
 	public float LocalTargetZ = 180;
 	public float FollowingSelfInterpolateFactor = 0.4f;
 
-	public override void Start()
+	public void Start()
 	{
 		LocalTargetZ = this.transform.localEulerAngles.z;
 	}
 	
-    public override void OrderedLateUpdate()
+    public void OrderedLateUpdate()
 	{
 		float newVal = FollowingSelf ? 1 : 0;
 		FollowingSelfDelta = newVal * FollowingSelfInterpolateFactor + FollowingSelfDelta * (1 - FollowingSelfInterpolateFactor);

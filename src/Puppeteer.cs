@@ -122,7 +122,7 @@ public partial class Puppeteer : BaseScript
 		}
 	}
 
-	public override void Awake()
+	public void Awake()
 	{
 		if (HeadCollider)
 		{
@@ -134,7 +134,7 @@ public partial class Puppeteer : BaseScript
 		}
 	}
 	
-	public override void OrderedLateUpdate()
+	public void OrderedLateUpdate()
 	{
 		if (Character == null || Character.WhichCharacterIsThis != GameLogic.Current.GetLocalCharacter())
 			return;
