@@ -19,6 +19,7 @@ namespace UnityEngine
 			EngineHost.Sounds.Add(name + ": " + (clip == null ? "(none)" : clip.name));
 		}
 		public void Stop() { _playingUntil = -1; }
+		internal static void ResetState() { EngineHost.Sounds.Clear(); AudioListener.volume = 1; }
 		public void PlayOneShot(AudioClip clip, float volumeScale) {
 			EngineHost.Sounds.Add(name + ": " + (clip == null ? "(none)" : clip.name) + " (one shot)");
 		}

@@ -45,6 +45,8 @@ namespace UnityEngine
 			return new Ray(near, near - transform.position);
 		}
 
+		internal static void ResetState() { EngineHost.Gizmos.Clear(); current = null; }
+
 		// Each enabled camera in depth order: OnPreRender, OnRenderImage on its enabled image effects, OnPostRender.
 		internal static void RenderPass() {
 			foreach (Camera cam in allCameras.OrderBy(c => c.depth)) {

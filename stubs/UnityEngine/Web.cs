@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		public WWW(string url) { this.url = url; error = "no network in the stand-in"; isDone = true; }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
+		internal static void ResetState() { }
 		public string url { get; private set; }
 		public string text { get; private set; }
 		public string error { get; private set; }
