@@ -3,7 +3,7 @@
  * button set when the local character is Snow and the Sand set otherwise. Update handles hotkeys
  * each frame, and OnGUI draws the buttons, a divider at the edge of the camera viewport, and a
  * tint taken from the fade effect and the puppeteer state. Each emotion button returns to Neutral
- * when its emotion is already active. Button treats a hotkey press as a click as well. Mouse hover
+ * when its emotion is already active. Hotkeys are left to Update, so a press toggles once. Mouse hover
  * over any button is gathered in _responded during OnGUI and published as RespondedToInput at the
  * start of the next Update.
  */
@@ -320,7 +320,7 @@ public class CharacterGUI: BaseGUI
 
     /// <summary>
     /// Places a button inside the local camera's viewport, or inside the full reference screen when
-    /// there is no camera, and returns true on a click or a hotkey press.
+    /// there is no camera, and returns true on a click.
     /// </summary>
     private bool Button(ButtonInfo Info, bool Selected, float XOffset = 0, float YOffset = 0)
     {
@@ -374,7 +374,7 @@ public class CharacterGUI: BaseGUI
         RespondedIfMouseInRect(Rect);
         GUIStyle Style  = Selected ? Info.SelectedStyle : Info.Style;
         string   Text = Selected ? Info.SelectedText  : Info.Text;
-        return GUI.Button( Rect, Text, Style ) || WasKeyPressed(Info.Hotkeys);
+        return GUI.Button( Rect, Text, Style );
     }
 
     private void RespondedIfMouseInRect(Rect Rect)
