@@ -57,7 +57,12 @@ public static partial class Program
 
 	/// Runs frames, then prints the screen when it changed.
 	public static void Step(int frames) {
-		for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Frame();
+		for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) {
+			string level = Application.loadedLevelName;
+			EngineHost.Frame();
+			// A level loaded at the end of the last frame has drawn nothing yet: show its first frame.
+			if (i == frames - 1 && level != Application.loadedLevelName && !EngineHost.QuitRequested) EngineHost.Frame();
+		}
 		PrintScreen(false);
 	}
 
