@@ -11,6 +11,9 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool isTrigger { get; set; }
 		public virtual Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		internal bool IsLive { get { return enabled && !_destroyed && _gameObject.IsLiveActive; } }
+		// A body moves by itself: a rigidbody on the object or above it, or a character controller.
+		internal bool IsBody { get { return this is CharacterController || Physics.BodyOf(this) != null; } }
 		public bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) {
 			hitInfo = new RaycastHit();
 			if (!enabled || !_gameObject.IsLiveActive) return false;
@@ -49,9 +52,28 @@ namespace UnityEngine
 		public Vector3 velocity { get; internal set; }
 		public bool isGrounded { get; internal set; }
 		public override Bounds bounds { get { return new Bounds(transform.position + center, new Vector3(radius * 2, height, radius * 2)); } }
+		// Moves axis by axis (y, x, z), stopping at the first solid collider on the way; each one
+		// stopped at gets OnControllerColliderHit sent to this object.
 		public CollisionFlags Move(Vector3 motion) {
-			transform.position += motion;
-			return CollisionFlags.None;
+			CollisionFlags flags = CollisionFlags.None;
+			Vector3 start = transform.position;
+			var hits = new List<ControllerColliderHit>();
+			List<Collider> solids = Physics.SolidsFor(this);
+			foreach (int axis in new[] { 1, 0, 2 }) {
+				float m = Physics.At(motion, axis);
+				if (m == 0) continue;
+				Collider hit;
+				transform.position += Physics.On(axis, Physics.Sweep(bounds, axis, m, solids, out hit));
+				if (hit == null) continue;
+				flags |= axis == 1 ? (m < 0 ? CollisionFlags.Below : CollisionFlags.Above) : CollisionFlags.Sides;
+				Vector3 normal = Physics.On(axis, -Math.Sign(m));
+				Vector3 point = bounds.center + Physics.On(axis, Math.Sign(m) * Physics.At(bounds.extents, axis));
+				hits.Add(new ControllerColliderHit { collider = hit, point = point, normal = normal, moveDirection = motion.normalized });
+			}
+			isGrounded = (flags & CollisionFlags.Below) != 0;
+			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
+			foreach (ControllerColliderHit h in hits) Engine.Send(_gameObject, "OnControllerColliderHit", new object[] { h });
+			return flags;
 		}
 	}
 
@@ -63,8 +85,18 @@ namespace UnityEngine
 		public float mass { get; set; } = 1;
 		public bool useGravity { get; set; } = true;
 		public bool isKinematic { get; set; }
-		public void AddForce(Vector3 force, ForceMode mode) { }
-		public void MovePosition(Vector3 position) { transform.position = position; }
+		[NonSerialized] internal Vector3 _acceleration;
+		[NonSerialized] internal Vector3? _moveTo;
+		public void AddForce(Vector3 force, ForceMode mode) {
+			switch (mode) {
+				case ForceMode.Force: _acceleration += force / mass; break;
+				case ForceMode.Acceleration: _acceleration += force; break;
+				case ForceMode.Impulse: velocity += force / mass; break;
+				case ForceMode.VelocityChange: velocity += force; break;
+			}
+		}
+		// Taken at the next fixed step.
+		public void MovePosition(Vector3 position) { _moveTo = position; }
 	}
 
 	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
@@ -87,15 +119,109 @@ namespace UnityEngine
 	public sealed class Physics
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+		const float Skin = 1e-4f, Touch = 0.01f;
 		static readonly HashSet<Tuple<Collider, Collider>> _ignored = new HashSet<Tuple<Collider, Collider>>();
+		// Pairs touching after the last step: (a, b, is a trigger contact).
+		static HashSet<Tuple<Collider, Collider, bool>> _contacts = new HashSet<Tuple<Collider, Collider, bool>>();
 		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore) {
 			var key = Tuple.Create(collider1, collider2);
 			if (ignore) { _ignored.Add(key); _ignored.Add(Tuple.Create(collider2, collider1)); }
 			else { _ignored.Remove(key); _ignored.Remove(Tuple.Create(collider2, collider1)); }
 		}
 		internal static bool Ignored(Collider a, Collider b) { return _ignored.Contains(Tuple.Create(a, b)); }
-		internal static void ResetState() { _ignored.Clear(); gravity = new Vector3(0, -9.81f, 0); }
+		internal static void ResetState() { _ignored.Clear(); _contacts.Clear(); gravity = new Vector3(0, -9.81f, 0); }
+
+		internal static Rigidbody BodyOf(Collider c) {
+			for (Transform t = c.transform; t != null; t = t._parent) {
+				Rigidbody r = t._gameObject.GetComponent<Rigidbody>();
+				if (r != null) return r;
+			}
+			return null;
+		}
+		static IEnumerable<Collider> LiveColliders() { return Engine.LiveObjects().OfType<Collider>().Where(c => c.IsLive).ToList(); }
+		// The solid colliders a mover stops at: not triggers, not ignored, not part of the mover.
+		internal static List<Collider> SolidsFor(Collider mover) {
+			GameObject root = mover._gameObject.Root;
+			return LiveColliders().Where(c => !c.isTrigger && c._gameObject.Root != root && !Ignored(mover, c)).ToList();
+		}
+		internal static float At(Vector3 v, int axis) { return axis == 0 ? v.x : axis == 1 ? v.y : v.z; }
+		internal static Vector3 On(int axis, float d) { return new Vector3(axis == 0 ? d : 0, axis == 1 ? d : 0, axis == 2 ? d : 0); }
+		static bool Overlap(Bounds a, Bounds b, int axis, float tolerance) {
+			return At(a.min, axis) < At(b.max, axis) + tolerance && At(a.max, axis) > At(b.min, axis) - tolerance;
+		}
+		// How far a box can go along one axis before it meets a solid collider (the nearest one hit).
+		// A box whose bottom is already inside the top half of a collider below is lifted onto it.
+		internal static float Sweep(Bounds a, int axis, float d, List<Collider> solids, out Collider hit) {
+			hit = null;
+			foreach (Collider c in solids) {
+				Bounds b = c.bounds;
+				bool across = true;
+				for (int o = 0; o < 3; o++) if (o != axis && !Overlap(a, b, o, -Skin)) across = false;
+				if (!across) continue;
+				float aMin = At(a.min, axis), aMax = At(a.max, axis), bMin = At(b.min, axis), bMax = At(b.max, axis);
+				if (d > 0 && bMin >= aMax - Skin) {
+					float allowed = Math.Max(0, bMin - aMax);
+					if (allowed < d) { d = allowed; hit = c; }
+				} else if (d < 0 && (bMax <= aMin + Skin || axis == 1 && aMin >= b.center.y && aMin < bMax)) {
+					float allowed = bMax <= aMin + Skin ? Math.Min(0, bMax - aMin) : bMax - aMin;
+					if (allowed > d) { d = allowed; hit = c; }
+				}
+			}
+			return d;
+		}
+
 		// One fixed step: rigidbodies, then trigger and collision messages.
-		internal static void Step(float dt) { }
+		internal static void Step(float dt) {
+			foreach (Rigidbody r in Engine.LiveObjects().OfType<Rigidbody>().ToList()) {
+				if (r._moveTo.HasValue) { r.transform.position = r._moveTo.Value; r._moveTo = null; }
+				if (r.isKinematic) { r._acceleration = Vector3.zero; continue; }
+				Vector3 v = r.velocity + ((r.useGravity ? gravity : Vector3.zero) + r._acceleration) * dt;
+				r._acceleration = Vector3.zero;
+				Collider own = r._gameObject.GetComponent<Collider>();
+				if (own != null && own.IsLive && !own.isTrigger) {
+					List<Collider> solids = SolidsFor(own);
+					foreach (int axis in new[] { 1, 0, 2 }) {
+						if (At(v, axis) == 0) continue;
+						Collider hit;
+						r.transform.position += On(axis, Sweep(own.bounds, axis, At(v, axis) * dt, solids, out hit));
+						if (hit != null) v -= On(axis, At(v, axis));
+					}
+				} else r.transform.position += v * dt;
+				r.velocity = v;
+			}
+			SendContacts();
+		}
+
+		static void SendContacts() {
+			List<Collider> all = LiveColliders().ToList();
+			var now = new HashSet<Tuple<Collider, Collider, bool>>();
+			for (int i = 0; i < all.Count; i++)
+				for (int j = i + 1; j < all.Count; j++) {
+					Collider a = all[i], b = all[j];
+					if (a._gameObject.Root == b._gameObject.Root) continue;
+					bool trigger = a.isTrigger || b.isTrigger;
+					if (trigger ? !(a.IsBody || b.IsBody) : (BodyOf(a) == null && BodyOf(b) == null) || Ignored(a, b)) continue;
+					Bounds ba = a.bounds, bb = b.bounds;
+					float tolerance = trigger ? -Skin : Touch;
+					if (Overlap(ba, bb, 0, tolerance) && Overlap(ba, bb, 1, tolerance) && Overlap(ba, bb, 2, tolerance))
+						now.Add(Tuple.Create(a, b, trigger));
+				}
+			var before = _contacts;
+			_contacts = now;
+			foreach (var p in now.Where(p => !before.Contains(p)).ToList()) Contact(p, "Enter");
+			foreach (var p in before.Where(p => !now.Contains(p)).ToList())
+				if (p.Item1.IsLive && p.Item2.IsLive) Contact(p, "Exit");
+		}
+
+		static void Contact(Tuple<Collider, Collider, bool> p, string what) {
+			Collider a = p.Item1, b = p.Item2;
+			if (p.Item3) {
+				Engine.Send(a._gameObject, "OnTrigger" + what, new object[] { b });
+				if (b.IsLive) Engine.Send(b._gameObject, "OnTrigger" + what, new object[] { a });
+			} else {
+				Engine.Send(a._gameObject, "OnCollision" + what, new object[] { new Collision { gameObject = b._gameObject, collider = b } });
+				if (b.IsLive) Engine.Send(b._gameObject, "OnCollision" + what, new object[] { new Collision { gameObject = a._gameObject, collider = a } });
+			}
+		}
 	}
 }
