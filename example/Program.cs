@@ -121,6 +121,7 @@ public static partial class Program
 			p = new Vector2(item.Rect.x + item.Rect.width / 2, item.Rect.y + item.Rect.height / 2);
 		}
 		EngineHost.Mouse(p.x, UnityEngine.Screen.height - p.y);
+		EngineHost.Frame(); // the pointer rests over the control a frame before the button goes down, as a player's does
 		EngineHost.MouseButton(0, true);
 		Step(1);
 		EngineHost.MouseButton(0, false);
