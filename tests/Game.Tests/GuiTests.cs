@@ -73,6 +73,8 @@ public class GuiTests
 		TestHost.Click("Yes");
 		Assert.False(Network.isServer);
 		Assert.Equal(0, Application.loadedLevel);
+		EngineHost.Frame();
+		Assert.NotNull(TestHost.Drawn("SplashBackground"));
 	}
 
 	[Fact]
