@@ -18,7 +18,7 @@ public static partial class Scenes
 	// The characters' layers: cut scenes and triggers can tell them apart by layer.
 	public const int SnowLayer = 8, SandLayer = 9;
 	// Where the level's pieces stand (x): spawn points, the box, the killer, the platforms, the cut scenes.
-	public const float SnowSpawnX = 0, SandSpawnX = 2, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CutSceneX = 24;
+	public const float SnowSpawnX = 0, SandSpawnX = -3, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CannonX = -26, CutSceneX = 24;
 
 	static readonly Dictionary<WhichCharacter, GameObject> _characterPrefabs = new Dictionary<WhichCharacter, GameObject>();
 
@@ -53,7 +53,7 @@ public static partial class Scenes
 		Spawn("Sand Spawn", WhichCharacter.Sand, new Vector3(SandSpawnX, 0, 0), 0, false);
 		Spawn("Sand Editor Spawn", WhichCharacter.Sand, new Vector3(PassthroughX, 0, 0), 0, true);
 
-		Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(80, 1, 4));
+		Box("Ground", new Vector3(0, -0.5f, 0), new Vector3(80, 1, 4)).AddComponent<SpecialJumpMode>();
 		Box("Wall Left", new Vector3(-30, 5, 0), new Vector3(1, 10, 4));
 		Box("Wall Right", new Vector3(30, 5, 0), new Vector3(1, 10, 4));
 		Box("Platform", new Vector3(PlatformX, 1.75f, 0), new Vector3(3, 0.5f, 4));
@@ -86,6 +86,20 @@ public static partial class Scenes
 		GameObject killer = Box("Spikes", new Vector3(KillerX, 0.25f, 0), new Vector3(2, 0.5f, 4));
 		killer.collider.isTrigger = true;
 		killer.AddComponent<Killer>();
+
+		// A cannon over the far left shooting bullets that kill what they touch; only a jump meets them.
+		GameObject bullet = EngineHost.Prefab("Bullet");
+		bullet.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.3f, 0.3f);
+		bullet.collider.isTrigger = true;
+		bullet.AddComponent<Rigidbody>().useGravity = false;
+		bullet.AddComponent<Killer>();
+		bullet.AddComponent<KillSelf>().KillTime = 90;
+		Projectile cannon = new GameObject("Cannon").AddComponent<Projectile>();
+		cannon.transform.position = new Vector3(CannonX, 3, 0);
+		cannon.Bullet = bullet;
+		cannon.BulletSpeed = 6;
+		cannon.Direction = new Vector3(1, 0, 0);
+		cannon.PauseTime = 59;
 
 		CutSceneFor(WhichCharacter.Snow, SnowLayer);
 		CutSceneFor(WhichCharacter.Sand, SandLayer);
@@ -219,7 +233,7 @@ public static partial class Scenes
 		remove.BlinkWhenKilled = true;
 		RespawnWhenKilled respawn = root.AddComponent<RespawnWhenKilled>();
 		respawn.WhoToRespawn = which;
-		respawn.DelayDeadTime = 2;
+		respawn.DelayDeadTime = 1.5f;
 		return root;
 	}
 

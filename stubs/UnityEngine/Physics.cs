@@ -119,7 +119,7 @@ namespace UnityEngine
 	public sealed class Physics
 	{
 		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-		const float Skin = 1e-4f, Touch = 0.01f;
+		const float Skin = 1e-4f, Touch = 0.01f, Friction = 0.4f;
 		static readonly HashSet<Tuple<Collider, Collider>> _ignored = new HashSet<Tuple<Collider, Collider>>();
 		// Pairs touching after the last step: (a, b, is a trigger contact).
 		static HashSet<Tuple<Collider, Collider, bool>> _contacts = new HashSet<Tuple<Collider, Collider, bool>>();
@@ -150,7 +150,8 @@ namespace UnityEngine
 			return At(a.min, axis) < At(b.max, axis) + tolerance && At(a.max, axis) > At(b.min, axis) - tolerance;
 		}
 		// How far a box can go along one axis before it meets a solid collider (the nearest one hit).
-		// A box whose bottom is already inside the top half of a collider below is lifted onto it.
+		// A box whose bottom is already inside the top half of a collider below (one that rose into
+		// it) stands where it is.
 		internal static float Sweep(Bounds a, int axis, float d, List<Collider> solids, out Collider hit) {
 			hit = null;
 			foreach (Collider c in solids) {
@@ -163,7 +164,7 @@ namespace UnityEngine
 					float allowed = Math.Max(0, bMin - aMax);
 					if (allowed < d) { d = allowed; hit = c; }
 				} else if (d < 0 && (bMax <= aMin + Skin || axis == 1 && aMin >= b.center.y && aMin < bMax)) {
-					float allowed = bMax <= aMin + Skin ? Math.Min(0, bMax - aMin) : bMax - aMin;
+					float allowed = bMax <= aMin + Skin ? Math.Min(0, bMax - aMin) : 0;
 					if (allowed > d) { d = allowed; hit = c; }
 				}
 			}
@@ -184,7 +185,14 @@ namespace UnityEngine
 						if (At(v, axis) == 0) continue;
 						Collider hit;
 						r.transform.position += On(axis, Sweep(own.bounds, axis, At(v, axis) * dt, solids, out hit));
-						if (hit != null) v -= On(axis, At(v, axis));
+						if (hit == null) continue;
+						v -= On(axis, At(v, axis));
+						// Resting on something: friction (a plain 0.4) slows the sliding.
+						if (axis == 1 && hit != null && r.transform.position.y >= hit.bounds.center.y) {
+							Vector3 slide = new Vector3(v.x, 0, v.z);
+							float left = Math.Max(0, slide.magnitude - Friction * gravity.magnitude * dt);
+							v = slide.magnitude > 0 ? slide * (left / slide.magnitude) : v;
+						}
 					}
 				} else r.transform.position += v * dt;
 				r.velocity = v;

@@ -5,54 +5,327 @@ using Xunit;
 /// The level (J16–J20) through the host program's "Level 1" and its character prefabs.
 public class LevelTests
 {
-	// Loads the level as the network menu would, with a cursor as the level's GUI places one.
-	static void StartLevel(bool editor = false) {
+	// Loads the level as the network menu would, with a cursor as the level's GUI places one;
+	// `before` runs after the scene is built and before its first frame.
+	static void StartLevel(bool editor = false, System.Action before = null, bool both = true) {
 		TestHost.Start();
 		EngineHost.IsEditor = editor;
 		EngineHost.LoadScene(Scenes.Level);
 		if (Object.FindObjectOfType(typeof(Cursor)) == null) new GameObject("Cursor").AddComponent<Cursor>();
+		if (before != null) before();
 		EngineHost.Frames(2);
+		if (both) TestHost.Press(KeyCode.P);
 	}
+
+	static void NoExceptions() { Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception")); }
 
 	static CharacterLogic Snow { get { return CharacterLogic.SnowCharacter; } }
 	static CharacterLogic Sand { get { return CharacterLogic.SandCharacter; } }
+	static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
-	static void Hold(KeyCode key, float seconds) {
-		EngineHost.Press(key);
+	static void Hold(float seconds, params KeyCode[] keys) {
+		foreach (KeyCode k in keys) EngineHost.Press(k);
 		EngineHost.Seconds(seconds);
-		EngineHost.Release(key);
+		foreach (KeyCode k in keys) EngineHost.Release(k);
 	}
 
+	static void Put(CharacterLogic c, float x, float y = 0) { c.SetPosition(new Vector3(x, y, 0)); }
+
+	// ------------------------------------------------------------------ J16
 	[Fact]
 	public void LevelStartSpawnsTheLocalCharacterAndPSpawnsTheOther() {
-		StartLevel();
+		StartLevel(both: false);
 		Assert.True(Network.isServer);
 		Assert.Equal(new Vector3(Scenes.SnowSpawnX, 0, 0), Snow.transform.position);
 		Assert.Null(Sand);
 		Assert.Equal("level_loaded Level 1", MixpanelEventAction.LastCheckpoint);
 		TestHost.Press(KeyCode.P);
 		Assert.Equal(Scenes.SandSpawnX, Sand.transform.position.x);
+		TestHost.Press(KeyCode.P);
+		Assert.Single(Object.FindObjectsOfType(typeof(CharacterLogic)), c => ((CharacterLogic)c).WhichCharacterIsThis == WhichCharacter.Sand);
 		TestHost.Press(KeyCode.O);
 		Assert.Same(Sand, CharacterLogic.LocalCharacter);
 	}
 
 	[Fact]
-	public void WalkingRightThenBrakingThenJumping() {
+	public void SpawnPriorityAndEditorSpawns() {
+		// the best priority wins; an editor spawn counts 1000 more, in the editor only
+		StartLevel(before: () => Find<SpawnPoint>("Snow Checkpoint").Priority = 5);
+		Assert.Equal(new Vector3(Scenes.PlatformX, 2, 0), Snow.transform.position);
+		StartLevel(editor: true, before: () => Find<SpawnPoint>("Snow Checkpoint").Priority = 5);
+		Assert.Equal(new Vector3(Scenes.PassthroughX, 0, 0), Snow.transform.position);
+		StartLevel(before: () => GameObject.Find("Snow Spawn").active = false);
+		Assert.Equal(new Vector3(Scenes.PlatformX, 2, 0), Snow.transform.position);
+	}
+
+	[Fact]
+	public void BothCutScenesReachedLoadTheNextScene() {
 		StartLevel();
-		TestHost.Press(KeyCode.P);
-		Sand.transform.position = new Vector3(20, 0, 0);
-		Hold(KeyCode.D, 0.5f);
+		Put(Snow, Scenes.CutSceneX);
+		EngineHost.Seconds(3);
+		Assert.Equal(Scenes.Level, Application.loadedLevelName);
+		Put(Sand, Scenes.CutSceneX);
+		EngineHost.Seconds(1);
+		Assert.Equal(1, Find<CCFadeEffect>("Sand Camera").CurAlpha, 1);
+		Assert.Equal(Scenes.Level, Application.loadedLevelName);
+		EngineHost.Seconds(1.5f);
+		Assert.Equal(Scenes.Splash, Application.loadedLevelName);
+	}
+
+	// ------------------------------------------------------------------ J17
+	[Fact]
+	public void WalkingBrakingJumpingAndLanding() {
+		StartLevel();
+		Hold(0.5f, KeyCode.D);
 		float walked = Snow.transform.position.x;
 		Assert.InRange(walked, 1.5f, 2.5f);
 		Assert.Equal(CharacterAnimator.AnimationState.MovingRight, Snow.CharacterAnimator.State);
 		EngineHost.Seconds(0.5f);
 		Assert.InRange(Snow.transform.position.x - walked, 0.05f, 0.5f);
 		Assert.Equal(0, Snow.CurrentVelocity.x, 2);
-		Hold(KeyCode.W, 0.1f);
+		Assert.Equal(CharacterAnimator.AnimationState.Standing, Snow.CharacterAnimator.State);
+		Hold(0.1f, KeyCode.UpArrow);
+		Assert.Contains("Snow(Clone): snow jump (one shot)", EngineHost.Sounds);
 		EngineHost.Seconds(0.4f);
 		Assert.InRange(Snow.transform.position.y, 2, 3.5f);
 		EngineHost.Seconds(1.5f);
 		Assert.Equal(0, Snow.transform.position.y, 3);
-		Assert.Contains(EngineHost.Sounds, s => s.Contains("snow land"));
+		Assert.Contains("Snow(Clone): snow land (one shot)", EngineHost.Sounds);
+		// Sand is not local: its keys move nobody else, and A/J move Snow left
+		Hold(0.3f, KeyCode.J);
+		Assert.True(Snow.transform.position.x < walked);
+		Assert.Equal(Scenes.SandSpawnX, Sand.transform.position.x, 3);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void JumpOnlyWithinTheWindowAfterTheGroundAndGravityAfterTheKickIn() {
+		StartLevel();
+		Put(Snow, 0, 10);
+		EngineHost.Seconds(0.5f);
+		Hold(0.1f, KeyCode.Space);
+		Assert.False(Snow.IsJumping);
+		EngineHost.Seconds(2);
+		// a jump: no gravity for JumpGravityKickIn, so the rise is JumpVelocity for that time
+		Snow.JumpGravityKickIn = 0.5f;
+		Hold(0.4f, KeyCode.W);
+		Assert.InRange(Snow.transform.position.y, 2.4f, 2.8f);
+	}
+
+	[Fact]
+	public void EasyJumpKeepsTheDirectionUnlessTheSettingIsOff() {
+		StartLevel();
+		Hold(0.2f, KeyCode.D, KeyCode.W);
+		EngineHost.Seconds(0.3f);
+		Assert.True(Snow.IsMovingRight);
+		EngineHost.Seconds(2);
+		CharacterLogic.EnableEasyJumpMode = false;
+		Hold(0.2f, KeyCode.D);
+		Hold(0.2f, KeyCode.D, KeyCode.W);
+		EngineHost.Seconds(0.3f);
+		Assert.False(Snow.IsMovingRight);
+	}
+
+	[Fact]
+	public void StandingOnTheLiftCarriesTheCharacterUp() {
+		StartLevel();
+		Put(Snow, Scenes.LiftX, 0.6f);
+		EngineHost.Seconds(3);
+		Assert.Equal(3.5f, Snow.transform.position.y, 1);
+		Assert.True(Snow.GetComponent<CharacterController>().isGrounded);
+	}
+
+	[Fact]
+	public void AttractorsSteerOrTakeOverInput() {
+		StartLevel();
+		CharacterAttractor a = new GameObject("Attractor").AddComponent<CharacterAttractor>();
+		a.transform.position = new Vector3(2, 0, 0);
+		EngineHost.Seconds(1);
+		Assert.Equal(2, Snow.transform.position.x, 0);
+		a.OverridePlayerInput = true;
+		Hold(0.5f, KeyCode.A);
+		Assert.Equal(2, Snow.transform.position.x, 0);
+	}
+
+	[Fact]
+	public void YellAndTheKillKeys() {
+		StartLevel();
+		TestHost.Press(KeyCode.S);
+		Assert.Contains("Snow(Clone): snow yell (one shot)", EngineHost.Sounds);
+		Hold(0.05f, KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.K);
+		Assert.True(Snow.IsDead);
+	}
+
+	// ------------------------------------------------------------------ J18
+	[Fact]
+	public void WalkingIntoTheBoxPushesItByItsHandleUntilLetGo() {
+		StartLevel();
+		GameObject box = GameObject.Find("Box");
+		Hold(1.5f, KeyCode.D);
+		Assert.Same(box.GetComponent<Pullable>(), Snow.ObjectBeingPulled);
+		Assert.False(box.GetComponent<NetworkRigidbody>().enabled);
+		Assert.True(box.audio.isPlaying);
+		float x = box.transform.position.x;
+		Hold(1, KeyCode.D);
+		Assert.InRange(box.transform.position.x - x, 0.2f, 2.5f);
+		Assert.InRange(Snow.transform.position.x - (x - 1), 0.2f, 2.5f);
+		EngineHost.Frames(2);
+		Assert.False(Snow.IsPullingHandle);
+		Assert.True(box.GetComponent<NetworkRigidbody>().enabled);
+		Assert.False(box.audio.isPlaying);
+		// friction stops it soon after
+		EngineHost.Seconds(1);
+		x = box.transform.position.x;
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(x, box.transform.position.x);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void PullReachBreakAndClickReach() {
+		StartLevel();
+		Pullable box = Find<Pullable>("Box");
+		Put(Snow, Scenes.BoxX - 3);
+		EngineHost.Frames(2);
+		Snow.TryToPull(box, Vector3.zero);
+		Assert.False(Snow.IsPullingHandle);
+		Assert.True(Snow.IsMovingRight);
+		Put(Snow, Scenes.BoxX - 0.9f);
+		EngineHost.Frames(2);
+		Snow.TryToPull(box, Vector3.zero);
+		Assert.True(Snow.IsPullingHandle);
+		// held by the mouse while standing; past PullBreakReach it lets go
+		EngineHost.MouseButton(0, true);
+		EngineHost.Frames(5);
+		Assert.True(Snow.IsPullingHandle);
+		box.transform.position += new Vector3(3, 0, 0);
+		EngineHost.Frames(2);
+		Assert.False(Snow.IsPullingHandle);
+		Put(Snow, Scenes.BoxX - 6);
+		EngineHost.Frames(2);
+		Snow.TryToPull(box, Vector3.zero);
+		Assert.False(Snow.IsMovingRight);
+	}
+
+	// ------------------------------------------------------------------ J19
+	[Fact]
+	public void TheKillerKillsThenTheCharacterBlinksIsRemovedAndRespawns() {
+		StartLevel();
+		CharacterLogic sand = Sand;
+		TestHost.Press(KeyCode.O);
+		EngineHost.Press(KeyCode.A);
+		for (int i = 0; i < 120 && !sand.IsDead; i++) EngineHost.Frame();
+		EngineHost.Release(KeyCode.A);
+		Assert.True(sand.IsDead);
+		Assert.InRange(sand.transform.position.x, Scenes.KillerX + 1, Scenes.KillerX + 1.5f);
+		Assert.Equal(CharacterAnimator.AnimationState.Dead, sand.CharacterAnimator.State);
+		Assert.True(sand.animation.IsPlaying("death"));
+		Assert.InRange(Find<CCFadeEffect>("Sand Camera").CurAlpha, 0.01f, 1);
+		Renderer body = sand.transform.Find("Body").renderer;
+		bool hidden = false;
+		for (int i = 0; i < 20; i++) { EngineHost.Frame(); hidden |= !body.enabled; }
+		Assert.True(hidden);
+		EngineHost.Seconds(1.1f);
+		Assert.True(sand);
+		EngineHost.Seconds(0.2f);
+		Assert.False(sand);
+		Assert.Equal(Scenes.SandSpawnX, Sand.transform.position.x);
+		Assert.False(Sand.IsDead);
+		NoExceptions();
+	}
+
+	[Fact]
+	public void TheCannonFiresEveryPauseTimePlusOneFramesUnlessHeldAndBulletsExpire() {
+		StartLevel();
+		Projectile cannon = Find<Projectile>("Cannon");
+		int Bullets() { return EngineHost.SceneObjects.Count(g => g.name == "Bullet(Clone)"); }
+		EngineHost.Frames(57);
+		Assert.Equal(1, Bullets());
+		EngineHost.Frames(60);
+		Assert.Equal(2, Bullets());
+		cannon.OnGameTriggerEnter(null);
+		EngineHost.Frames(91);
+		Assert.Equal(0, Bullets());
+		cannon.OnGameTriggerExit(null);
+		EngineHost.Frames(60);
+		Assert.Equal(1, Bullets());
+		// a jump into the bullets kills
+		Put(Snow, Scenes.CannonX + 3, 2);
+		EngineHost.Seconds(1);
+		Assert.True(Snow.IsDead);
+	}
+
+	// ------------------------------------------------------------------ J20
+	[Fact]
+	public void PassthroughPlatformIsSolidOnlyUnderACharacterOnIt() {
+		StartLevel();
+		Collider platform = GameObject.Find("Passthrough Platform").collider;
+		Put(Snow, Scenes.PassthroughX);
+		EngineHost.Frames(2);
+		Assert.True(platform.isTrigger);
+		Snow.JumpVelocity = 9;
+		Hold(0.1f, KeyCode.W);
+		EngineHost.Seconds(2);
+		Assert.False(platform.isTrigger);
+		Assert.Equal(3, Snow.transform.position.y, 2);
+		Hold(1, KeyCode.D);
+		EngineHost.Seconds(1);
+		Assert.Equal(0, Snow.transform.position.y, 2);
+		Assert.True(platform.isTrigger);
+	}
+
+	[Fact]
+	public void CollisionTriggerCountsMatchingObjects() {
+		StartLevel();
+		CollisionTrigger sensor = Find<CollisionTrigger>("Lift Sensor");
+		MovingObject lift = Find<MovingObject>("Lift");
+		Put(Snow, Scenes.LiftX - 0.5f, 0.6f);
+		Put(Sand, Scenes.LiftX + 0.5f, 0.6f);
+		EngineHost.Seconds(0.5f);
+		Assert.True(lift.CurrentState);
+		Put(Snow, 0);
+		EngineHost.Seconds(0.2f);
+		Assert.True(lift.CurrentState);
+		Put(Sand, -3);
+		EngineHost.Seconds(0.2f);
+		Assert.False(lift.CurrentState);
+		// the layer mask and specific objects filter who counts
+		sensor.LayerMask = 1 << Scenes.SnowLayer;
+		Put(Sand, Scenes.LiftX, 0.6f);
+		EngineHost.Seconds(0.2f);
+		Assert.False(lift.CurrentState);
+		sensor.LayerMask = -1;
+		sensor.SpecificObjectsOnly = new[] { Snow.gameObject };
+		Put(Sand, -3);
+		EngineHost.Seconds(0.2f);
+		Put(Sand, Scenes.LiftX, 0.6f);
+		EngineHost.Seconds(0.2f);
+		Assert.False(lift.CurrentState);
+	}
+
+	[Fact]
+	public void PlatformAndPodiumSoundsPlayTheirClip() {
+		StartLevel();
+		GameObject go = GameObject.Find("Platform");
+		go.AddComponent<AudioSource>();
+		PlatformSound platform = go.AddComponent<PlatformSound>();
+		platform.CollisionSoundEffect = new[] { new AudioClip("a", 1), new AudioClip("b", 1) };
+		platform.PlayIndex = 1;
+		GameObject podiumObject = new GameObject("Podium");
+		podiumObject.AddComponent<BoxCollider>().isTrigger = true;
+		podiumObject.AddComponent<AudioSource>();
+		PodiumSound podium = podiumObject.AddComponent<PodiumSound>();
+		podium.CollisionSoundEffect = new[] { new AudioClip("c", 1) };
+		go.collider.isTrigger = true;
+		Put(Snow, Scenes.PlatformX, 1.5f);
+		EngineHost.Frames(3);
+		Put(Snow, 0);
+		EngineHost.Frames(3);
+		Assert.Equal(2, EngineHost.Sounds.Count(s => s == "Platform: b"));
+		Put(Snow, 0, 0);
+		EngineHost.Frames(3);
+		Put(Snow, 3);
+		EngineHost.Frames(3);
+		Assert.Equal(1, EngineHost.Sounds.Count(s => s == "Podium: c"));
 	}
 }
