@@ -72,6 +72,14 @@ public class LevelTests
 		Assert.Equal(Scenes.Splash, Application.loadedLevelName);
 	}
 
+	[Fact]
+	public void NextSceneActionCountsForBothCharacters() {
+		StartLevel();
+		new GameObject("Exit").AddComponent<NextSceneAction>().DoEvent();
+		EngineHost.Frames(2);
+		Assert.Equal(Scenes.Splash, Application.loadedLevelName);
+	}
+
 	// ------------------------------------------------------------------ J17
 	[Fact]
 	public void WalkingBrakingJumpingAndLanding() {
@@ -178,6 +186,11 @@ public class LevelTests
 		x = box.transform.position.x;
 		EngineHost.Seconds(0.5f);
 		Assert.Equal(x, box.transform.position.x);
+		// with collision ignored the character walks through the box and takes no handle
+		box.GetComponent<Pullable>().SetIgnoreCollisionWith(Snow.collider, true);
+		Hold(1, KeyCode.D);
+		Assert.True(Snow.transform.position.x > x + 1);
+		Assert.False(Snow.IsPullingHandle);
 		NoExceptions();
 	}
 
@@ -300,6 +313,18 @@ public class LevelTests
 		EngineHost.Seconds(0.2f);
 		Put(Sand, Scenes.LiftX, 0.6f);
 		EngineHost.Seconds(0.2f);
+		Assert.False(lift.CurrentState);
+		// a body resting on a solid collision trigger counts until it leaves
+		Put(Sand, -3);
+		EngineHost.Frames(2);
+		sensor.SpecificObjectsOnly = null;
+		sensor.collider.isTrigger = false;
+		GameObject box = GameObject.Find("Box");
+		box.transform.position = new Vector3(Scenes.LiftX, 2, 0);
+		EngineHost.Seconds(0.5f);
+		Assert.True(lift.CurrentState);
+		box.transform.position = new Vector3(Scenes.BoxX, 0.5f, 0);
+		EngineHost.Frames(2);
 		Assert.False(lift.CurrentState);
 	}
 
