@@ -18,7 +18,7 @@ public static partial class Scenes
 	// The characters' layers: cut scenes and triggers can tell them apart by layer.
 	public const int SnowLayer = 8, SandLayer = 9;
 	// Where the level's pieces stand (x): spawn points, the box, the killer, the platforms, the cut scenes.
-	public const float SnowSpawnX = 0, SandSpawnX = -3, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CannonX = -26, CutSceneX = 24;
+	public const float SnowSpawnX = 0, SandSpawnX = 2, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CannonX = -26, CutSceneX = 24;
 
 	static readonly Dictionary<WhichCharacter, GameObject> _characterPrefabs = new Dictionary<WhichCharacter, GameObject>();
 

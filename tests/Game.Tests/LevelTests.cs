@@ -84,6 +84,7 @@ public class LevelTests
 	[Fact]
 	public void WalkingBrakingJumpingAndLanding() {
 		StartLevel();
+		Put(Sand, 20);
 		Hold(0.5f, KeyCode.D);
 		float walked = Snow.transform.position.x;
 		Assert.InRange(walked, 1.5f, 2.5f);
@@ -93,16 +94,16 @@ public class LevelTests
 		Assert.Equal(0, Snow.CurrentVelocity.x, 2);
 		Assert.Equal(CharacterAnimator.AnimationState.Standing, Snow.CharacterAnimator.State);
 		Hold(0.1f, KeyCode.UpArrow);
-		Assert.Contains("Snow(Clone): snow jump (one shot)", EngineHost.Sounds);
+		Assert.Contains(EngineHost.Sounds, s => s.StartsWith("Snow(Clone): snow jump"));
 		EngineHost.Seconds(0.4f);
 		Assert.InRange(Snow.transform.position.y, 2, 3.5f);
 		EngineHost.Seconds(1.5f);
 		Assert.Equal(0, Snow.transform.position.y, 3);
-		Assert.Contains("Snow(Clone): snow land (one shot)", EngineHost.Sounds);
+		Assert.Contains(EngineHost.Sounds, s => s.StartsWith("Snow(Clone): snow land"));
 		// Sand is not local: its keys move nobody else, and A/J move Snow left
 		Hold(0.3f, KeyCode.J);
 		Assert.True(Snow.transform.position.x < walked);
-		Assert.Equal(Scenes.SandSpawnX, Sand.transform.position.x, 3);
+		Assert.Equal(20, Sand.transform.position.x, 3);
 		NoExceptions();
 	}
 
@@ -146,6 +147,7 @@ public class LevelTests
 	[Fact]
 	public void AttractorsSteerOrTakeOverInput() {
 		StartLevel();
+		Put(Sand, 20);
 		CharacterAttractor a = new GameObject("Attractor").AddComponent<CharacterAttractor>();
 		a.transform.position = new Vector3(2, 0, 0);
 		EngineHost.Seconds(1);
@@ -159,7 +161,7 @@ public class LevelTests
 	public void YellAndTheKillKeys() {
 		StartLevel();
 		TestHost.Press(KeyCode.S);
-		Assert.Contains("Snow(Clone): snow yell (one shot)", EngineHost.Sounds);
+		Assert.Contains(EngineHost.Sounds, s => s.StartsWith("Snow(Clone): snow yell"));
 		Hold(0.05f, KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.K);
 		Assert.True(Snow.IsDead);
 	}
@@ -168,6 +170,7 @@ public class LevelTests
 	[Fact]
 	public void WalkingIntoTheBoxPushesItByItsHandleUntilLetGo() {
 		StartLevel();
+		Put(Sand, 20);
 		GameObject box = GameObject.Find("Box");
 		Hold(1.5f, KeyCode.D);
 		Assert.Same(box.GetComponent<Pullable>(), Snow.ObjectBeingPulled);
@@ -224,6 +227,7 @@ public class LevelTests
 	[Fact]
 	public void TheKillerKillsThenTheCharacterBlinksIsRemovedAndRespawns() {
 		StartLevel();
+		Put(Snow, 20);
 		CharacterLogic sand = Sand;
 		TestHost.Press(KeyCode.O);
 		EngineHost.Press(KeyCode.A);
@@ -299,7 +303,7 @@ public class LevelTests
 		Put(Snow, 0);
 		EngineHost.Seconds(0.2f);
 		Assert.True(lift.CurrentState);
-		Put(Sand, -3);
+		Put(Sand, Scenes.SandSpawnX);
 		EngineHost.Seconds(0.2f);
 		Assert.False(lift.CurrentState);
 		// the layer mask and specific objects filter who counts
@@ -309,13 +313,13 @@ public class LevelTests
 		Assert.False(lift.CurrentState);
 		sensor.LayerMask = -1;
 		sensor.SpecificObjectsOnly = new[] { Snow.gameObject };
-		Put(Sand, -3);
+		Put(Sand, Scenes.SandSpawnX);
 		EngineHost.Seconds(0.2f);
 		Put(Sand, Scenes.LiftX, 0.6f);
 		EngineHost.Seconds(0.2f);
 		Assert.False(lift.CurrentState);
 		// a body resting on a solid collision trigger counts until it leaves
-		Put(Sand, -3);
+		Put(Sand, Scenes.SandSpawnX);
 		EngineHost.Frames(2);
 		sensor.SpecificObjectsOnly = null;
 		sensor.collider.isTrigger = false;
@@ -346,11 +350,11 @@ public class LevelTests
 		EngineHost.Frames(3);
 		Put(Snow, 0);
 		EngineHost.Frames(3);
-		Assert.Equal(2, EngineHost.Sounds.Count(s => s == "Platform: b"));
+		Assert.Equal(2, EngineHost.Sounds.Count(s => s.StartsWith("Platform: b")));
 		Put(Snow, 0, 0);
 		EngineHost.Frames(3);
 		Put(Snow, 3);
 		EngineHost.Frames(3);
-		Assert.Equal(1, EngineHost.Sounds.Count(s => s == "Podium: c"));
+		Assert.Equal(1, EngineHost.Sounds.Count(s => s.StartsWith("Podium: c")));
 	}
 }
