@@ -54,6 +54,8 @@ public class GuiTests
 			Assert.True(EngineHost.QuitRequested, leave);
 			Assert.Equal(leave == "download" ? new[] { "http://127.0.0.1/way-1.4" } : new string[0], EngineHost.OpenedUrls);
 		}
+		VersionUpdateScreen.ServerVersion = "1.0"; // the defaults, for the tests that follow
+		VersionUpdateScreen.DownloadLink = "http://www.studio.example";
 	}
 
 	[Fact]
