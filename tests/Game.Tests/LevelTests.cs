@@ -277,17 +277,32 @@ public class LevelTests
 	public void PassthroughPlatformIsSolidOnlyUnderACharacterOnIt() {
 		StartLevel();
 		Collider platform = GameObject.Find("Passthrough Platform").collider;
+		MovingObject lift = Find<MovingObject>("Lift");
+		platform.GetComponent<PlatformPassthrough>().Actions = new Action[] { lift };
 		Put(Snow, Scenes.PassthroughX);
 		EngineHost.Frames(2);
 		Assert.True(platform.isTrigger);
+		// rising fast it passes up through, then lands on top: solid, and the start actions run
 		Snow.JumpVelocity = 9;
 		Hold(0.1f, KeyCode.W);
+		EngineHost.Frames(12);
+		Assert.InRange(Snow.transform.position.y, 1, 3);
+		Assert.True(platform.isTrigger);
 		EngineHost.Seconds(2);
 		Assert.False(platform.isTrigger);
+		Assert.True(lift.CurrentState);
 		Assert.Equal(3, Snow.transform.position.y, 2);
 		Hold(1, KeyCode.D);
 		EngineHost.Seconds(1);
 		Assert.Equal(0, Snow.transform.position.y, 2);
+		Assert.True(platform.isTrigger);
+		Assert.False(lift.CurrentState);
+		// feet within BelowTolerence under the top hold it solid; lower down they fall through
+		Put(Snow, Scenes.PassthroughX, 2.95f);
+		EngineHost.Frames(3);
+		Assert.False(platform.isTrigger);
+		Put(Snow, Scenes.PassthroughX, 2.7f);
+		EngineHost.Frames(3);
 		Assert.True(platform.isTrigger);
 	}
 
