@@ -36,6 +36,8 @@ public class LevelTests
 	public void LevelStartSpawnsTheLocalCharacterAndPSpawnsTheOther() {
 		StartLevel(both: false);
 		Assert.True(Network.isServer);
+		// alone, the character does not move yet
+		Hold(0.5f, KeyCode.D);
 		Assert.Equal(new Vector3(Scenes.SnowSpawnX, 0, 0), Snow.transform.position);
 		Assert.Null(Sand);
 		Assert.Equal("level_loaded Level 1", MixpanelEventAction.LastCheckpoint);
@@ -210,8 +212,15 @@ public class LevelTests
 		EngineHost.Frames(2);
 		Snow.TryToPull(box, Vector3.zero);
 		Assert.True(Snow.IsPullingHandle);
-		// held by the mouse while standing; past PullBreakReach it lets go
+		// held by the mouse while standing; moving away or past PullBreakReach lets go
 		EngineHost.MouseButton(0, true);
+		EngineHost.Frames(5);
+		Assert.True(Snow.IsPullingHandle);
+		Hold(0.1f, KeyCode.A);
+		Assert.False(Snow.IsPullingHandle);
+		Put(Snow, Scenes.BoxX - 0.9f);
+		EngineHost.Frames(2);
+		Snow.TryToPull(box, Vector3.zero);
 		EngineHost.Frames(5);
 		Assert.True(Snow.IsPullingHandle);
 		box.transform.position += new Vector3(3, 0, 0);
