@@ -161,7 +161,6 @@ public static partial class Scenes
 		logic.WaitBeforeFadeIn = 0.5f;
 		ScreenRectAction rect = go.GetComponent<ScreenRectAction>();
 		rect.SplitRect = which == WhichCharacter.Snow ? new Rect(0, 0.5f, 1, 0.5f) : new Rect(0, 0, 1, 0.5f);
-		go.AddComponent<AudioListener>().enabled = false;
 		SceneView(logic);
 	}
 
