@@ -36,6 +36,8 @@ public class LevelTests
 	public void LevelStartSpawnsTheLocalCharacterAndPSpawnsTheOther() {
 		StartLevel(both: false);
 		Assert.True(Network.isServer);
+		// alone, the character does not move yet
+		Hold(0.5f, KeyCode.D);
 		Assert.Equal(new Vector3(Scenes.SnowSpawnX, 0, 0), Snow.transform.position);
 		Assert.Null(Sand);
 		Assert.Equal("level_loaded Level 1", MixpanelEventAction.LastCheckpoint);
@@ -210,8 +212,15 @@ public class LevelTests
 		EngineHost.Frames(2);
 		Snow.TryToPull(box, Vector3.zero);
 		Assert.True(Snow.IsPullingHandle);
-		// held by the mouse while standing; past PullBreakReach it lets go
+		// held by the mouse while standing; moving away or past PullBreakReach lets go
 		EngineHost.MouseButton(0, true);
+		EngineHost.Frames(5);
+		Assert.True(Snow.IsPullingHandle);
+		Hold(0.1f, KeyCode.A);
+		Assert.False(Snow.IsPullingHandle);
+		Put(Snow, Scenes.BoxX - 0.9f);
+		EngineHost.Frames(2);
+		Snow.TryToPull(box, Vector3.zero);
 		EngineHost.Frames(5);
 		Assert.True(Snow.IsPullingHandle);
 		box.transform.position += new Vector3(3, 0, 0);
@@ -277,17 +286,32 @@ public class LevelTests
 	public void PassthroughPlatformIsSolidOnlyUnderACharacterOnIt() {
 		StartLevel();
 		Collider platform = GameObject.Find("Passthrough Platform").collider;
+		MovingObject lift = Find<MovingObject>("Lift");
+		platform.GetComponent<PlatformPassthrough>().Actions = new Action[] { lift };
 		Put(Snow, Scenes.PassthroughX);
 		EngineHost.Frames(2);
 		Assert.True(platform.isTrigger);
+		// rising fast it passes up through, then lands on top: solid, and the start actions run
 		Snow.JumpVelocity = 9;
 		Hold(0.1f, KeyCode.W);
+		EngineHost.Frames(12);
+		Assert.InRange(Snow.transform.position.y, 1, 3);
+		Assert.True(platform.isTrigger);
 		EngineHost.Seconds(2);
 		Assert.False(platform.isTrigger);
+		Assert.True(lift.CurrentState);
 		Assert.Equal(3, Snow.transform.position.y, 2);
 		Hold(1, KeyCode.D);
 		EngineHost.Seconds(1);
 		Assert.Equal(0, Snow.transform.position.y, 2);
+		Assert.True(platform.isTrigger);
+		Assert.False(lift.CurrentState);
+		// feet within BelowTolerence under the top hold it solid; lower down they fall through
+		Put(Snow, Scenes.PassthroughX, 2.95f);
+		EngineHost.Frames(3);
+		Assert.False(platform.isTrigger);
+		Put(Snow, Scenes.PassthroughX, 2.7f);
+		EngineHost.Frames(3);
 		Assert.True(platform.isTrigger);
 	}
 
