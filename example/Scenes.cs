@@ -69,6 +69,13 @@ public static partial class Scenes
 		screen.StartScene = Level;
 		screen.Background = Tex("AutomatchBackground", 800, 600);
 		screen.DefaultTwitterText = "Looking for a partner to play WAY with!";
+		screen.SearchTimeMin = 5f;
+		screen.SearchTimeMax = 10f;
+		screen.HostListRefreshInterval = 2.5f;
+		// The searching animation the screen draws while it looks for a partner.
+		ScreenElement searching = Element("Searching", new Rect(300, 200, 200, 200), 0.5f, 0f, Tex("Searching1"), Tex("Searching2"), Tex("Searching3"));
+		searching.InitAlpha = 1f;
+		searching.IsPlaying = true;
 	}
 
 	public static void BuildNetworkMenu() {
