@@ -313,7 +313,7 @@ namespace UnityEngine
 		public static void RequestHostList(string gameTypeName) { _list = All().Where(g => g.gameType == gameTypeName).Select(g => g.Copy()).ToArray(); }
 		public static HostData[] PollHostList() { return _list; }
 		public static void RegisterHost(string gameTypeName, string gameName, string comment) {
-			if (!Network.isServer) { Debug.LogError("It's not possible to register a host until it is running."); return; }
+			if (!Network.isServer) return;
 			Ours = new HostData { gameType = gameTypeName, gameName = gameName, comment = comment, ip = new[] { "127.0.0.1" }, port = Network.Port };
 		}
 		public static void ClearHostList() { _list = new HostData[0]; }
