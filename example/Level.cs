@@ -98,7 +98,6 @@ public static partial class Scenes
 
 	static T SceneView<T>(T component) where T : Component {
 		NetworkView view = component.GetComponent<NetworkView>() ?? component.gameObject.AddComponent<NetworkView>();
-		view.viewID = Network.AllocateViewID();
 		return component;
 	}
 

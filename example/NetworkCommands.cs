@@ -69,6 +69,16 @@ public static class NetworkCommands
 		Console.WriteLine("server time here: " + time.ServerTime.ToString("F2", CultureInfo.InvariantCulture));
 	}
 
+	[Command("spawn", "the partner's game spawns its character at its spawn point (its Network.Instantiate)")]
+	static void Spawn(string[] a) {
+		if (GameLogic.Current == null) { Console.WriteLine("no level is loaded"); return; }
+		WhichCharacter which = GameLogic.Current.GetRemoteCharacter();
+		SpawnPoint best = ((SpawnPoint[])UnityEngine.Object.FindObjectsOfType(typeof(SpawnPoint)))
+			.Where(s => s.Character == which && !s.IsEditorSpawn).OrderByDescending(s => s.Priority).FirstOrDefault();
+		EngineHost.RemoteInstantiate(Scenes.CharacterPrefab(which), best != null ? best.transform.position : Vector3.zero, Quaternion.identity);
+		Program.Step(1);
+	}
+
 	[Command("views", "list the network views: object, id, owner")]
 	static void Views(string[] a) {
 		foreach (NetworkView v in UnityEngine.Object.FindObjectsOfType(typeof(NetworkView)))

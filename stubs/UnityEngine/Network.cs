@@ -129,7 +129,7 @@ namespace UnityEngine
 		public NetworkPlayer? To;       // one player (buffered messages replayed to a new player), else every peer
 		public override string ToString() {
 			string args = string.Join(", ", Args.Select(a => Convert.ToString(a, CultureInfo.InvariantCulture)));
-			string body = Kind == "RPC" ? Name + "(" + args + ") " + Mode : Kind == "Instantiate" ? Name + " at " + args : "(" + args + ")";
+			string body = Kind == "RPC" ? Name + "(" + args + ") " + Mode : Kind == "Instantiate" ? Name + " at " + Args[0] : "(" + args + ")";
 			return Kind + " " + body + " [view " + View._id + ", group " + Group + ", prefix " + LevelPrefix + (To.HasValue ? ", to player " + To.Value : "") + "]";
 		}
 	}
