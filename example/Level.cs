@@ -254,6 +254,7 @@ public static partial class Scenes
 		p.MirrorTexture = Tex(n + "MirrorIcon", 32, 32);
 		p.HeadTiltTexture = Tex(n + "HeadTiltIcon", 32, 32);
 		root.AddComponent<OrderedUpdater>().ObjectsInOrder = order.ToArray();
+		foreach (GameObject part in order.Skip(1)) part.AddComponent<NetworkView>(); // each control and the head send their own state
 		return p;
 	}
 

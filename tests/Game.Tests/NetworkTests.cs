@@ -271,6 +271,8 @@ public class NetworkTests
 		NetMessage state = EngineHost.NetSent.Last(m => m.Kind == "State" && m.View == snow);
 		Assert.Equal(new Vector3(Scenes.SnowSpawnX, 0, 0), (Vector3)state.Args[5]);
 		Assert.DoesNotContain(EngineHost.NetSent, m => m.Kind == "State" && m.View == sand);
+		foreach (System.Type t in new[] { typeof(AimControlMover), typeof(HeadTilt), typeof(NetworkRigidbody) })
+			Assert.Contains(EngineHost.NetSent, m => m.Kind == "State" && NetworkView.Find(m.View).GetComponents<MonoBehaviour>().Any(t.IsInstanceOfType));
 
 		EngineHost.DeliverState(sand, false, false, false, false, false, new Vector3(2.2f, 0, 0), Vector3.zero);
 		EngineHost.Frame();
