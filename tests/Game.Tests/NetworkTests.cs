@@ -263,6 +263,25 @@ public class NetworkTests
 	}
 
 	[Fact]
+	public void OnlyTheOwnerSendsACharactersRpcsAndThePeersArriveFromIt() {
+		ClientLevel();
+		NetworkViewID snowId = EngineHost.RemoteInstantiate(Scenes.CharacterPrefab(WhichCharacter.Snow), Vector3.zero, Quaternion.identity);
+		EngineHost.Frame();
+		CharacterLogic snow = CharacterLogic.SnowCharacter, sand = CharacterLogic.SandCharacter;
+		Assert.Throws<System.Exception>(() => snow.Emotioneer.SetEmotionState(EmotionState.Happy));
+		Assert.Throws<System.Exception>(() => snow.MoveLeft(true));
+		snow.SendMessage("OnKilled");
+		Assert.Null(Sent("OnKilledRPC"));
+
+		sand.Emotioneer.SetEmotionState(EmotionState.Sad);
+		Assert.Equal(EmotionState.Sad, sand.Emotioneer.EmotionState);
+		Assert.Equal(new object[] { (int)EmotionState.Sad }, Sent("SetEmotionStateRPC").Args);
+		EngineHost.DeliverRpc(snowId, "SetEmotionStateRPC", (int)EmotionState.Happy);
+		EngineHost.Frame();
+		Assert.Equal(EmotionState.Happy, snow.Emotioneer.EmotionState);
+	}
+
+	[Fact]
 	public void CharacterStateGoesToThePeerAndThePeersStateSnapsWhenFar() {
 		ServerLevel();
 		NetworkViewID sand = EngineHost.RemoteInstantiate(Scenes.CharacterPrefab(WhichCharacter.Sand), new Vector3(2, 0, 0), Quaternion.identity);
