@@ -129,6 +129,10 @@ public class NetworkTests
 		Assert.True(Network.isClient);
 		Assert.NotNull(TestHost.Drawn("Connected to the game. Waiting for host to start it..."));
 		Assert.Equal(1, refuser.connectedPlayers);
+		TestHost.Press(KeyCode.Escape);
+		EngineHost.Frame();
+		Assert.False(Network.isClient);
+		Assert.Equal(0, Application.loadedLevel);
 	}
 
 	[Fact]
