@@ -162,6 +162,7 @@ namespace UnityEngine
 			isServer = isClient = false; player = new NetworkPlayer(0); connections = new NetworkPlayer[0];
 			isMessageQueueRunning = true; maxConnections = 0; _nextViewId = _nextSceneId = _levelPrefix = _port = 0; _nextPlayer = 1;
 			_lastSend = float.MinValue; _sendingOff.Clear(); Sent.Clear(); Buffered.Clear(); _inbox.Clear(); Joined = null;
+			EngineHost.PeerLevelPrefix = null;
 			MasterServer.ResetState();
 		}
 

@@ -182,7 +182,6 @@ public class NetworkTests
 		// one loader survives the load (the level's own copy goes)
 		Assert.Same(loader, NetworkLevelLoader.Instance);
 		Assert.Single(Object.FindObjectsOfType(typeof(NetworkLevelLoader)));
-		EngineHost.PeerLevelPrefix = null;
 	}
 
 	[Fact]
