@@ -60,7 +60,7 @@ public static class NetworkCommands
 		Program.Step(1);
 	}
 
-	[Command("servertime", "servertime T: the server tells its time T (to the level's NetworkTime)")]
+	[Command("clock", "clock T: the server tells its time T (to the level's NetworkTime)")]
 	static void ServerTime(string[] a) {
 		NetworkTime time = (NetworkTime)UnityEngine.Object.FindObjectOfType(typeof(NetworkTime));
 		if (time == null) { Console.WriteLine("no NetworkTime in this scene"); return; }
