@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 [AddComponentMenu("Miscellaneous/Error Reporter")]
 public class ErrorReporter : MonoBehaviour {
@@ -12,5 +13,13 @@ public class ErrorReporter : MonoBehaviour {
 	}
 	
 	private static void HandleLog(string logString, string stackTrace, LogType type) {
+		// Report errors and exceptions through analytics
+		if (type == LogType.Error || type == LogType.Exception) {
+			Mixpanel.SendEvent("error", new Dictionary<string, object>{
+				{ "message", logString },
+				{ "stack_trace", stackTrace },
+				{ "log_type", type.ToString() }
+			});
+		}
 	}
 }
