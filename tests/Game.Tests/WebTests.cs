@@ -92,6 +92,7 @@ public class WebTests
 	static void StartAutomatch() {
 		TestHost.Start();
 		TestHost.Click(400, 300);
+		EngineHost.Frame();
 	}
 
 	static void EnterPin(string pin) {
@@ -146,7 +147,7 @@ public class WebTests
 
 		// the account is loaded from PlayerPrefs when the screen starts again
 		EngineHost.LoadScene(Scenes.Automatch);
-		EngineHost.Frame();
+		EngineHost.Frames(2);
 		Assert.NotNull(TestHost.Drawn("Tweeting as way_player."));
 		DrawnItem area = EngineHost.Drawn.Find(d => d.Kind.StartsWith("TextArea"));
 		TestHost.Click(area.Rect.x + 5, area.Rect.y + 5);
@@ -165,7 +166,7 @@ public class WebTests
 		PlayerPrefs.SetString("TwitterUserScreenName", "way_player");
 		PlayerPrefs.SetString("TwitterUserToken", new Uri(url).Query.Split('=')[1]);
 		EngineHost.LoadScene(Scenes.Automatch);
-		EngineHost.Frame();
+		EngineHost.Frames(2);
 		TestHost.Click("Post Tweet!");
 		Assert.NotNull(TestHost.Drawn("Error :-("));
 		Assert.Single(Events("tweet_sent"));
