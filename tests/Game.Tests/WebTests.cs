@@ -92,15 +92,21 @@ public class WebTests
 	static void StartAutomatch() {
 		TestHost.Start();
 		TestHost.Click(400, 300);
+	}
+
+	// A frame first, so that a GUILayout area whose content just changed has settled.
+	static void Click(string text) {
 		EngineHost.Frame();
+		TestHost.Click(text);
 	}
 
 	static void EnterPin(string pin) {
+		EngineHost.Frame();
 		DrawnItem field = EngineHost.Drawn.Find(d => d.Kind.StartsWith("TextField"));
 		TestHost.Click(field.Rect.x + 5, field.Rect.y + 5);
 		EngineHost.Type(new string('\b', field.Text.Length) + pin);
 		EngineHost.Frame();
-		TestHost.Click("Next");
+		Click("Next");
 	}
 
 	// What the user reads on the authorization page the game opened.
@@ -114,14 +120,14 @@ public class WebTests
 		StartAutomatch();
 		Server.ConsumerSecret = "another app";
 		try {
-			TestHost.Click("Link With Twitter");
+			Click("Link With Twitter");
 		} finally {
 			Server.ConsumerSecret = "YOUR_TWITTER_CONSUMER_SECRET";
 		}
 		Assert.Contains("Warning: Error getting Twitter request token.", EngineHost.Log);
 		Assert.Empty(EngineHost.OpenedUrls);
 
-		TestHost.Click("Link With Twitter");
+		Click("Link With Twitter");
 		string url = EngineHost.OpenedUrls.Single();
 		Assert.StartsWith("https://api.twitter.com/oauth/authorize?oauth_token=", url);
 
@@ -141,7 +147,7 @@ public class WebTests
 	[Fact]
 	public void SavedAccountTweetsTheTextOrShowsAnErrorAndUnlinks() {
 		StartAutomatch();
-		TestHost.Click("Link With Twitter");
+		Click("Link With Twitter");
 		string url = EngineHost.OpenedUrls.Single();
 		EnterPin(PinOnPage(url));
 
@@ -153,12 +159,12 @@ public class WebTests
 		TestHost.Click(area.Rect.x + 5, area.Rect.y + 5);
 		EngineHost.Type(" \u00e9 & more");
 		EngineHost.Frame();
-		TestHost.Click("Post Tweet!");
+		Click("Post Tweet!");
 		Assert.NotNull(TestHost.Drawn("Tweet Posted!"));
 		lock (Server) Assert.Equal("Looking for a partner to play WAY with! \u00e9 & more", Server.Tweets.Last());
 		Assert.Single(Events("tweet_sent"));
 
-		TestHost.Click("Un-Link Twitter");
+		Click("Un-Link Twitter");
 		Assert.NotNull(TestHost.Drawn("Link With Twitter"));
 		Assert.False(PlayerPrefs.HasKey("TwitterUserToken"));
 
@@ -167,7 +173,7 @@ public class WebTests
 		PlayerPrefs.SetString("TwitterUserToken", new Uri(url).Query.Split('=')[1]);
 		EngineHost.LoadScene(Scenes.Automatch);
 		EngineHost.Frames(2);
-		TestHost.Click("Post Tweet!");
+		Click("Post Tweet!");
 		Assert.NotNull(TestHost.Drawn("Error :-("));
 		Assert.Single(Events("tweet_sent"));
 	}
