@@ -29,7 +29,7 @@ public class ActiveAction : StateChangeAction
 		}
 		else
 		{
-			if(DontActivateRoot)
+			if(!DontActivateRoot)
 			{
 				// Activate just the object itself
 				this.gameObject.active = true;
@@ -57,7 +57,7 @@ public class ActiveAction : StateChangeAction
 		}
 		else
 		{
-			if(DontActivateRoot)
+			if(!DontActivateRoot)
 			{
 				// Deactivate just the object itself
 				this.gameObject.active = false;

@@ -62,12 +62,17 @@ public class KeyframedObject : StateChangeAction
             } while(cur != null && cur != this);  
         }
 
-        // base.Awake runs with Immediate mode, so any StateOff it triggers disables at once.
+        base.Awake();
+    }
+
+    public override void Start()
+    {
+        // base.Start runs with Immediate mode, so any StateOff it triggers disables at once.
         // _additionalOffset is then zeroed, so a StateOn made while _lastServerTime is still 0
         // leaves no offset, and the configured mode is put back.
         StopMode oldMode = TriggerStopMode;
         TriggerStopMode = StopMode.Immediate;
-        base.Awake();
+        base.Start();
         _additionalOffset = 0f;
         TriggerStopMode = oldMode;
     }

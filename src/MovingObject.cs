@@ -100,7 +100,7 @@ public class MovingObject : StateChangeAction
             }
             else if(curMovement.sqrMagnitude > 0)
             {
-                transform.position += curMovement;
+                transform.localPosition += curMovement;
                 checkUpdateMoving(true);
             }
         }
@@ -118,7 +118,7 @@ public class MovingObject : StateChangeAction
             }
             else if(curMovement.sqrMagnitude > 0)
             {
-                transform.position += curMovement;
+                transform.localPosition += curMovement;
                 checkUpdateMoving(true);
             }
         }

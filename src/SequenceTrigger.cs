@@ -48,12 +48,12 @@ public class SequenceTrigger : Trigger
 
 	public void Update()
 	{
-		if(Sequence != null && !Loop && CurFrame < Sequence.Length && CurFrame != _prevFrame)
+		if(Sequence != null && (Loop || CurFrame < Sequence.Length) && CurFrame != _prevFrame)
 		{
 			//trigger exit
 			if(Mode == SequenceMode.EnterWaitExit && _prevFrame >= 0)
 			{
-				ExitActions(_prevFrame);
+				ExitActions(_prevFrame % Sequence.Length);
 			}
 
 			int actualFrame = CurFrame % Sequence.Length;
@@ -67,7 +67,7 @@ public class SequenceTrigger : Trigger
 				ExitActions(actualFrame);
 			}
 
-			_prevFrame = actualFrame;
+			_prevFrame = CurFrame;
 		}
 	}
 
