@@ -214,7 +214,7 @@ public class TriggerTests
 			sequence.StopAfterEach = true;
 			sequence.Mode = SequenceTrigger.SequenceMode.EnterExitWait;
 		});
-		// Each event enters the current step and, TimeToNext later, the next one, then stops.
+		// Step 0 is entered as the scene starts; each event moves on one step after its TimeToNext.
 		Press(KeyCode.Alpha1);
 		Assert.True(state.CurrentState);
 		Assert.Equal("100", States(steps));
