@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -45,9 +44,8 @@ public class TriggerTests
 	static void Until(float time) { while (Time.time < time - 1e-4f) EngineHost.Frame(); }
 	static string States(params StateChangeAction[] actions) { return string.Concat(actions.Select(a => a.CurrentState ? "1" : "0")); }
 
-	// What our side sent over the network (the stand-in records every RPC).
 	static List<string> SentRpcs() {
-		return (List<string>)typeof(Network).GetField("SentRpcs", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		return EngineHost.NetSent.Where(m => m.Kind == "RPC").Select(m => m.Name + "(" + string.Join(", ", m.Args) + ") " + m.Mode).ToList();
 	}
 
 	class CountingEvent : EventAction
@@ -119,32 +117,38 @@ public class TriggerTests
 	}
 
 	[Fact]
-	public void NetworkSensitiveActionsGoThroughOneRpcAndResetRestoresTheInitialState() {
-		EnableAction other = null, door = null;
+	public void NetworkSensitiveActionsGoThroughOneRpcFromTheOwnerAndResetRestoresTheInitialState() {
+		EnableAction other = null, door = null, peers = null;
 		Scene(() => {
 			KeyTrigger a = Key(KeyCode.Alpha1), b = Key(KeyCode.Alpha2);
 			ResetAction reset = Add<ResetAction>("Reset");
 			Key(KeyCode.R, reset);
-			GameObject net = new GameObject("Networked");
-			net.AddComponent<NetworkView>();
-			other = net.AddComponent<EnableAction>();
-			door = net.AddComponent<EnableAction>();
-			other.IsNetworkSensitive = door.IsNetworkSensitive = true;
+			other = Add<NetworkView>("Ours").gameObject.AddComponent<EnableAction>();
+			door = other.gameObject.AddComponent<EnableAction>();
 			door.NetworkActionID = 2;
 			door.Mode = StateChangeAction.StateChangeMode.EnterOn;
-			a.Actions = b.Actions = new Action[] { door };
+			peers = Add<NetworkView>("Theirs").gameObject.AddComponent<EnableAction>();
+			other.IsNetworkSensitive = door.IsNetworkSensitive = peers.IsNetworkSensitive = true;
+			a.Actions = new Action[] { door, peers };
+			b.Actions = new Action[] { door };
 			reset.ActionsToReset = new Action[] { door };
 		});
-		SentRpcs().Clear();
+		Network.InitializeServer(1, 25000, false);
+		EngineHost.PlayerJoins();
+		peers.networkView.viewID = EngineHost.PeerViewID();
 		Hold(KeyCode.Alpha1, true);
 		Assert.Equal(new[] { "OnGameTriggerEnterRPC(EnableAction, 2) All" }, SentRpcs());
-		Assert.Equal("01", States(other, door));
+		// The peer's action waits for its owner's RPC.
+		Assert.Equal("010", States(other, door, peers));
+		EngineHost.DeliverRpc(peers.networkView.viewID, "OnGameTriggerEnterRPC", "EnableAction", 0);
+		EngineHost.Frame();
+		Assert.Equal("011", States(other, door, peers));
 		Press(KeyCode.R);
 		Assert.Equal("ResetActionRPC(EnableAction, 2) All", SentRpcs().Last());
-		Assert.Equal("00", States(other, door));
+		Assert.Equal("0", States(door));
 		// The reset forgot the held trigger, so the other trigger turns the door on again.
 		Hold(KeyCode.Alpha2, true);
-		Assert.Equal("01", States(other, door));
+		Assert.Equal("1", States(door));
 	}
 
 	[Fact]
@@ -302,5 +306,104 @@ public class TriggerTests
 		Assert.InRange(lift.transform.position.x, 1.9f, 2.1f);
 		Until(3.2f);
 		Assert.Equal(0f, lift.transform.position.x, 3);
+	}
+
+	[Fact]
+	public void RandomIntervalTriggerFiresWithinItsIntervalAndStateWatchFollowsAState() {
+		CountingEvent tick = null;
+		StateChangeAction watched = null, follower = null;
+		Scene(() => {
+			RandomIntervalTrigger random = Add<RandomIntervalTrigger>("Random");
+			random.RandomIntervalMin = random.RandomIntervalMax = 0.5f;
+			random.Actions = new Action[] { tick = Add<CountingEvent>("Tick") };
+			watched = State<StateChangeAction>("Watched");
+			Key(KeyCode.Alpha1, watched);
+			StateWatchTrigger watch = Add<StateWatchTrigger>("Watch");
+			watch.StateToWatch = watched;
+			watch.Actions = new Action[] { follower = State<StateChangeAction>("Follower") };
+			Character(WhichCharacter.Sand, 0);
+			Character(WhichCharacter.Snow, 2);
+		});
+		Until(1.6f);
+		Assert.Equal(3, tick.Count);
+		Hold(KeyCode.Alpha1, true);
+		Assert.True(follower.CurrentState);
+		Hold(KeyCode.Alpha1, false);
+		Assert.False(follower.CurrentState);
+	}
+
+	// "Level 1" as the network menu loads it, with the partner spawned (P) and a cursor as the level's GUI places one.
+	static void StartLevel(bool partnerJoined = false) {
+		TestHost.Start();
+		if (partnerJoined) {
+			Network.InitializeServer(1, 25000, false);
+			EngineHost.PlayerJoins();
+		}
+		EngineHost.LoadScene(Scenes.Level);
+		if (Object.FindObjectOfType(typeof(Cursor)) == null) new GameObject("Cursor").AddComponent<Cursor>();
+		EngineHost.Frames(2);
+		TestHost.Press(KeyCode.P);
+	}
+
+	static void Place(CharacterLogic character, float x) { character.transform.position = new Vector3(x, 0, 0); }
+	static bool Lit(string lamp) { return GameObject.Find(lamp + " Light") != null; }
+	static void Yell() {
+		EngineHost.Press(KeyCode.S);
+		EngineHost.Frames(2);
+		EngineHost.Release(KeyCode.S);
+	}
+
+	[Fact]
+	public void LevelLanternStartsAndStopsOnceThroughOneRpcEachToThePartner() {
+		StartLevel(true);
+		Place(CharacterLogic.SnowCharacter, Scenes.CallStoneX + 1);
+		Yell();
+		EngineHost.Seconds(6);
+		Assert.Equal(new[] { "OnGameTriggerEnterRPC(ActiveAction, 0) All", "OnGameTriggerExitRPC(ActiveAction, 0) All" },
+			SentRpcs().Where(r => r.Contains("GameTrigger")));
+	}
+
+	[Fact]
+	public void LevelPathLampsLightInTurnAndTheFloatingPlatformRunsWhileSomeoneIsFarLeft() {
+		StartLevel();
+		GameObject floating = GameObject.Find("Floating Platform");
+		Place(CharacterLogic.SnowCharacter, Scenes.PathSensorX);
+		Place(CharacterLogic.SandCharacter, Scenes.FarLeftX - 4);
+		EngineHost.Seconds(1);
+		Assert.False(Lit("Path Lamp 1"));
+		Assert.InRange(floating.transform.position.y, 2.2f, 2.5f);
+		Place(CharacterLogic.SnowCharacter, Scenes.PathSensorX + 0.1f);
+		Place(CharacterLogic.SandCharacter, Scenes.FarLeftX + 4);
+		EngineHost.Seconds(0.75f);
+		Assert.True(Lit("Path Lamp 1") && !Lit("Path Lamp 2"));
+		EngineHost.Seconds(1);
+		Assert.True(Lit("Path Lamp 3") && !Lit("Path Lamp 1") && !Lit("Path Lamp 2"));
+		// It runs on up and back down to its first keyframe, and stays there.
+		EngineHost.Seconds(3);
+		Assert.Equal(0.75f, floating.transform.position.y, 1);
+		EngineHost.Seconds(1);
+		Assert.Equal(0.75f, floating.transform.position.y, 1);
+	}
+
+	[Fact]
+	public void LevelCallStoneLightsTheLanternAfterItsDelayForItsDurationAndTheMeetingLampShowsWhenClose() {
+		StartLevel();
+		CharacterLogic snow = CharacterLogic.SnowCharacter, sand = CharacterLogic.SandCharacter;
+		Place(snow, Scenes.CallStoneX + 3);
+		Place(sand, Scenes.CallStoneX + 4.5f);
+		Yell();
+		EngineHost.Seconds(1);
+		Assert.False(Lit("Lantern") || Lit("Meeting Lamp"));
+		Place(sand, Scenes.CallStoneX + 4.2f);
+		Place(snow, Scenes.CallStoneX + 2.9f);
+		Yell();
+		EngineHost.Seconds(0.2f);
+		Assert.True(Lit("Meeting Lamp") && !Lit("Lantern"));
+		EngineHost.Seconds(0.2f);
+		Assert.True(Lit("Lantern"));
+		EngineHost.Seconds(4.8f);
+		Assert.True(Lit("Lantern"));
+		EngineHost.Seconds(0.3f);
+		Assert.False(Lit("Lantern"));
 	}
 }
