@@ -332,7 +332,7 @@ public class TriggerTests
 		Assert.False(follower.CurrentState);
 	}
 
-	// "Level 1" as the network menu loads it, with the partner spawned (P) and a cursor as the level's GUI places one.
+	// "Level 1" as the network menu loads it, with the partner spawned (P).
 	static void StartLevel(bool partnerJoined = false) {
 		TestHost.Start();
 		if (partnerJoined) {
@@ -340,7 +340,6 @@ public class TriggerTests
 			EngineHost.PlayerJoins();
 		}
 		EngineHost.LoadScene(Scenes.Level);
-		if (Object.FindObjectOfType(typeof(Cursor)) == null) new GameObject("Cursor").AddComponent<Cursor>();
 		EngineHost.Frames(2);
 		TestHost.Press(KeyCode.P);
 	}
