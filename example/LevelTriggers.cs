@@ -9,7 +9,7 @@ using UnityEngine;
 public static partial class Scenes
 {
 	// Where the scripted pieces stand (x): the path sensor and its lamps, the call stone, the floating platform and its sensors.
-	public const float PathSensorX = 8, CallStoneX = -3, FloatingPlatformX = -22, FarLeftX = -16;
+	public const float PathSensorX = 8, CallStoneX = 19.5f, FloatingPlatformX = -22, FarLeftX = -16;
 
 	static partial void AddLevelTriggers() {
 		LevelTriggerStatus.Lamps.Clear();
@@ -19,18 +19,18 @@ public static partial class Scenes
 		SequenceTrigger path = lightPath.GetComponent<SequenceTrigger>();
 		// Step 0, entered as the level starts, is the dark one.
 		path.Sequence = Enumerable.Range(0, 4).Select(i => new SequenceTrigger.SequencedAction {
-			Actions = i == 0 ? new Action[0] : new Action[] { Lamp("Path Lamp " + i, new Vector3(PathSensorX + i, 3, 0)) }, TimeToNext = 0.5f }).ToArray();
+			Actions = i == 0 ? new Action[0] : new Action[] { TriggerLamp("Path Lamp " + i, new Vector3(PathSensorX + i, 3, 0)) }, TimeToNext = 0.5f }).ToArray();
 		CharacterPositionTrigger pathSensor = new GameObject("Path Sensor").AddComponent<CharacterPositionTrigger>();
 		pathSensor.transform.position = new Vector3(PathSensorX, 0, 0);
 		pathSensor.CharacterToCheck = WhichCharacter.Snow;
 		pathSensor.XAxisSuccess = CharacterPositionTrigger.AxisCheckMode.GreaterThen;
 		pathSensor.Actions = new Action[] { lightPath };
 
-		// Calling near the stone lights the lantern for a while, on both machines through one RPC.
+		// Calling near the stone lights its lantern for a while, on both machines through one RPC.
 		CallTrigger stone = new GameObject("Call Stone").AddComponent<CallTrigger>();
 		stone.transform.position = new Vector3(CallStoneX, 0.5f, 0);
 		stone.BothCharacters = true;
-		ActiveAction lantern = Lamp("Lantern", new Vector3(CallStoneX, 3, 0));
+		ActiveAction lantern = TriggerLamp("Call Lantern", new Vector3(CallStoneX, 3, 0));
 		lantern.IsNetworkSensitive = true;
 		SceneView(lantern);
 		stone.Actions = new Action[] { lantern };
@@ -51,11 +51,11 @@ public static partial class Scenes
 		// A light between the two when they stand together.
 		CharacterProximityTrigger meeting = new GameObject("Meeting").AddComponent<CharacterProximityTrigger>();
 		meeting.Proximity = 1.5f;
-		meeting.Actions = new Action[] { Lamp("Meeting Lamp", Vector3.zero) };
+		meeting.Actions = new Action[] { TriggerLamp("Meeting Lamp", Vector3.zero) };
 	}
 
 	// A lamp: its light (a child) is lit while the lamp's state is on.
-	static ActiveAction Lamp(string name, Vector3 position) {
+	static ActiveAction TriggerLamp(string name, Vector3 position) {
 		ActiveAction lamp = new GameObject(name).AddComponent<ActiveAction>();
 		lamp.transform.position = position;
 		lamp.DontActivateRoot = true;

@@ -44,8 +44,8 @@ public class TriggerTests
 	static void Until(float time) { while (Time.time < time - 1e-4f) EngineHost.Frame(); }
 	static string States(params StateChangeAction[] actions) { return string.Concat(actions.Select(a => a.CurrentState ? "1" : "0")); }
 
-	static List<string> SentRpcs() {
-		return EngineHost.NetSent.Where(m => m.Kind == "RPC").Select(m => m.Name + "(" + string.Join(", ", m.Args) + ") " + m.Mode).ToList();
+	static List<string> SentRpcs(NetworkViewID? view = null) {
+		return EngineHost.NetSent.Where(m => m.Kind == "RPC" && (view == null || m.View == view)).Select(m => m.Name + "(" + string.Join(", ", m.Args) + ") " + m.Mode).ToList();
 	}
 
 	class CountingEvent : EventAction
@@ -355,11 +355,11 @@ public class TriggerTests
 	[Fact]
 	public void LevelLanternStartsAndStopsOnceThroughOneRpcEachToThePartner() {
 		StartLevel(true);
-		Place(CharacterLogic.SnowCharacter, Scenes.CallStoneX + 1);
+		Place(CharacterLogic.SnowCharacter, Scenes.CallStoneX - 1);
 		Yell();
 		EngineHost.Seconds(6);
 		Assert.Equal(new[] { "OnGameTriggerEnterRPC(ActiveAction, 0) All", "OnGameTriggerExitRPC(ActiveAction, 0) All" },
-			SentRpcs().Where(r => r.Contains("GameTrigger")));
+			SentRpcs(GameObject.Find("Call Lantern").networkView.viewID));
 	}
 
 	[Fact]
@@ -372,7 +372,7 @@ public class TriggerTests
 		Assert.False(Lit("Path Lamp 1"));
 		Assert.InRange(floating.transform.position.y, 2.2f, 2.5f);
 		Place(CharacterLogic.SnowCharacter, Scenes.PathSensorX + 0.1f);
-		Place(CharacterLogic.SandCharacter, Scenes.FarLeftX + 4);
+		Place(CharacterLogic.SandCharacter, Scenes.FarLeftX + 5);
 		EngineHost.Seconds(0.75f);
 		Assert.True(Lit("Path Lamp 1") && !Lit("Path Lamp 2"));
 		EngineHost.Seconds(1);
@@ -388,21 +388,21 @@ public class TriggerTests
 	public void LevelCallStoneLightsTheLanternAfterItsDelayForItsDurationAndTheMeetingLampShowsWhenClose() {
 		StartLevel();
 		CharacterLogic snow = CharacterLogic.SnowCharacter, sand = CharacterLogic.SandCharacter;
-		Place(snow, Scenes.CallStoneX + 3);
-		Place(sand, Scenes.CallStoneX + 4.5f);
+		Place(snow, Scenes.CallStoneX - 3);
+		Place(sand, Scenes.CallStoneX - 4.5f);
 		Yell();
 		EngineHost.Seconds(1);
-		Assert.False(Lit("Lantern") || Lit("Meeting Lamp"));
-		Place(sand, Scenes.CallStoneX + 4.2f);
-		Place(snow, Scenes.CallStoneX + 2.9f);
+		Assert.False(Lit("Call Lantern") || Lit("Meeting Lamp"));
+		Place(sand, Scenes.CallStoneX - 4.2f);
+		Place(snow, Scenes.CallStoneX - 2.9f);
 		Yell();
 		EngineHost.Seconds(0.2f);
-		Assert.True(Lit("Meeting Lamp") && !Lit("Lantern"));
+		Assert.True(Lit("Meeting Lamp") && !Lit("Call Lantern"));
 		EngineHost.Seconds(0.2f);
-		Assert.True(Lit("Lantern"));
+		Assert.True(Lit("Call Lantern"));
 		EngineHost.Seconds(4.8f);
-		Assert.True(Lit("Lantern"));
+		Assert.True(Lit("Call Lantern"));
 		EngineHost.Seconds(0.3f);
-		Assert.False(Lit("Lantern"));
+		Assert.False(Lit("Call Lantern"));
 	}
 }
