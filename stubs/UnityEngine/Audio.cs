@@ -13,16 +13,24 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
 		float _playingUntil = -1;
-		public bool isPlaying { get { return _playingUntil >= 0 && (loop || clip == null || Time.time < _playingUntil); } }
+		// Plays until Stop or the clip's length passes (a looping clip until Stop); a disabled source plays nothing.
+		public bool isPlaying {
+			get { return _playingUntil >= 0 && clip != null && enabled && _gameObject.IsLiveActive && (loop || Time.time < _playingUntil); }
+		}
 		public void Play() {
+			if (!enabled || !_gameObject.IsLiveActive) { Debug.LogWarning("Can not play a disabled audio source"); return; }
 			_playingUntil = Time.time + (clip == null ? 0 : clip.length);
-			EngineHost.Sounds.Add(name + ": " + (clip == null ? "(none)" : clip.name));
+			Record(clip, "volume " + volume);
 		}
 		public void Stop() { _playingUntil = -1; }
-		internal static void ResetState() { EngineHost.Sounds.Clear(); AudioListener.volume = 1; }
 		public void PlayOneShot(AudioClip clip, float volumeScale) {
-			EngineHost.Sounds.Add(name + ": " + (clip == null ? "(none)" : clip.name) + " (one shot)");
+			if (!enabled || !_gameObject.IsLiveActive) return;
+			Record(clip, "one shot, volume " + volumeScale);
 		}
+		void Record(AudioClip played, string how) {
+			EngineHost.Sounds.Add(name + ": " + (played == null ? "(none)" : played.name) + " (" + how + ")");
+		}
+		internal static void ResetState() { EngineHost.Sounds.Clear(); AudioListener.volume = 1; }
 	}
 
 	public sealed class AudioClip : Object
@@ -36,25 +44,55 @@ namespace UnityEngine
 		public static float volume { get; set; } = 1;
 	}
 
+	/// An event on a clip: at `time` seconds into the clip, `functionName` is sent to the animated object.
+	public sealed class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+	}
+
+	/// A placeholder clip (no curves): its length and events only. Placeholder clips loop.
 	public sealed class AnimationClip : Object
 	{
-		public AnimationClip(string name) { _name = name; }
+		internal List<AnimationEvent> _events = new List<AnimationEvent>();
+		public AnimationClip(string name, float length = 1) { _name = name; this.length = length; }
+		public float length { get; private set; }
+		public void AddEvent(AnimationEvent evt) { _events.Add(evt); }
 	}
 
 	public sealed class Animation : Behaviour
 	{
-		internal Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
-		public void AddClip(AnimationClip clip, string newName) { _states[newName] = new AnimationState { name = newName, clip = clip }; }
-		public AnimationState this[string name] { get { AnimationState s; return _states.TryGetValue(name, out s) ? s : null; } }
-		public bool isPlaying { get { return _states.Values.Any(s => s.enabled); } }
+		// The clips the object holds, by state name; the states are made per object on first use.
+		List<string> _clipNames = new List<string>();
+		List<AnimationClip> _clips = new List<AnimationClip>();
+		[NonSerialized] Dictionary<string, AnimationState> _statesByName;
+
+		Dictionary<string, AnimationState> States {
+			get {
+				if (_statesByName == null) {
+					_statesByName = new Dictionary<string, AnimationState>();
+					for (int i = 0; i < _clips.Count; i++) _statesByName[_clipNames[i]] = new AnimationState { name = _clipNames[i], clip = _clips[i] };
+				}
+				return _statesByName;
+			}
+		}
+		public void AddClip(AnimationClip clip, string newName) {
+			_clipNames.Add(newName); _clips.Add(clip);
+			States[newName] = new AnimationState { name = newName, clip = clip };
+		}
+		public AnimationState this[string name] { get { AnimationState s; return States.TryGetValue(name, out s) ? s : null; } }
+		/// The states playing now (enabled, weight above zero), by layer.
+		public IEnumerable<AnimationState> PlayingStates { get { return States.Values.Where(s => s.enabled && s.weight > 0).OrderBy(s => s.layer); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled; }
+		// Stops the other clips of the layer; a clip already playing is not rewound.
 		public bool Play(string animation) {
 			AnimationState s = this[animation];
-			if (s == null) return false;
-			foreach (AnimationState o in _states.Values) if (o.layer == s.layer) { o.enabled = false; o.weight = 0; }
-			s.enabled = true; s.weight = 1; s.time = 0;
+			if (s == null) { Debug.LogWarning("The animation state " + animation + " could not be played because it couldn't be found!"); return false; }
+			foreach (AnimationState o in States.Values) if (o != s && o.layer == s.layer) { o.enabled = false; o.weight = 0; o.time = 0; }
+			s.enabled = true; s.weight = 1;
 			return true;
 		}
+		// No fading: the clip becomes the playing one of its layer at once.
 		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		public void Blend(string animation, float targetWeight, float fadeLength) {
 			AnimationState s = this[animation];
@@ -62,6 +100,22 @@ namespace UnityEngine
 			s.weight = targetWeight; s.enabled = targetWeight > 0;
 		}
 		public void SyncLayer(int layer) { }
+
+		// Once a frame after Update: playing states advance by deltaTime times their speed and send
+		// the events their clip passes to the animated object.
+		internal static void Tick(float dt) {
+			foreach (Animation a in Engine.LiveObjects().OfType<Animation>().ToList()) {
+				if (!a.enabled) continue;
+				foreach (AnimationState s in a.PlayingStates.ToList()) {
+					float from = s.time, to = s.time + dt * s.speed, len = s.clip.length;
+					s.time = to;
+					if (len <= 0) continue;
+					foreach (AnimationEvent e in s.clip._events)
+						if (Math.Floor((to - e.time) / len) > Math.Floor((from - e.time) / len) && a._gameObject.IsLiveActive)
+							a._gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
 	}
 
 	public sealed class AnimationState
@@ -88,6 +142,7 @@ namespace UnityEngine
 		public Keyframe[] keys;
 		public AnimationCurve() { keys = new Keyframe[0]; }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+		// Two keys with flat tangents.
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) {
 			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 		}
@@ -107,7 +162,7 @@ namespace UnityEngine
 
 	public static partial class EngineHost
 	{
-		/// Every sound played, as "object: clip".
+		/// Every sound played, as "object: clip (how)".
 		public static List<string> Sounds = new List<string>();
 	}
 }
