@@ -8,11 +8,7 @@ using UnityEngine;
 public static partial class Scenes
 {
 	/// A placeholder sound of the given length in seconds.
-	public static AudioClip Sound(string name, float length = 1) { return new AudioClip(name, length); }
-
-	public static RandomSoundEffect SoundEffect(params string[] clips) {
-		return new RandomSoundEffect { Clips = clips.Select(c => Sound(c, 0.5f)).ToArray() };
-	}
+	static AudioClip Clip(string name, float length = 1) { return new AudioClip(name, length); }
 
 	static GameObject Shown(string name, Vector3 position, string material, Transform parent = null) {
 		GameObject go = new GameObject(name);
@@ -21,6 +17,10 @@ public static partial class Scenes
 		go.AddComponent<MeshRenderer>().material = new Material(material);
 		return go;
 	}
+
+	public const float TorchX = -2.5f, LampX = -5;
+
+	static AnimationEvent Step(float time) { return new AnimationEvent { time = time, functionName = "PlayFootstepSound" }; }
 
 	static T Add<T>(GameObject go, Vector3 position) where T : Component {
 		go.transform.position = position;
@@ -31,7 +31,7 @@ public static partial class Scenes
 		// Music fades in while the level runs.
 		GameObject music = new GameObject("Music");
 		AudioSource musicSource = music.AddComponent<AudioSource>();
-		musicSource.clip = Sound("level music", 120);
+		musicSource.clip = Clip("level music", 120);
 		musicSource.loop = true;
 		musicSource.volume = 0;
 		musicSource.enabled = false;
@@ -40,12 +40,20 @@ public static partial class Scenes
 		musicFade.CurrentState = true;
 		musicFade.UpTime = 4;
 
-		// The torch lights up while the two characters stand close together.
+		// Fog drifting in front; it thins while the torch burns.
+		GameObject fogPlane = Shown("Fog", new Vector3(0, 0, -3), "fog");
+		fogPlane.AddComponent<FogPlane>().ScrollSpeed = new Vector2(0.05f, 0);
+		AlphaAction fog = fogPlane.AddComponent<AlphaAction>();
+		fog.OnAlpha = 0.1f;
+		fog.OffAlpha = 0.6f;
+
+		// The torch lights up while a character stands by it, and with it the sign, its glow, the
+		// wheel, a moth, Sand's secret path, and a checkpoint for Snow.
 		GameObject torch = new GameObject("Torch");
-		torch.transform.position = new Vector3(6, 2, 0);
+		torch.transform.position = new Vector3(TorchX, 2, 0);
 		torch.AddComponent<AudioSource>();
 		TorchAction torchAction = torch.AddComponent<TorchAction>();
-		torchAction.TorchLightUp = Sound("torch light up");
+		torchAction.TorchLightUp = Clip("torch light up");
 		GameObject torchLight = EngineHost.Child(torch, "Torch Light", new Vector3(0, 1, 0));
 		torchLight.AddComponent<Light>().intensity = 3;
 		torchLight.AddComponent<FireLightControl>();
@@ -58,34 +66,117 @@ public static partial class Scenes
 		flame.renderer.enabled = false;
 		GameObject fire = Shown("Torch Fire", torch.transform.position + Vector3.up, "fire", torch.transform);
 		fire.AddComponent<AudioSource>();
-		fire.AddComponent<FirePlay>().FireStartSound = Sound("fire crackle", 3);
-		CharacterProximityTrigger together = Add<CharacterProximityTrigger>(new GameObject("Torch Proximity Trigger"), torch.transform.position);
-		together.Proximity = 3;
-		together.Actions = new Action[] { torchAction };
+		fire.AddComponent<FirePlay>().FireStartSound = Clip("fire crackle", 3);
+
+		GameObject sign = Shown("Sign", new Vector3(TorchX - 1, 3, 0.5f), "sign");
+		ColorAction signColor = sign.AddComponent<ColorAction>();
+		signColor.OffColor = new Color(0.2f, 0.2f, 0.2f, 1);
+		signColor.FadeInTime = 2;
+		TextureSwapAction signFace = sign.AddComponent<TextureSwapAction>();
+		sign.renderer.material.mainTexture = Tex("sign dark");
+		signFace.SwapTexture = Tex("sign lit");
+		GameObject signGlow = Shown("Sign Glow", sign.transform.position, "glow", sign.transform);
+		signGlow.AddComponent<AudioSource>();
+		GlowAction glow = signGlow.AddComponent<GlowAction>();
+		glow.AudioClip = Clip("glow hum");
+		RotationEventAction wheel = Shown("Wheel", new Vector3(TorchX + 1, 3, 0.5f), "wheel").AddComponent<RotationEventAction>();
+		wheel.EndRotation = new Vector3(0, 0, 90);
+		wheel.Duration = 2;
+		GameObject moth = Shown("Moth", torch.transform.position + new Vector3(0, 1.5f, 0), "moth");
+		SpawnAction mothSpawn = SceneView(new GameObject("Moth Spawner").AddComponent<SpawnAction>());
+		mothSpawn.ObjectToSpawn = moth;
+		mothSpawn.Repeats = false;
+		GameObject secret = Shown("Secret Path", new Vector3(TorchX - 2, 1, 0), "secret path");
+		secret.AddComponent<VisibilityAction>();
+		GameObject checkpoint = new GameObject("Torch Checkpoint");
+		checkpoint.transform.position = torch.transform.position;
+		SpawnPoint point = checkpoint.AddComponent<SpawnPoint>();
+		point.Character = WhichCharacter.Snow;
+		point.Priority = -5;
+		MaxSpawnPriorityAction claim = checkpoint.AddComponent<MaxSpawnPriorityAction>();
+
+		GameObject crackle = EngineHost.Child(torch, "Torch Crackle", Vector3.zero);
+		AudioSource crackleSource = crackle.AddComponent<AudioSource>();
+		crackleSource.clip = Clip("fire loop", 2);
+		crackleSource.loop = true;
+		ContinuousAudioAction crackling = crackle.AddComponent<ContinuousAudioAction>();
+		crackling.AudioSource = crackleSource;
+		AudioEventAction whoosh = crackle.AddComponent<AudioEventAction>();
+		whoosh.AudioSource = torch.audio;
+		whoosh.SoundEffect = new RandomSoundEffect { Clips = new[] { Clip("whoosh", 0.5f) } };
+		GameObject mural = Shown("Mural", new Vector3(TorchX, 4, 1), "mural");
+		InterpolateTextureEventAction muralFade = mural.AddComponent<InterpolateTextureEventAction>();
+		muralFade.FromTex = Tex("mural dark");
+		muralFade.ToTex = Tex("mural lit");
+		muralFade.Duration = 2;
+		muralFade.Repeats = false;
+		PodiumAction podium = Shown("Podium", new Vector3(TorchX + 1, 0.25f, 0), "podium").AddComponent<PodiumAction>();
+		podium.RendererToBlend = podium.renderer;
+		podium.CharacterToReveal = WhichCharacter.Sand;
+		podium.SandTexture = Tex("podium sand");
+		podium.SnowTexture = Tex("podium snow");
+
+		GameObject area = Shown("Torch Area", new Vector3(TorchX, 1.5f, 0), "trigger area");
+		area.AddComponent<HideOnAwake>();
+		area.AddComponent<BoxCollider>().size = new Vector3(2, 3, 4);
+		area.collider.isTrigger = true;
+		CollisionTrigger byTorch = area.AddComponent<CollisionTrigger>();
+		byTorch.LayerMask = (1 << SnowLayer) | (1 << SandLayer);
+		byTorch.Actions = new Action[] { torchAction, signColor, signFace, glow, wheel, mothSpawn, secret.GetComponent<VisibilityAction>(), claim,
+			crackling, whoosh, muralFade, podium, fog };
+
+		// A lantern Sand carries.
+		AttachToCharacter lantern = Shown("Lantern", Vector3.zero, "lantern").AddComponent<AttachToCharacter>();
+		lantern.ParentCharacter = WhichCharacter.Sand;
+		lantern.LocalPosition = new Vector3(0.5f, 1.2f, 0);
 
 		// A lamp whose light grows as a character comes near it.
 		GameObject lamp = new GameObject("Lamp");
-		lamp.transform.position = new Vector3(-6, 4, -2);
+		lamp.transform.position = new Vector3(LampX, 4, -2);
 		lamp.AddComponent<Light>().intensity = 0.5f;
 		LightLogic lampLogic = lamp.AddComponent<LightLogic>();
-		PositionalLightIntensity lampGlow = Add<PositionalLightIntensity>(new GameObject("Lamp Glow"), new Vector3(-6, 1, 0));
+		PositionalLightIntensity lampGlow = Add<PositionalLightIntensity>(new GameObject("Lamp Glow"), new Vector3(LampX, 1, 0));
 		lampGlow.Lights = new[] { lampLogic };
-		lampGlow.InnerRadius = 2;
-		lampGlow.OuterRadius = 6;
+		lampGlow.InnerRadius = 1;
+		lampGlow.OuterRadius = 3;
 		lampGlow.IntensityToAdd = 1.5f;
 
-		// Fog drifting in front, hills behind at half parallax, a sign kept on the play plane.
-		Shown("Fog", new Vector3(0, 0, -3), "fog").AddComponent<FogPlane>().ScrollSpeed = new Vector2(0.05f, 0);
+		// Yelling by the lamp makes it flare for a while.
+		LightIntensityAction flare = lamp.AddComponent<LightIntensityAction>();
+		flare.Light = lampLogic;
+		flare.IntensityToAdd = 3;
+		flare.FadeUpTime = 0.5f;
+		CallTrigger call = Add<CallTrigger>(new GameObject("Lamp Call"), lampGlow.transform.position);
+		call.BothCharacters = true;
+		call.Duration = 3;
+		call.Actions = new Action[] { flare };
+
+		// Footsteps on the ground, and the characters' clips step twice a cycle.
+		GameObject.Find("Ground").AddComponent<FootstepSound>().Sound = new RandomSoundEffect { Clips = new[] { Clip("step grass 1", 0.2f), Clip("step grass 2", 0.2f) } };
+		foreach (WhichCharacter which in new[] { WhichCharacter.Snow, WhichCharacter.Sand }) {
+			GameObject prefab = CharacterPrefab(which);
+			foreach (string clip in new[] { "walk", "run" })
+				prefab.animation[clip].clip.events = new[] { Step(0.25f), Step(0.75f) };
+			// Yells for the gestures: pointing, waving, arms out, head down.
+			string n = which == WhichCharacter.Snow ? "snow" : "sand";
+			CharacterAudio audio = prefab.GetComponent<CharacterAudio>();
+			foreach (CharacterAudio.YellSet set in new[] { audio.HumanNeutral, audio.HumanHappy, audio.HumanConfused, audio.HumanSad }) {
+				set.Point = Sound(n + " yell point"); set.Wave = Sound(n + " yell wave");
+				set.Armsout = Sound(n + " yell arms out"); set.Headdown = Sound(n + " yell head down");
+			}
+		}
+
+		// Hills behind at half parallax, a sign kept on the play plane.
 		GameObject hills = Shown("Hills", new Vector3(0, 5, 0), "hills");
 		ParallaxHelper parallax = new GameObject("Hills Parallax").AddComponent<ParallaxHelper>();
 		parallax.ObjectToAdjust = hills.transform;
 		parallax.ParallaxSpeed = 0.5f;
-		lamp.AddComponent<LockZAxis>().ZValue = -2;
+		GameObject.Find("Box").AddComponent<LockZAxis>();
 
 		// The screenshot camera: key C saves a picture, flashes its light and clicks.
 		GameObject camera = new GameObject("Screenshot Taker");
 		camera.AddComponent<Light>().intensity = 8;
-		camera.AddComponent<AudioSource>().clip = Sound("camera shutter", 0.4f);
+		camera.AddComponent<AudioSource>().clip = Clip("camera shutter", 0.4f);
 		ScreenshotTaker screenshot = camera.AddComponent<ScreenshotTaker>();
 		screenshot.CameraFlashLight = camera.light;
 		screenshot.LightFalloff = new AnimationCurve(new Keyframe(0, 1), new Keyframe(0.5f, 0));
@@ -96,7 +187,7 @@ public static partial class Scenes
 		// The mouse tone: dragging with the right button hums.
 		GameObject tone = new GameObject("Mouse Tone");
 		AudioSource toneSource = tone.AddComponent<AudioSource>();
-		toneSource.clip = Sound("hum", 2);
+		toneSource.clip = Clip("hum", 2);
 		toneSource.loop = true;
 		tone.AddComponent<ToneController>().AudioSource = toneSource;
 	}

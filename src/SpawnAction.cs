@@ -55,6 +55,7 @@ public class SpawnAction : EventAction
 	{
 		// Instantiate the game object
 		GameObject newObj = (GameObject)Instantiate(ObjectToSpawn);
+		newObj.SetActiveRecursively(true);
 		
 		if(newObj.networkView != null)
 		{

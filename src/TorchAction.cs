@@ -5,10 +5,12 @@ public class TorchAction : StateChangeAction {
 	
 	private FireLightControl _light;
 	private TextureAnimation _texAnim;
+	private FirePlay _fire;
 	
 	public override void Start() {
 		_light = GetComponentInChildren<FireLightControl>();
 		_texAnim = GetComponentInChildren<TextureAnimation>();
+		_fire = GetComponentInChildren<FirePlay>();
 		
 		base.Start();
 	}
@@ -16,6 +18,9 @@ public class TorchAction : StateChangeAction {
 	public override void StateOn() {
 		if (_light != null) {
 			_light.StartFire();
+		}
+		if (_fire != null) {
+			_fire.StartFire();
 		}
 		if (_texAnim != null) {
 			_texAnim.enabled = true;
@@ -30,6 +35,9 @@ public class TorchAction : StateChangeAction {
 	public override void StateOff() {
 		if (_light != null) {
 			_light.StopFire();
+		}
+		if (_fire != null) {
+			_fire.StopFire();
 		}
 		if (_texAnim != null) {
 			_texAnim.enabled = false;

@@ -54,10 +54,10 @@ namespace UnityEngine
 	/// A placeholder clip (no curves): its length and events only. Placeholder clips loop.
 	public sealed class AnimationClip : Object
 	{
-		internal List<AnimationEvent> _events = new List<AnimationEvent>();
+		internal AnimationEvent[] _events = new AnimationEvent[0];
 		public AnimationClip(string name, float length = 1) { _name = name; this.length = length; }
 		public float length { get; private set; }
-		public void AddEvent(AnimationEvent evt) { _events.Add(evt); }
+		public AnimationEvent[] events { get { return (AnimationEvent[])_events.Clone(); } set { _events = (AnimationEvent[])value.Clone(); } }
 	}
 
 	public sealed class Animation : Behaviour

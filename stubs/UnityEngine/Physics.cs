@@ -67,7 +67,8 @@ namespace UnityEngine
 				if (hit == null) continue;
 				flags |= axis == 1 ? (m < 0 ? CollisionFlags.Below : CollisionFlags.Above) : CollisionFlags.Sides;
 				Vector3 normal = Physics.On(axis, -Math.Sign(m));
-				Vector3 point = bounds.center + Physics.On(axis, Math.Sign(m) * Physics.At(bounds.extents, axis));
+				// The real controller keeps a skin (0.08 by default) off what it touches: the contact lies that far out.
+				Vector3 point = bounds.center + Physics.On(axis, Math.Sign(m) * (Physics.At(bounds.extents, axis) + 0.08f));
 				hits.Add(new ControllerColliderHit { collider = hit, point = point, normal = normal, moveDirection = motion.normalized });
 			}
 			isGrounded = (flags & CollisionFlags.Below) != 0;

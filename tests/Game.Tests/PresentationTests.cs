@@ -14,6 +14,32 @@ public class PresentationTests
 		EngineHost.Frame();
 	}
 
+	// The level with both characters landed (P spawns Sand); Snow is the local one.
+	static CharacterLogic StartWithBoth() {
+		StartLevel();
+		TestHost.Press(KeyCode.P);
+		EngineHost.Seconds(1);
+		return CharacterLogic.SnowCharacter;
+	}
+
+	static void Hold(KeyCode key, float seconds) {
+		EngineHost.Hold(key, true);
+		EngineHost.Seconds(seconds);
+		EngineHost.Hold(key, false);
+		EngineHost.Frames(2);
+	}
+
+	static void WalkLeftTo(CharacterLogic c, float x) {
+		EngineHost.Hold(KeyCode.A, true);
+		for (int i = 0; i < 300 && c.transform.position.x > x; i++) EngineHost.Frame();
+		EngineHost.Hold(KeyCode.A, false);
+		EngineHost.Seconds(0.2f);
+	}
+
+	static string[] Playing(CharacterLogic c) { return c.animation.PlayingStates.Select(s => s.name).ToArray(); }
+
+	static int Heard(string sound) { return EngineHost.Sounds.Count(s => s.Contains(": " + sound + " (")); }
+
 	static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
 	[Fact]
@@ -61,12 +87,12 @@ public class PresentationTests
 		GameObject glow = GameObject.Find("Lamp Glow"), lamp = GameObject.Find("Lamp");
 		EngineHost.DrawGizmos();
 		Assert.Contains(EngineHost.Gizmos, g => g.StartsWith("icon:light intensity.png " + glow.transform.position));
-		Assert.DoesNotContain(EngineHost.Gizmos, g => g.StartsWith("line "));
+		Assert.DoesNotContain(EngineHost.Gizmos, g => g.StartsWith("line " + glow.transform.position));
 		EngineHost.DrawGizmos(glow);
 		Assert.Contains("line " + glow.transform.position + " " + lamp.transform.position + " " + Color.yellow, EngineHost.Gizmos);
-		Assert.Contains(EngineHost.Gizmos, g => g.StartsWith("sphere " + glow.transform.position + " (6"));
+		Assert.Contains(EngineHost.Gizmos, g => g.StartsWith("sphere " + glow.transform.position + " " + new Vector3(3, 3, 3)));
 		// an action links to the triggers that start it
-		GameObject torch = GameObject.Find("Torch"), trigger = GameObject.Find("Torch Proximity Trigger");
+		GameObject torch = GameObject.Find("Torch"), trigger = GameObject.Find("Torch Area");
 		EngineHost.DrawGizmos(torch);
 		Assert.Contains(EngineHost.Gizmos, g => g.StartsWith("line " + torch.transform.position + " " + trigger.transform.position));
 	}
@@ -96,5 +122,175 @@ public class PresentationTests
 		Assert.True(music.isPlaying);
 		EngineHost.Seconds(2);
 		Assert.InRange(music.volume, 0.5f, 0.6f);
+	}
+
+	[Fact]
+	public void CharacterAnimationFollowsStandingWalkingJumpingEmotionAndDeath() {
+		CharacterLogic snow = StartWithBoth();
+		Assert.Equal(new[] { "face front", "no offset", "idle" }, Playing(snow));
+		EngineHost.Hold(KeyCode.A, true);
+		EngineHost.Seconds(0.3f);
+		AnimationState run = snow.animation["run"], walk = snow.animation["walk"];
+		Assert.Equal(new[] { "move left", "no offset" }, Playing(snow).Take(2));
+		Assert.Equal(Mathf.Clamp01((Mathf.Abs(snow.CurrentVelocity.x) - 1) / 4), run.weight, 2);
+		Assert.Equal(1, run.weight + walk.weight, 3);
+		Assert.Equal(run.speed, walk.speed);
+		EngineHost.Hold(KeyCode.A, false);
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(new[] { "move left", "no offset", "idle" }, Playing(snow));
+		EngineHost.Seconds(2);   // FaceFrontDelay
+		Assert.Equal("face front", Playing(snow)[0]);
+		snow.Emotioneer.SetEmotionState(EmotionState.Confused);
+		EngineHost.Frames(2);
+		Assert.Equal("confused", Playing(snow)[2]);
+		Hold(KeyCode.W, 0.1f);
+		Assert.Equal("jump_strait", Playing(snow)[2]);
+		EngineHost.Seconds(1);
+		Assert.Equal("idle", Playing(snow)[2]);   // falling
+		EngineHost.Seconds(1);
+		Assert.Equal("confused", Playing(snow)[2]);   // landed, still confused
+		EngineHost.Hold(KeyCode.LeftControl, true);
+		EngineHost.Hold(KeyCode.LeftShift, true);
+		Hold(KeyCode.K, 0.05f);
+		Assert.Equal("death", Playing(snow)[2]);
+	}
+
+	[Fact]
+	public void CharacterSoundsStepOnTheGroundJumpLandAndYellByEmotionAndGesture() {
+		CharacterLogic snow = StartWithBoth();
+		Assert.Equal(1, Heard("snow land"));
+		Assert.True(snow.GetComponent<AudioListener>().enabled);
+		Assert.False(CharacterLogic.SandCharacter.GetComponent<AudioListener>().enabled);
+		Hold(KeyCode.A, 0.6f);
+		Assert.InRange(Heard("step grass 1") + Heard("step grass 2"), 2, 20);
+		Assert.Equal(0, EngineHost.Sounds.Count(s => s.StartsWith("Sand(Clone): step")));
+		int steps = EngineHost.Sounds.Count;
+		EngineHost.Seconds(1);
+		Assert.Equal(steps, EngineHost.Sounds.Count);   // standing still makes no steps
+		Hold(KeyCode.W, 0.1f);
+		Assert.Equal(1, Heard("snow jump"));
+		EngineHost.Seconds(2);
+		Assert.Equal(2, Heard("snow land"));
+
+		Hold(KeyCode.S, 0.05f);
+		Assert.Equal(1, Heard("snow yell"));
+		snow.Emotioneer.SetEmotionState(EmotionState.Sad);
+		Hold(KeyCode.S, 0.05f);
+		Assert.Equal(1, Heard("snow yell sad"));
+		// arms out: the right button held beside the character
+		Vector3 beside = CameraLogic.LocalCamera.camera.WorldToScreenPoint(snow.transform.position + new Vector3(1.5f, 1.2f, 0));
+		EngineHost.Mouse(beside.x, beside.y);
+		EngineHost.MouseButton(1, true);
+		EngineHost.Frames(3);
+		Hold(KeyCode.S, 0.05f);
+		EngineHost.MouseButton(1, false);
+		Assert.Equal(1, Heard("snow yell arms out"));
+	}
+
+	[Fact]
+	public void EmotionsSetTheHeadMaterialAndWalkingResetsThem() {
+		CharacterLogic snow = StartWithBoth();
+		Renderer head = snow.transform.Find("Head").renderer;
+		snow.Emotioneer.SetEmotionState(EmotionState.Happy);
+		Assert.Equal("snow-head-happy", head.sharedMaterial.name);
+		Assert.Equal(EmotionState.Happy, snow.Emotioneer.EmotionState);
+		Hold(KeyCode.D, 0.1f);
+		Assert.Equal("snow-head-neutral", head.sharedMaterial.name);
+		// the death blink hides and shows the character's renderers
+		Renderer body = snow.transform.Find("Body").renderer;
+		snow.SendMessage("OnKilled");
+		bool hidden = false, shown = false;
+		for (int i = 0; i < 60; i++) { EngineHost.Frame(); hidden |= !body.enabled; shown |= hidden && body.enabled; }
+		Assert.True(hidden && shown);
+	}
+
+	[Fact]
+	public void TheTorchBurnsWhileACharacterStandsByItAndTheLampGlowsAndFlaresNearby() {
+		CharacterLogic snow = StartWithBoth();
+		Light torch = Find<Light>("Torch Light"), lamp = Find<Light>("Lamp");
+		Assert.False(torch.enabled);
+		Assert.Equal(0.5f, lamp.intensity);
+		WalkLeftTo(snow, Scenes.TorchX);
+		Assert.True(torch.enabled);
+		Assert.Equal(1, Heard("torch light up"));
+		Assert.Equal(1, Heard("fire crackle"));
+		Assert.True(Find<Renderer>("Torch Fire").enabled);
+		var seen = new System.Collections.Generic.HashSet<float>();
+		for (int i = 0; i < 30; i++) { EngineHost.Frame(); Assert.InRange(torch.intensity, 2.5f, 5f); seen.Add(torch.intensity); }
+		Assert.True(seen.Count > 3);
+		Renderer flame = Find<Renderer>("Torch Flame");
+		Assert.True(flame.enabled);
+		Assert.StartsWith("flame", flame.material.mainTexture.name);
+
+		// nearer the lamp it brightens: distance d gives 0.5 + Hermite(0, 1.5, 1 - (d - 1) / 2)
+		WalkLeftTo(snow, Scenes.LampX + 1.2f);
+		Assert.False(torch.enabled);
+		float d = (snow.transform.position - GameObject.Find("Lamp Glow").transform.position).magnitude, f = Mathf.Clamp01(1 - (d - 1) / 2);
+		EngineHost.Frame();
+		Assert.Equal(0.5f + Mathfx.Hermite(0, 1.5f, f), lamp.intensity, 3);
+		// a yell there makes it flare after the call's delay
+		Hold(KeyCode.S, 0.05f);
+		EngineHost.Seconds(1);
+		Assert.Equal(0.5f + 3, lamp.intensity, 3);
+	}
+
+	[Fact]
+	public void TheTorchChangesTheLooksOfWhatItLights() {
+		CharacterLogic snow = StartWithBoth();
+		Material sign = Find<Renderer>("Sign").material;
+		Renderer glow = Find<Renderer>("Sign Glow"), secret = Find<Renderer>("Secret Path");
+		Assert.Equal("sign dark", sign.mainTexture.name);
+		Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 1), sign.color);
+		Assert.False(glow.enabled);
+		Assert.False(secret.enabled);
+		Assert.Equal(0.6f, Find<Renderer>("Fog").material.color.a, 3);
+		WalkLeftTo(snow, Scenes.TorchX);
+		EngineHost.Seconds(0.8f);
+		Assert.Equal("sign lit", sign.mainTexture.name);
+		Assert.InRange(sign.color.r, 0.5f, 0.8f);   // half way through its 2 s fade to white
+		Assert.True(glow.enabled);
+		Assert.Equal("blue_round_glow", glow.sharedMaterial.name);
+		Assert.True(secret.enabled);
+		Assert.Equal(0.1f, Find<Renderer>("Fog").material.color.a, 3);
+		Material mural = Find<Renderer>("Mural").material;
+		Assert.Equal("mural dark", mural.mainTexture.name);
+		Assert.InRange(mural.GetColor("_Interpolate").a, 0.4f, 0.8f);   // part way through its 2 s
+		Material podium = Find<Renderer>("Podium").material;
+		Assert.Equal("podium sand", podium.GetTexture("_BlendTex").name);
+		Assert.Equal(CharacterLogic.SandCharacter.InvisibilityAlphaScale, podium.GetFloat("_BlendFactor"));
+		Assert.True(podium.GetFloat("_BlendFactor") > 0);
+		Assert.True(Find<AudioSource>("Torch Crackle").isPlaying);
+
+		Hold(KeyCode.D, 0.6f);   // away from the torch: the looks go back
+		EngineHost.Seconds(3);
+		Assert.Equal("sign dark", sign.mainTexture.name);
+		Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 1), sign.color);
+		Assert.False(glow.enabled);
+		Assert.False(secret.enabled);
+		Assert.False(Find<AudioSource>("Torch Crackle").isPlaying);
+	}
+
+	[Fact]
+	public void PlacementHelpersFollowTheirRulesAndTheTorchEventsPlaceThings() {
+		CharacterLogic snow = StartWithBoth(), sand = CharacterLogic.SandCharacter;
+		Transform lantern = GameObject.Find("Lantern").transform, hills = GameObject.Find("Hills").transform;
+		Assert.Equal(sand.transform.position + new Vector3(0.5f, 1.2f, 0), lantern.position);
+		Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), hills.localScale);
+		Assert.Equal(-22.5f, hills.position.z);
+		Assert.False(Find<Renderer>("Torch Area").enabled);
+		Transform box = GameObject.Find("Box").transform;
+		box.position += new Vector3(0, 0, 1);
+		EngineHost.Frame();
+		Assert.Equal(0, box.position.z);
+		Assert.Null(GameObject.Find("Moth"));
+
+		WalkLeftTo(snow, Scenes.TorchX);
+		Assert.Equal(1, Find<SpawnPoint>("Torch Checkpoint").Priority);
+		Assert.NotNull(GameObject.Find("Moth(Clone)"));
+		Transform wheel = GameObject.Find("Wheel").transform;
+		EngineHost.Seconds(1);
+		Assert.InRange(wheel.localEulerAngles.z, 45, 85);
+		EngineHost.Seconds(1.5f);
+		Assert.Equal(90, wheel.localEulerAngles.z, 2);
 	}
 }
