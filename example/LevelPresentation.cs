@@ -193,7 +193,8 @@ public static partial class Scenes
 	}
 }
 
-/// What the presentation shows the player under the drawn items: the sounds played since the
+/// What the presentation shows the player, and the editor's gizmos for a level designer.
+/// the player under the drawn items: the sounds played since the
 /// last print and the lights that are on.
 public static class PresentationStatus
 {
@@ -203,8 +204,18 @@ public static class PresentationStatus
 		if (_printedSounds > EngineHost.Sounds.Count) _printedSounds = 0;
 		List<string> lines = EngineHost.Sounds.Skip(_printedSounds).Select(s => "  sound: " + s).ToList();
 		_printedSounds = EngineHost.Sounds.Count;
+		foreach (CharacterLogic c in new[] { CharacterLogic.SnowCharacter, CharacterLogic.SandCharacter })
+			if (c != null && c.animation != null)
+				lines.Add("  " + c.WhichCharacterIsThis + " plays " + string.Join(", ", c.animation.PlayingStates.Select(a => a.name))
+					+ (c.Emotioneer != null ? "; feels " + c.Emotioneer.EmotionState : ""));
 		foreach (Light light in Object.FindObjectsOfType(typeof(Light)))
 			if (light.enabled && light.intensity > 0) lines.Add("  light: " + light.name + " " + light.intensity.ToString("F2"));
 		return lines;
+	}
+
+	[Command("gizmos", "gizmos [NAME...]: draw the scene's gizmos as the editor does, the named objects selected")]
+	static void DrawGizmos(string[] names) {
+		EngineHost.DrawGizmos(names.Select(n => GameObject.Find(n)).Where(g => g != null).ToArray());
+		foreach (string g in EngineHost.Gizmos) System.Console.WriteLine("  gizmo: " + g);
 	}
 }
