@@ -18,7 +18,7 @@ public static partial class Scenes
 		return go;
 	}
 
-	public const float TorchX = -2.5f, LampX = -5;
+	public const float TorchX = 2.5f, LampX = 4.8f;
 
 	static AnimationEvent Step(float time) { return new AnimationEvent { time = time, functionName = "PlayFootstepSound" }; }
 
@@ -110,7 +110,7 @@ public static partial class Scenes
 		muralFade.ToTex = Tex("mural lit");
 		muralFade.Duration = 2;
 		muralFade.Repeats = false;
-		PodiumAction podium = Shown("Podium", new Vector3(TorchX + 1, 0.25f, 0), "podium").AddComponent<PodiumAction>();
+		PodiumAction podium = Shown("Sand Podium", new Vector3(TorchX + 1, 0.25f, 0), "podium").AddComponent<PodiumAction>();
 		podium.RendererToBlend = podium.renderer;
 		podium.CharacterToReveal = WhichCharacter.Sand;
 		podium.SandTexture = Tex("podium sand");

@@ -20,15 +20,15 @@ namespace UnityEngine
 		public void Play() {
 			if (!enabled || !_gameObject.IsLiveActive) { Debug.LogWarning("Can not play a disabled audio source"); return; }
 			_playingUntil = Time.time + (clip == null ? 0 : clip.length);
-			Record(clip, "volume " + volume);
+			Record(clip, "");
 		}
 		public void Stop() { _playingUntil = -1; }
 		public void PlayOneShot(AudioClip clip, float volumeScale) {
 			if (!enabled || !_gameObject.IsLiveActive) return;
-			Record(clip, "one shot, volume " + volumeScale);
+			Record(clip, " (one shot)");
 		}
 		void Record(AudioClip played, string how) {
-			EngineHost.Sounds.Add(name + ": " + (played == null ? "(none)" : played.name) + " (" + how + ")");
+			EngineHost.Sounds.Add(name + ": " + (played == null ? "(none)" : played.name) + how);
 		}
 		internal static void ResetState() { EngineHost.Sounds.Clear(); AudioListener.volume = 1; }
 	}
@@ -162,7 +162,7 @@ namespace UnityEngine
 
 	public static partial class EngineHost
 	{
-		/// Every sound played, as "object: clip (how)".
+		/// Every sound played, as "object: clip", with " (one shot)" after a one shot.
 		public static List<string> Sounds = new List<string>();
 	}
 }

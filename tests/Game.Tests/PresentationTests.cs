@@ -29,16 +29,16 @@ public class PresentationTests
 		EngineHost.Frames(2);
 	}
 
-	static void WalkLeftTo(CharacterLogic c, float x) {
-		EngineHost.Hold(KeyCode.A, true);
-		for (int i = 0; i < 300 && c.transform.position.x > x; i++) EngineHost.Frame();
-		EngineHost.Hold(KeyCode.A, false);
+	static void WalkRightTo(CharacterLogic c, float x) {
+		EngineHost.Hold(KeyCode.D, true);
+		for (int i = 0; i < 300 && c.transform.position.x < x; i++) EngineHost.Frame();
+		EngineHost.Hold(KeyCode.D, false);
 		EngineHost.Seconds(0.2f);
 	}
 
 	static string[] Playing(CharacterLogic c) { return c.animation.PlayingStates.Select(s => s.name).ToArray(); }
 
-	static int Heard(string sound) { return EngineHost.Sounds.Count(s => s.Contains(": " + sound + " (")); }
+	static int Heard(string sound) { return EngineHost.Sounds.Count(s => s.EndsWith(": " + sound) || s.EndsWith(": " + sound + " (one shot)")); }
 
 	static T Find<T>(string name) where T : Component { return GameObject.Find(name).GetComponent<T>(); }
 
@@ -161,7 +161,7 @@ public class PresentationTests
 		Assert.Equal(1, Heard("snow land"));
 		Assert.True(snow.GetComponent<AudioListener>().enabled);
 		Assert.False(CharacterLogic.SandCharacter.GetComponent<AudioListener>().enabled);
-		Hold(KeyCode.A, 0.6f);
+		Hold(KeyCode.A, 0.45f);
 		Assert.InRange(Heard("step grass 1") + Heard("step grass 2"), 2, 20);
 		Assert.Equal(0, EngineHost.Sounds.Count(s => s.StartsWith("Sand(Clone): step")));
 		int steps = EngineHost.Sounds.Count;
@@ -210,7 +210,7 @@ public class PresentationTests
 		Light torch = Find<Light>("Torch Light"), lamp = Find<Light>("Lamp");
 		Assert.False(torch.enabled);
 		Assert.Equal(0.5f, lamp.intensity);
-		WalkLeftTo(snow, Scenes.TorchX);
+		WalkRightTo(snow, Scenes.TorchX - 0.5f);
 		Assert.True(torch.enabled);
 		Assert.Equal(1, Heard("torch light up"));
 		Assert.Equal(1, Heard("fire crackle"));
@@ -223,7 +223,7 @@ public class PresentationTests
 		Assert.StartsWith("flame", flame.material.mainTexture.name);
 
 		// nearer the lamp it brightens: distance d gives 0.5 + Hermite(0, 1.5, 1 - (d - 1) / 2)
-		WalkLeftTo(snow, Scenes.LampX + 1.2f);
+		WalkRightTo(snow, Scenes.LampX - 0.8f);
 		Assert.False(torch.enabled);
 		float d = (snow.transform.position - GameObject.Find("Lamp Glow").transform.position).magnitude, f = Mathf.Clamp01(1 - (d - 1) / 2);
 		EngineHost.Frame();
@@ -244,7 +244,7 @@ public class PresentationTests
 		Assert.False(glow.enabled);
 		Assert.False(secret.enabled);
 		Assert.Equal(0.6f, Find<Renderer>("Fog").material.color.a, 3);
-		WalkLeftTo(snow, Scenes.TorchX);
+		WalkRightTo(snow, Scenes.TorchX - 0.5f);
 		EngineHost.Seconds(0.8f);
 		Assert.Equal("sign lit", sign.mainTexture.name);
 		Assert.InRange(sign.color.r, 0.5f, 0.8f);   // half way through its 2 s fade to white
@@ -255,13 +255,13 @@ public class PresentationTests
 		Material mural = Find<Renderer>("Mural").material;
 		Assert.Equal("mural dark", mural.mainTexture.name);
 		Assert.InRange(mural.GetColor("_Interpolate").a, 0.4f, 0.8f);   // part way through its 2 s
-		Material podium = Find<Renderer>("Podium").material;
+		Material podium = Find<Renderer>("Sand Podium").material;
 		Assert.Equal("podium sand", podium.GetTexture("_BlendTex").name);
 		Assert.Equal(CharacterLogic.SandCharacter.InvisibilityAlphaScale, podium.GetFloat("_BlendFactor"));
 		Assert.True(podium.GetFloat("_BlendFactor") > 0);
 		Assert.True(Find<AudioSource>("Torch Crackle").isPlaying);
 
-		Hold(KeyCode.D, 0.6f);   // away from the torch: the looks go back
+		Hold(KeyCode.A, 0.6f);   // away from the torch: the looks go back
 		EngineHost.Seconds(3);
 		Assert.Equal("sign dark", sign.mainTexture.name);
 		Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 1), sign.color);
@@ -284,7 +284,7 @@ public class PresentationTests
 		Assert.Equal(0, box.position.z);
 		Assert.Null(GameObject.Find("Moth"));
 
-		WalkLeftTo(snow, Scenes.TorchX);
+		WalkRightTo(snow, Scenes.TorchX - 0.5f);
 		Assert.Equal(1, Find<SpawnPoint>("Torch Checkpoint").Priority);
 		Assert.NotNull(GameObject.Find("Moth(Clone)"));
 		Transform wheel = GameObject.Find("Wheel").transform;
