@@ -151,6 +151,16 @@ public static partial class Scenes
 		call.Duration = 3;
 		call.Actions = new Action[] { flare };
 
+		// Before the cut scenes the whole sound fades away, and comes back when left.
+		GameObject hush = new GameObject("Ending Hush");
+		hush.transform.position = new Vector3(CutSceneX - 3, 1.5f, 0);
+		hush.AddComponent<BoxCollider>().size = new Vector3(2, 3, 4);
+		hush.collider.isTrigger = true;
+		GlobalAudioFadeAction fadeAll = hush.AddComponent<GlobalAudioFadeAction>();
+		fadeAll.CharacterMatters = false;
+		fadeAll.DownTime = 2;
+		hush.AddComponent<CollisionTrigger>().Actions = new Action[] { fadeAll };
+
 		// Footsteps on the ground, and the characters' clips step twice a cycle.
 		GameObject.Find("Ground").AddComponent<FootstepSound>().Sound = new RandomSoundEffect { Clips = new[] { Clip("step grass 1", 0.2f), Clip("step grass 2", 0.2f) } };
 		foreach (WhichCharacter which in new[] { WhichCharacter.Snow, WhichCharacter.Sand }) {

@@ -62,10 +62,14 @@ public class PresentationTests
 			Assert.False(Cursor.Current.IsHidden);
 			Assert.Equal(8f, flash.intensity);
 			Assert.Single(EngineHost.Sounds, s => s.StartsWith("Screenshot Taker: camera shutter"));
-			EngineHost.Seconds(0.25f);
-			Assert.InRange(flash.intensity, 3.9f, 4.1f);   // half way down the falloff curve
-			EngineHost.Seconds(0.5f);
+			Assert.True(flash.audio.isPlaying);
+			float stamp = Time.time;
+			EngineHost.Seconds(0.1f);
+			float t = (Time.time - stamp) / 0.5f;   // down the falloff curve: Hermite with flat ends
+			Assert.Equal(8 * (2 * t * t * t - 3 * t * t + 1), flash.intensity, 3);
+			EngineHost.Seconds(0.4f);
 			Assert.Equal(0f, flash.intensity);
+			Assert.False(flash.audio.isPlaying);   // the 0.4 s shutter is over
 
 			EngineHost.Seconds(1);
 			TestHost.Press(KeyCode.C);
@@ -185,6 +189,9 @@ public class PresentationTests
 		Hold(KeyCode.S, 0.05f);
 		EngineHost.MouseButton(1, false);
 		Assert.Equal(1, Heard("snow yell arms out"));
+		snow.transform.position = new Vector3(Scenes.CutSceneX - 3, 0, 0);   // the hush before the end
+		EngineHost.Seconds(1);
+		Assert.InRange(AudioListener.volume, 0.4f, 0.6f);
 	}
 
 	[Fact]
@@ -213,6 +220,7 @@ public class PresentationTests
 		WalkRightTo(snow, Scenes.TorchX - 0.5f);
 		Assert.True(torch.enabled);
 		Assert.Equal(1, Heard("torch light up"));
+		Assert.True(GameObject.Find("Torch").audio.isPlaying);
 		Assert.Equal(1, Heard("fire crackle"));
 		Assert.True(Find<Renderer>("Torch Fire").enabled);
 		var seen = new System.Collections.Generic.HashSet<float>();
