@@ -1,6 +1,7 @@
-// The level's presentation, placed as a designer would: music, the torch and its fire, a lamp
-// that brightens as the characters come near, the fog and the parallax hills, the screenshot
-// camera (key C) and the mouse tone. Blank placeholder art and sounds.
+// The level's presentation, placed as a designer would: music, footsteps and yells, the torch and
+// what its light changes, a lamp that brightens as the characters come near and flares at a yell,
+// Sand's lantern, the fog and the parallax hills, the hush before the end, the screenshot camera
+// (key C) and the mouse tone. Blank placeholder art and sounds.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -48,7 +49,7 @@ public static partial class Scenes
 		fog.OffAlpha = 0.6f;
 
 		// The torch lights up while a character stands by it, and with it the sign, its glow, the
-		// wheel, a moth, Sand's secret path, and a checkpoint for Snow.
+		// mural, the podium, the wheel, a moth, a hidden path, and a checkpoint for Snow.
 		GameObject torch = new GameObject("Torch");
 		torch.transform.position = new Vector3(TorchX, 2, 0);
 		torch.AddComponent<AudioSource>();

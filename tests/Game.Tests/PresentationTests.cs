@@ -260,6 +260,7 @@ public class PresentationTests
 		Assert.Equal("blue_round_glow", glow.sharedMaterial.name);
 		Assert.True(secret.enabled);
 		Assert.Equal(0.1f, Find<Renderer>("Fog").material.color.a, 3);
+		Assert.Equal(0.05f * Time.time, Find<Renderer>("Fog").material.mainTextureOffset.x, 2);   // the fog drifts
 		Material mural = Find<Renderer>("Mural").material;
 		Assert.Equal("mural dark", mural.mainTexture.name);
 		Assert.InRange(mural.GetColor("_Interpolate").a, 0.4f, 0.8f);   // part way through its 2 s
