@@ -19,7 +19,7 @@ public static partial class Scenes
 		return go;
 	}
 
-	public const float TorchX = 2.5f, LampX = 4.8f;
+	public const float TorchX = -4, LampX = -6;
 
 	static AnimationEvent Step(float time) { return new AnimationEvent { time = time, functionName = "PlayFootstepSound" }; }
 
@@ -139,7 +139,7 @@ public static partial class Scenes
 		PositionalLightIntensity lampGlow = Add<PositionalLightIntensity>(new GameObject("Lamp Glow"), new Vector3(LampX, 1, 0));
 		lampGlow.Lights = new[] { lampLogic };
 		lampGlow.InnerRadius = 1;
-		lampGlow.OuterRadius = 3;
+		lampGlow.OuterRadius = 2.5f;
 		lampGlow.IntensityToAdd = 1.5f;
 
 		// Yelling by the lamp makes it flare for a while.

@@ -29,10 +29,11 @@ public class PresentationTests
 		EngineHost.Frames(2);
 	}
 
-	static void WalkRightTo(CharacterLogic c, float x) {
-		EngineHost.Hold(KeyCode.D, true);
-		for (int i = 0; i < 300 && c.transform.position.x < x; i++) EngineHost.Frame();
-		EngineHost.Hold(KeyCode.D, false);
+	static void WalkTo(CharacterLogic c, float x) {
+		KeyCode key = x < c.transform.position.x ? KeyCode.A : KeyCode.D;
+		EngineHost.Hold(key, true);
+		for (int i = 0; i < 300 && (key == KeyCode.A ? c.transform.position.x > x : c.transform.position.x < x); i++) EngineHost.Frame();
+		EngineHost.Hold(key, false);
 		EngineHost.Seconds(0.2f);
 	}
 
@@ -94,7 +95,7 @@ public class PresentationTests
 		Assert.DoesNotContain(EngineHost.Gizmos, g => g.StartsWith("line " + glow.transform.position));
 		EngineHost.DrawGizmos(glow);
 		Assert.Contains("line " + glow.transform.position + " " + lamp.transform.position + " " + Color.yellow, EngineHost.Gizmos);
-		Assert.Contains(EngineHost.Gizmos, g => g.StartsWith("sphere " + glow.transform.position + " " + new Vector3(3, 3, 3)));
+		Assert.Contains(EngineHost.Gizmos, g => g.StartsWith("sphere " + glow.transform.position + " " + new Vector3(2.5f, 2.5f, 2.5f)));
 		// an action links to the triggers that start it
 		GameObject torch = GameObject.Find("Torch"), trigger = GameObject.Find("Torch Area");
 		EngineHost.DrawGizmos(torch);
@@ -217,7 +218,7 @@ public class PresentationTests
 		Light torch = Find<Light>("Torch Light"), lamp = Find<Light>("Lamp");
 		Assert.False(torch.enabled);
 		Assert.Equal(0.5f, lamp.intensity);
-		WalkRightTo(snow, Scenes.TorchX - 0.5f);
+		WalkTo(snow, Scenes.TorchX + 0.5f);
 		Assert.True(torch.enabled);
 		Assert.Equal(1, Heard("torch light up"));
 		Assert.True(GameObject.Find("Torch").audio.isPlaying);
@@ -230,10 +231,10 @@ public class PresentationTests
 		Assert.True(flame.enabled);
 		Assert.StartsWith("flame", flame.material.mainTexture.name);
 
-		// nearer the lamp it brightens: distance d gives 0.5 + Hermite(0, 1.5, 1 - (d - 1) / 2)
-		WalkRightTo(snow, Scenes.LampX - 0.8f);
+		// nearer the lamp it brightens: distance d gives 0.5 + Hermite(0, 1.5, 1 - (d - 1) / 1.5)
+		WalkTo(snow, Scenes.LampX + 0.8f);
 		Assert.False(torch.enabled);
-		float d = (snow.transform.position - GameObject.Find("Lamp Glow").transform.position).magnitude, f = Mathf.Clamp01(1 - (d - 1) / 2);
+		float d = (snow.transform.position - GameObject.Find("Lamp Glow").transform.position).magnitude, f = Mathf.Clamp01(1 - (d - 1) / 1.5f);
 		EngineHost.Frame();
 		Assert.Equal(0.5f + Mathfx.Hermite(0, 1.5f, f), lamp.intensity, 3);
 		// a yell there makes it flare after the call's delay
@@ -252,7 +253,7 @@ public class PresentationTests
 		Assert.False(glow.enabled);
 		Assert.False(secret.enabled);
 		Assert.Equal(0.6f, Find<Renderer>("Fog").material.color.a, 3);
-		WalkRightTo(snow, Scenes.TorchX - 0.5f);
+		WalkTo(snow, Scenes.TorchX + 0.5f);
 		EngineHost.Seconds(0.8f);
 		Assert.Equal("sign lit", sign.mainTexture.name);
 		Assert.InRange(sign.color.r, 0.5f, 0.8f);   // half way through its 2 s fade to white
@@ -270,7 +271,7 @@ public class PresentationTests
 		Assert.True(podium.GetFloat("_BlendFactor") > 0);
 		Assert.True(Find<AudioSource>("Torch Crackle").isPlaying);
 
-		Hold(KeyCode.A, 0.6f);   // away from the torch: the looks go back
+		Hold(KeyCode.D, 0.6f);   // away from the torch: the looks go back
 		EngineHost.Seconds(3);
 		Assert.Equal("sign dark", sign.mainTexture.name);
 		Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 1), sign.color);
@@ -293,7 +294,7 @@ public class PresentationTests
 		Assert.Equal(0, box.position.z);
 		Assert.Null(GameObject.Find("Moth"));
 
-		WalkRightTo(snow, Scenes.TorchX - 0.5f);
+		WalkTo(snow, Scenes.TorchX + 0.5f);
 		Assert.Equal(1, Find<SpawnPoint>("Torch Checkpoint").Priority);
 		Assert.NotNull(GameObject.Find("Moth(Clone)"));
 		Transform wheel = GameObject.Find("Wheel").transform;
