@@ -69,14 +69,14 @@ public static partial class Scenes
 		fire.AddComponent<AudioSource>();
 		fire.AddComponent<FirePlay>().FireStartSound = Clip("fire crackle", 3);
 
-		GameObject sign = Shown("Sign", new Vector3(TorchX - 1, 3, 0.5f), "sign");
+		GameObject sign = Shown("Torch Sign", new Vector3(TorchX - 1, 3, 0.5f), "sign");
 		ColorAction signColor = sign.AddComponent<ColorAction>();
 		signColor.OffColor = new Color(0.2f, 0.2f, 0.2f, 1);
 		signColor.FadeInTime = 2;
 		TextureSwapAction signFace = sign.AddComponent<TextureSwapAction>();
 		sign.renderer.material.mainTexture = Tex("sign dark");
 		signFace.SwapTexture = Tex("sign lit");
-		GameObject signGlow = Shown("Sign Glow", sign.transform.position, "glow", sign.transform);
+		GameObject signGlow = Shown("Torch Sign Glow", sign.transform.position, "glow", sign.transform);
 		signGlow.AddComponent<AudioSource>();
 		GlowAction glow = signGlow.AddComponent<GlowAction>();
 		glow.AudioClip = Clip("glow hum");

@@ -246,8 +246,8 @@ public class PresentationTests
 	[Fact]
 	public void TheTorchChangesTheLooksOfWhatItLights() {
 		CharacterLogic snow = StartWithBoth();
-		Material sign = Find<Renderer>("Sign").material;
-		Renderer glow = Find<Renderer>("Sign Glow"), secret = Find<Renderer>("Secret Path");
+		Material sign = Find<Renderer>("Torch Sign").material;
+		Renderer glow = Find<Renderer>("Torch Sign Glow"), secret = Find<Renderer>("Secret Path");
 		Assert.Equal("sign dark", sign.mainTexture.name);
 		Assert.Equal(new Color(0.2f, 0.2f, 0.2f, 1), sign.color);
 		Assert.False(glow.enabled);
