@@ -223,13 +223,21 @@ public class PresentationTests
 		Assert.Equal(1, Heard("torch light up"));
 		Assert.True(GameObject.Find("Torch").audio.isPlaying);
 		Assert.Equal(1, Heard("fire crackle"));
+		Assert.Equal(1, Heard("whoosh"));
 		Assert.True(Find<Renderer>("Torch Fire").enabled);
 		var seen = new System.Collections.Generic.HashSet<float>();
 		for (int i = 0; i < 30; i++) { EngineHost.Frame(); Assert.InRange(torch.intensity, 2.5f, 5f); seen.Add(torch.intensity); }
 		Assert.True(seen.Count > 3);
 		Renderer flame = Find<Renderer>("Torch Flame");
 		Assert.True(flame.enabled);
-		Assert.StartsWith("flame", flame.material.mainTexture.name);
+		var frames = new System.Collections.Generic.HashSet<string>();
+		for (int i = 0; i < 20; i++) {   // the flame's frames loop every 0.1 s, each blending into the next
+			EngineHost.Frame();
+			string now = flame.material.mainTexture.name, next = flame.material.GetTexture("_SecondTex").name;
+			Assert.Equal("flame" + ((now[5] - '0') % 3 + 1), next);
+			frames.Add(now);
+		}
+		Assert.Equal(3, frames.Count);
 
 		// nearer the lamp it brightens: distance d gives 0.5 + Hermite(0, 1.5, 1 - (d - 1) / 1.5)
 		WalkTo(snow, Scenes.LampX + 0.8f);
