@@ -162,6 +162,15 @@ public static partial class Scenes
 		fadeAll.DownTime = 2;
 		hush.AddComponent<CollisionTrigger>().Actions = new Action[] { fadeAll };
 
+		// A character reaching its cut scene stops taking input while the screen fades.
+		foreach (CutScene cut in new[] { WhichCharacter.Snow, WhichCharacter.Sand }.Select(w => GameObject.Find(w + " Cut Scene").GetComponent<CutScene>())) {
+			CharacterInputEnableAction freeze = EngineHost.Child(cut.gameObject, cut.WhoseCut + " Freeze", Vector3.zero).AddComponent<CharacterInputEnableAction>();
+			freeze.CharacterToEnable = cut.WhoseCut;
+			freeze.CurrentState = true;
+			freeze.Mode = StateChangeAction.StateChangeMode.HoldInverse;
+			cut.Actions = cut.Actions.Concat(new Action[] { freeze }).ToArray();
+		}
+
 		// Footsteps on the ground, and the characters' clips step twice a cycle.
 		GameObject.Find("Ground").AddComponent<FootstepSound>().Sound = new RandomSoundEffect { Clips = new[] { Clip("step grass 1", 0.2f), Clip("step grass 2", 0.2f) } };
 		foreach (WhichCharacter which in new[] { WhichCharacter.Snow, WhichCharacter.Sand }) {

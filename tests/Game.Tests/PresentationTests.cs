@@ -310,5 +310,10 @@ public class PresentationTests
 		Assert.InRange(wheel.localEulerAngles.z, 45, 85);
 		EngineHost.Seconds(1.5f);
 		Assert.Equal(90, wheel.localEulerAngles.z, 2);
+		snow.transform.position = new Vector3(Scenes.CutSceneX, 0, 0);   // in its cut scene Snow takes no input
+		EngineHost.Frames(2);
+		Assert.False(snow.GetComponent<CharacterInput>().enabled);
+		Hold(KeyCode.A, 0.3f);
+		Assert.Equal(Scenes.CutSceneX, snow.transform.position.x, 1);
 	}
 }
