@@ -152,7 +152,7 @@ public static partial class Scenes
 		call.Duration = 3;
 		call.Actions = new Action[] { flare };
 
-		// Before the cut scenes the whole sound fades away, and comes back when left.
+		// Before the cut scenes the whole sound and the character buttons fade away, and come back when left.
 		GameObject hush = new GameObject("Ending Hush");
 		hush.transform.position = new Vector3(CutSceneX - 3, 1.5f, 0);
 		hush.AddComponent<BoxCollider>().size = new Vector3(2, 3, 4);
@@ -160,7 +160,10 @@ public static partial class Scenes
 		GlobalAudioFadeAction fadeAll = hush.AddComponent<GlobalAudioFadeAction>();
 		fadeAll.CharacterMatters = false;
 		fadeAll.DownTime = 2;
-		hush.AddComponent<CollisionTrigger>().Actions = new Action[] { fadeAll };
+		GuiAlphaAction fadeButtons = hush.AddComponent<GuiAlphaAction>();
+		fadeButtons.CurrentState = true;
+		fadeButtons.Mode = StateChangeAction.StateChangeMode.HoldInverse;
+		hush.AddComponent<CollisionTrigger>().Actions = new Action[] { fadeAll, fadeButtons };
 
 		// A character reaching its cut scene stops taking input while the screen fades.
 		foreach (CutScene cut in new[] { WhichCharacter.Snow, WhichCharacter.Sand }.Select(w => GameObject.Find(w + " Cut Scene").GetComponent<CutScene>())) {
