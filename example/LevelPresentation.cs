@@ -163,7 +163,9 @@ public static partial class Scenes
 		GuiAlphaAction fadeButtons = hush.AddComponent<GuiAlphaAction>();
 		fadeButtons.CurrentState = true;
 		fadeButtons.Mode = StateChangeAction.StateChangeMode.HoldInverse;
-		hush.AddComponent<CollisionTrigger>().Actions = new Action[] { fadeAll, fadeButtons };
+		CollisionTrigger nearEnd = hush.AddComponent<CollisionTrigger>();
+		nearEnd.LayerMask = (1 << SnowLayer) | (1 << SandLayer);
+		nearEnd.Actions = new Action[] { fadeAll, fadeButtons };
 
 		// A character reaching its cut scene stops taking input while the screen fades.
 		foreach (CutScene cut in new[] { WhichCharacter.Snow, WhichCharacter.Sand }.Select(w => GameObject.Find(w + " Cut Scene").GetComponent<CutScene>())) {
@@ -189,7 +191,7 @@ public static partial class Scenes
 			}
 		}
 
-		// Hills behind at half parallax, a sign kept on the play plane.
+		// Hills behind at half parallax, the box kept on the play plane.
 		GameObject hills = Shown("Hills", new Vector3(0, 5, 0), "hills");
 		ParallaxHelper parallax = new GameObject("Hills Parallax").AddComponent<ParallaxHelper>();
 		parallax.ObjectToAdjust = hills.transform;
