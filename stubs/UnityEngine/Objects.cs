@@ -50,7 +50,8 @@ namespace UnityEngine
 			return ReferenceEquals(x, y);
 		}
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
-		public override bool Equals(object o) { return o is Object && this == (Object)o || (o == null && IsNull(this)); }
+		// By reference, so lists never mistake one destroyed object for another; a destroyed object still equals null.
+		public override bool Equals(object o) { return ReferenceEquals(this, o) || (o == null && IsNull(this)); }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 	}

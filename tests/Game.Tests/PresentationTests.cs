@@ -316,4 +316,17 @@ public class PresentationTests
 		Hold(KeyCode.A, 0.3f);
 		Assert.Equal(Scenes.CutSceneX, snow.transform.position.x, 1);
 	}
+
+	[Fact]
+	public void CharacterButtonsFadeAwayNearTheEndAndComeBackWhenLeft() {
+		CharacterLogic snow = StartWithBoth();
+		snow.transform.position = new Vector3(Scenes.CutSceneX - 3, 0.1f, 0);
+		EngineHost.Seconds(0.5f);
+		Assert.InRange(TestHost.Drawn("Happy").Color.a, 0.3f, 0.7f);   // half way through its 1 s fade out
+		EngineHost.Seconds(1);
+		Assert.Equal(0f, CharacterGUI.Current.CurrentAlpha);
+		snow.transform.position = new Vector3(Scenes.SnowSpawnX, 0.1f, 0);
+		EngineHost.Seconds(1.5f);
+		Assert.Equal(1f, TestHost.Drawn("Happy").Color.a);
+	}
 }
