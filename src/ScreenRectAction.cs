@@ -42,7 +42,6 @@ public class ScreenRectAction : StateChangeAction
 		base.Awake();
 		
 		_camLogic = GetComponent<CameraLogic>();
-		_otherSRA = CameraLogic.GetOtherCamera(_camLogic.WhichCharacterToTrack).GetComponent<ScreenRectAction>();
 		
 		if(LightWithShadowsToDisable != null)
 		{
@@ -53,6 +52,7 @@ public class ScreenRectAction : StateChangeAction
 	public override void Start() 
 	{
 		base.Start();
+		_otherSRA = CameraLogic.GetOtherCamera(_camLogic.WhichCharacterToTrack).GetComponent<ScreenRectAction>();
 		
 		if (CurrentState) {
 			SplitFactor = 1.0f;

@@ -169,9 +169,12 @@ namespace UnityEngine
 			foreach (Transform child in _transform._children) child._gameObject.Collect(list);
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
+		static readonly List<Type> _adding = new List<Type>();	// required components that name each other are added once
 		public Component AddComponent(Type type) {
+			_adding.Add(type);
 			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent(req.Type) == null) AddComponent(req.Type);
+				if (GetComponent(req.Type) == null && !_adding.Contains(req.Type)) AddComponent(req.Type);
+			_adding.Remove(type);
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c._gameObject = this;
 			_components.Add(c);

@@ -45,7 +45,7 @@ namespace UnityEngine
 			return new Ray(near, near - transform.position);
 		}
 
-		internal static void ResetState() { EngineHost.Gizmos.Clear(); current = null; }
+		internal static void ResetState() { EngineHost.Gizmos.Clear(); current = null; QualitySettings._level = 3; }
 
 		// Each enabled camera in depth order: OnPreRender, OnRenderImage on its enabled image effects, OnPostRender.
 		internal static void RenderPass() {
@@ -187,7 +187,7 @@ namespace UnityEngine
 
 	public sealed class QualitySettings
 	{
-		static int _level = 3;
+		internal static int _level = 3;
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
 		public static int GetQualityLevel() { return _level; }
 		public static void SetQualityLevel(int index) { _level = Math.Max(0, Math.Min(names.Length - 1, index)); }
@@ -214,5 +214,7 @@ namespace UnityEngine
 	{
 		/// Gizmo shapes drawn since the last clear, one line each.
 		public static List<string> Gizmos = new List<string>();
+		/// The peer's RPC reaching a view of ours (as the network would deliver it).
+		public static void DeliverRpc(NetworkView view, string name, params object[] args) { view.Deliver(name, args); }
 	}
 }
