@@ -84,4 +84,104 @@ public class CameraTests
 		Assert.Equal(Color.white, tex.GetPixel(509, 509));
 		Assert.Equal(Color.white, tex.GetPixel(0, 5));
 	}
+
+	// Game logic (this machine is the server, so Snow is local), both characters at rest and their cameras.
+	static CameraLogic _snowCam, _sandCam;
+	static void Level(System.Action more = null) {
+		Scene(() => {
+			Physics.gravity = Vector3.zero;
+			new GameObject("Game Logic").AddComponent<GameLogic>();
+			foreach (WhichCharacter which in new[] { WhichCharacter.Snow, WhichCharacter.Sand }) {
+				new GameObject(which + "").AddComponent<CharacterLogic>().WhichCharacterIsThis = which;
+				CameraLogic cam = new GameObject(which + " Camera").AddComponent<CameraLogic>();
+				cam.WhichCharacterToTrack = which;
+				cam.ZoomedOutOffset = new Vector3(0, 1, -10);
+				cam.ZoomedInOffset = new Vector3(0, 1, -4);
+				cam.ZoomSpeed = 2;
+				if (which == WhichCharacter.Snow) _snowCam = cam; else _sandCam = cam;
+			}
+			if (more != null) more();
+		});
+	}
+
+	static Transform Marker(string name, Vector3 position) {
+		Transform t = new GameObject(name).transform;
+		t.position = position;
+		return t;
+	}
+
+	static void Near(Vector3 expected, Vector3 actual) {
+		Assert.True((expected - actual).magnitude < 0.01f, "expected " + expected + ", got " + actual);
+	}
+
+	[Fact]
+	public void CameraViewsBlendByWeightAndSwitchOffZoom() {
+		CameraView view = null;
+		Level(() => {
+			view = Marker("View", new Vector3(10, 0, 0)).gameObject.AddComponent<CameraView>();
+			view.CameraPosition = Marker("View Position", new Vector3(10, 5, -20));
+			view.InnerRadius = 2;
+			view.OuterRadius = 6;
+			view.DisableCharacterZoom = true;
+		});
+		Transform snow = CharacterLogic.SnowCharacter.transform;
+		EngineHost.Frames(2);
+		Near(new Vector3(0, 1, -10), _snowCam.transform.position);
+
+		// halfway between the radii the view weighs a half (eased), and zoom is refused
+		snow.position = new Vector3(6, 0, 0);
+		EngineHost.Frames(2);
+		Near(new Vector3(8, 3, -15), _snowCam.transform.position);
+		_snowCam.SetZoom(true);
+		Assert.False(_snowCam.IsZoomed);
+		snow.position = new Vector3(10.5f, 0, 0);
+		EngineHost.Frames(2);
+		Near(new Vector3(10, 5, -20), _snowCam.transform.position);
+
+		// out of the view, zoom is allowed and eases in at ZoomSpeed
+		snow.position = new Vector3(-10, 0, 0);
+		EngineHost.Frames(2);
+		_snowCam.SetZoom(true);
+		EngineHost.Seconds(0.25f);
+		Assert.InRange(_snowCam.CurZoomFactor, 0.45f, 0.55f);
+		EngineHost.Seconds(0.3f);
+		Near(new Vector3(-10, 1, -4), _snowCam.transform.position);
+	}
+
+	[Fact]
+	public void TheCameraFadesInPansForItsEventsTimesAndDriftsBackAfterADeath() {
+		CameraEvent pan = null;
+		Level(() => {
+			pan = new GameObject("Pan").AddComponent<CameraEvent>();
+			pan.CameraToPan = WhichCharacter.Snow;
+			pan.CameraPosition = Marker("Pan Position", new Vector3(0, 20, -30));
+		});
+		CCFadeEffect fade = _snowCam.GetComponent<CCFadeEffect>();
+		EngineHost.Frame();
+		Assert.Equal(1f, fade.CurAlpha, 1);
+		EngineHost.Seconds(0.5f);
+		Assert.InRange(fade.CurAlpha, 0.4f, 0.6f);
+		EngineHost.Seconds(0.6f);
+		Assert.False(fade.enabled);
+
+		// 1 s to the position, 1 s there, 1 s back (eased)
+		pan.OnGameTriggerEnter(null);
+		EngineHost.Seconds(0.5f);
+		Near(new Vector3(0, 10.5f, -20), _snowCam.transform.position);
+		EngineHost.Seconds(1f);
+		Near(new Vector3(0, 20, -30), _snowCam.transform.position);
+		EngineHost.Seconds(1.6f);
+		Near(new Vector3(0, 1, -10), _snowCam.transform.position);
+
+		// after a death the camera drifts to where its character is over KilledMoveTime, then the death colour fades out
+		_snowCam.StartDeathAlpha();
+		_snowCam.CharacterKilled();
+		CharacterLogic.SnowCharacter.transform.position = new Vector3(10, 0, 0);
+		EngineHost.Seconds(1f);
+		Assert.InRange(_snowCam.transform.position.x, 4.5f, 5.5f);
+		Assert.Equal(1f, fade.CurAlpha, 1);
+		EngineHost.Seconds(1.1f);
+		Near(new Vector3(10, 1, -10), _snowCam.transform.position);
+		Assert.InRange(fade.CurAlpha, 0.8f, 0.95f);
+	}
 }
