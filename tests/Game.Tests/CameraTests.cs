@@ -89,6 +89,7 @@ public class CameraTests
 	static CameraLogic _snowCam, _sandCam;
 	static void Level(System.Action more = null) {
 		Scene(() => {
+			EngineHost.ExecutionOrder[typeof(CameraLogic)] = -100;
 			Physics.gravity = Vector3.zero;
 			new GameObject("Game Logic").AddComponent<GameLogic>();
 			foreach (WhichCharacter which in new[] { WhichCharacter.Snow, WhichCharacter.Sand }) {
