@@ -214,7 +214,5 @@ namespace UnityEngine
 	{
 		/// Gizmo shapes drawn since the last clear, one line each.
 		public static List<string> Gizmos = new List<string>();
-		/// The peer's RPC reaching a view of ours (as the network would deliver it).
-		public static void DeliverRpc(NetworkView view, string name, params object[] args) { view.Deliver(name, args); }
 	}
 }

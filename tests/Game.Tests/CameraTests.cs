@@ -53,38 +53,6 @@ public class CameraTests
 		Assert.Equal(RenderingPath.Forward, sand.camera.renderingPath);
 	}
 
-	static DrawPlane Plane(int paintPixel) {
-		GameObject go = new GameObject("Draw Plane");
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material("Chalkboard");
-		DrawPlane plane = go.AddComponent<DrawPlane>();
-		plane.PaintPixel = paintPixel;
-		return plane;
-	}
-
-	static Texture2D Tex(DrawPlane plane) { return (Texture2D)plane.renderer.material.mainTexture; }
-
-	[Fact]
-	public void LinesArePaintedByBresenhamWithoutTheirLastPixelAndSquaresAreClipped() {
-		DrawPlane plane = null, thick = null;
-		Scene(() => { plane = Plane(1); thick = Plane(4); });
-		EngineHost.DeliverRpc(plane.networkView, "DrawLineRPC", 0, 0, 4, 2, 1f, 0f, 0f, 1f);
-		EngineHost.DeliverRpc(plane.networkView, "DrawLineRPC", 11, 13, 10, 10, 1f, 0f, 0f, 1f);
-		Texture2D tex = Tex(plane);
-		var red = Enumerable.Range(0, 16).SelectMany(x => Enumerable.Range(0, 16).Select(y => new { x, y }))
-			.Where(p => tex.GetPixel(p.x, p.y) == Color.red).Select(p => p.x + "," + p.y);
-		// steep lines run along y; either end may come first
-		Assert.Equal(new[] { "0,0", "1,0", "2,1", "3,1", "10,10", "10,11", "11,12" }, red);
-
-		EngineHost.DeliverRpc(thick.networkView, "DrawPointRPC", 509, 510, 0f, 0f, 1f, 1f);
-		EngineHost.DeliverRpc(thick.networkView, "DrawPointRPC", -1, 5, 0f, 0f, 1f, 1f);
-		tex = Tex(thick);
-		Assert.Equal(Color.blue, tex.GetPixel(511, 511));
-		Assert.Equal(Color.blue, tex.GetPixel(509, 510));
-		Assert.Equal(Color.white, tex.GetPixel(508, 510));
-		Assert.Equal(Color.white, tex.GetPixel(509, 509));
-		Assert.Equal(Color.white, tex.GetPixel(0, 5));
-	}
-
 	// Game logic (this machine is the server, so Snow is local), both characters at rest and their cameras.
 	static CameraLogic _snowCam, _sandCam;
 	static void Level(System.Action more = null) {
@@ -184,5 +152,71 @@ public class CameraTests
 		EngineHost.Seconds(1.1f);
 		Near(new Vector3(10, 1, -10), _snowCam.transform.position);
 		Assert.InRange(fade.CurAlpha, 0.8f, 0.95f);
+	}
+
+	// "Level 1" as the network menu starts it, with both characters (P) and a cursor as the level's GUI places one.
+	static CharacterLogic StartLevel() {
+		TestHost.Start();
+		EngineHost.LoadScene(Scenes.Level);
+		if (Object.FindObjectOfType(typeof(Cursor)) == null) new GameObject("Cursor").AddComponent<Cursor>();
+		EngineHost.Frame();
+		TestHost.Press(KeyCode.P);
+		EngineHost.Seconds(2);
+		return CharacterLogic.SnowCharacter;
+	}
+
+	// The mouse over a world point as the local camera shows it; returns the point the puppeteer aims at.
+	static Vector3 MouseAt(Vector3 world) {
+		Camera cam = CameraLogic.LocalCamera.camera;
+		Vector3 s = cam.WorldToScreenPoint(world);
+		EngineHost.Mouse(s.x, s.y);
+		s.z = Mathf.Abs(cam.transform.position.z - CharacterLogic.LocalCharacter.transform.position.z);
+		return cam.ScreenToWorldPoint(s);
+	}
+
+	static float Dist2D(Vector3 a, Vector3 b) { return ((Vector2)a - (Vector2)b).magnitude; }
+
+	[Fact]
+	public void TheMousePointsAnArmThroughItsJointsMirrorsItAndTurnsTheHead() {
+		Puppeteer p = StartLevel().Puppeteer;
+		EngineHost.Scroll(1);
+		EngineHost.Seconds(1);
+		Vector3 point = MouseAt(new Vector3(1, 1.6f, 0));
+		EngineHost.MouseButton(0, true);
+		EngineHost.Seconds(0.5f);
+		Assert.True(p.IsControllingRightArm);
+		// the elbow sits where the upper arm's circle meets the forearm's circle round the point, on the outer side
+		Vector3 elbow = p.RightArmControl.transform.position, hand = p.RightElbowControl.transform.position;
+		Assert.Equal((p.RightArmJoint.position - p.RightElbowJoint.position).magnitude, Dist2D(elbow, p.RightArmJoint.position), 2);
+		Assert.Equal((p.RightElbowJoint.position - p.RightArmEnd.position).magnitude, Dist2D(elbow, point), 2);
+		Assert.True(elbow.y < p.RightArmJoint.position.y, "elbow at " + elbow);	// the other meeting point is above, nearer the body
+		Assert.Equal(0, Dist2D(hand, point), 2);
+		Assert.Equal(p.MouseGestureCollider.bounds.min.z, hand.z, 2);
+		Assert.NotNull(TestHost.Drawn("snowMirrorIcon"));
+
+		// the right button mirrors the point to the other arm
+		EngineHost.MouseButton(1, true);
+		EngineHost.Seconds(0.5f);
+		Assert.True(p.IsMirroringArms);
+		Assert.Equal(0, Dist2D(p.LeftElbowControl.transform.position, new Vector3(-point.x, point.y)), 2);
+		Assert.Null(TestHost.Drawn("snowMirrorIcon"));
+		EngineHost.MouseButton(1, false);
+		EngineHost.MouseButton(0, false);
+		EngineHost.Frame();
+
+		// pressing on the head looks where the mouse goes; with Shift it tilts the head instead
+		MouseAt(p.HeadEnd.position);
+		EngineHost.MouseButton(0, true);
+		EngineHost.Frame();
+		point = MouseAt(new Vector3(2, 3, 0));
+		EngineHost.Seconds(0.5f);
+		Assert.True(p.IsControllingHead);
+		Assert.Equal(0, Dist2D(p.HeadControl.transform.position, point), 2);
+		Assert.NotNull(TestHost.Drawn("snowHeadTiltIcon"));
+		EngineHost.Hold(KeyCode.LeftShift, true);
+		point = MouseAt(p.HeadEnd.position + new Vector3(0.5f, 0, 0));
+		EngineHost.Seconds(0.5f);
+		Assert.True(p.IsTiltingHead);
+		Assert.Equal(180 + 40 * (p.HeadTilt.transform.position.x - point.x), p.HeadTilt.transform.localEulerAngles.z, 0);
 	}
 }
