@@ -46,6 +46,21 @@ public static partial class Scenes
 				puppeteer.HeadTiltScaleFactor = 40;	// degrees per unit the mouse moves aside
 				// the head's rest pose is turned half round, as the head tilt reads it
 				puppeteer.HeadTilt.transform.localEulerAngles = new Vector3(0, 0, 180);
+				// the arm bones: each joint aims at the control the mouse moves, carrying the next joint
+				var joints = new List<GameObject>();
+				foreach (Transform[] bone in new[] {
+						new[] { puppeteer.LeftArmJoint, puppeteer.LeftElbowJoint, puppeteer.LeftArmControl.transform },
+						new[] { puppeteer.LeftElbowJoint, puppeteer.LeftArmEnd, puppeteer.LeftElbowControl.transform },
+						new[] { puppeteer.RightArmJoint, puppeteer.RightElbowJoint, puppeteer.RightArmControl.transform },
+						new[] { puppeteer.RightElbowJoint, puppeteer.RightArmEnd, puppeteer.RightElbowControl.transform } }) {
+					bone[1].parent = bone[0];
+					AimConstraint aim = bone[0].gameObject.AddComponent<AimConstraint>();
+					aim.target = bone[2];
+					aim.aimAxis = (bone[1].position - bone[0].position).normalized;
+					joints.Add(bone[0].gameObject);
+				}
+				OrderedUpdater updater = prefab.GetComponent<OrderedUpdater>();
+				updater.ObjectsInOrder = updater.ObjectsInOrder.Concat(joints.Distinct()).ToArray();
 			}
 		}
 		((GameLogic)Object.FindObjectOfType(typeof(GameLogic))).EnableCharacterTransformationEffect = true;

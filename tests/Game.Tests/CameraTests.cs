@@ -219,4 +219,75 @@ public class CameraTests
 		Assert.True(p.IsTiltingHead);
 		Assert.Equal(180 + 40 * (p.HeadTilt.transform.position.x - point.x), p.HeadTilt.transform.localEulerAngles.z, 0);
 	}
+
+	static Texture2D Board(out DrawPlane board) {
+		board = GameObject.Find("Board").GetComponent<DrawPlane>();
+		return (Texture2D)board.renderer.material.mainTexture;
+	}
+
+	// The partner joins, so what the peer sends reaches this side.
+	static void PartnerJoins() {
+		Network.maxConnections = 1;
+		EngineHost.PlayerJoins();
+		EngineHost.Frame();
+	}
+
+	[Fact]
+	public void DraggingOverTheBoardSendsStrokesInTheLocalColourThePeerPaintsAndTheBellWipesIt() {
+		StartLevel();
+		PartnerJoins();
+		DrawPlane board;
+		Texture2D tex = Board(out board);
+		MouseAt(Scenes.BoardPos + new Vector3(-0.75f, 0.75f, 0));
+		EngineHost.MouseButton(0, true);
+		EngineHost.Frame();
+		MouseAt(Scenes.BoardPos + new Vector3(0.75f, -0.75f, 0));
+		EngineHost.Frame();
+		EngineHost.MouseButton(0, false);
+		EngineHost.Frame();
+		var sent = EngineHost.NetSent.Where(m => m.Kind == "RPC" && m.View == board.networkView.viewID).ToList();
+		// board x -2.5..2.5 of -5..5 maps to pixels 383..127 (mirrored); the ray meets the board's front a little nearer
+		Assert.Equal(new[] { "DrawPointRPC(381, 127, 1, 0, 0, 1) Others", "DrawLineRPC(381, 127, 126, 382, 1, 0, 0, 1) Others" },
+			sent.Select(m => m.Name + "(" + string.Join(", ", m.Args) + ") " + m.Mode));
+		Assert.Equal(Color.white, tex.GetPixel(381, 127));	// sent to the peer only
+
+		// the peer's strokes are painted here, until the bell is rung
+		foreach (var m in sent) EngineHost.DeliverRpc(m.View, m.Name, m.Args);
+		EngineHost.Frame();
+		Assert.Equal(Color.red, tex.GetPixel(381, 127));
+		Assert.Equal(Color.red, tex.GetPixel(254, 254));
+		Assert.Equal(Color.white, tex.GetPixel(127, 127));
+		CharacterLogic.SnowCharacter.transform.position = Scenes.BellPos + new Vector3(0.4f, -2.2f, 0);
+		EngineHost.Frames(2);
+		MouseAt(Scenes.BellPos);
+		EngineHost.MouseButton(0, true);
+		EngineHost.Seconds(0.3f);
+		Assert.True(GameObject.Find("Bell").GetComponent<JointTrigger>().IsStarted);
+		Assert.Equal(Color.white, tex.GetPixel(254, 254));
+	}
+
+	[Fact]
+	public void LinesArePaintedByBresenhamWithoutTheirLastPixelAndSquaresAreClipped() {
+		StartLevel();
+		PartnerJoins();
+		DrawPlane board;
+		Texture2D tex = Board(out board);
+		EngineHost.DeliverRpc(board.networkView.viewID, "DrawLineRPC", 0, 0, 4, 2, 1f, 0f, 0f, 1f);
+		EngineHost.DeliverRpc(board.networkView.viewID, "DrawLineRPC", 11, 13, 10, 10, 1f, 0f, 0f, 1f);
+		EngineHost.Frame();
+		var red = Enumerable.Range(0, 16).SelectMany(x => Enumerable.Range(0, 16).Select(y => new { x, y }))
+			.Where(p => tex.GetPixel(p.x, p.y) == Color.red).Select(p => p.x + "," + p.y);
+		// steep lines run along y; either end may come first
+		Assert.Equal(new[] { "0,0", "1,0", "2,1", "3,1", "10,10", "10,11", "11,12" }, red);
+
+		board.PaintPixel = 4;
+		EngineHost.DeliverRpc(board.networkView.viewID, "DrawPointRPC", 509, 510, 0f, 0f, 1f, 1f);
+		EngineHost.DeliverRpc(board.networkView.viewID, "DrawPointRPC", -1, 5, 0f, 0f, 1f, 1f);
+		EngineHost.Frame();
+		Assert.Equal(Color.blue, tex.GetPixel(511, 511));
+		Assert.Equal(Color.blue, tex.GetPixel(509, 510));
+		Assert.Equal(Color.white, tex.GetPixel(508, 510));
+		Assert.Equal(Color.white, tex.GetPixel(509, 509));
+		Assert.Equal(Color.white, tex.GetPixel(0, 5));
+	}
 }
