@@ -290,4 +290,82 @@ public class CameraTests
 		Assert.Equal(Color.white, tex.GetPixel(509, 509));
 		Assert.Equal(Color.white, tex.GetPixel(0, 5));
 	}
+
+	static void PressOn(Vector3 world) {
+		MouseAt(world);
+		EngineHost.MouseButton(0, true);
+		EngineHost.Frame();
+	}
+
+	static void Release() {
+		EngineHost.MouseButton(0, false);
+		EngineHost.Hold(KeyCode.LeftShift, false);
+		EngineHost.Frame();
+	}
+
+	[Fact]
+	public void LookingAtTheSignPansTheCamerasAndTiltingTheHeadSplitsTheScreen() {
+		Puppeteer p = StartLevel().Puppeteer;
+		HeadLookTrigger sign = GameObject.Find("Sign").GetComponent<HeadLookTrigger>();
+		PressOn(p.HeadEnd.position);
+		MouseAt(Scenes.SignPos);
+		EngineHost.Seconds(0.3f);
+		Assert.True(sign.IsStarted);
+		Assert.Equal(new Color(0, 1, 0.5f, 0.25f), sign.renderer.material.color);
+		Release();
+		EngineHost.Seconds(1.2f);
+		Assert.False(sign.IsStarted);
+		Near(Scenes.SignPos + new Vector3(0, -1, -7), CameraLogic.SnowCamera.transform.position);
+		EngineHost.Seconds(2);
+
+		ScreenRectAction split = CameraLogic.SnowCamera.GetComponent<ScreenRectAction>();
+		EngineHost.Hold(KeyCode.LeftShift, true);
+		PressOn(p.HeadEnd.position);
+		MouseAt(p.HeadEnd.position + new Vector3(-0.3f, 0, 0));
+		EngineHost.Seconds(0.3f);
+		Assert.False(split.CurrentState);	// 12 degrees
+		MouseAt(p.HeadEnd.position + new Vector3(-0.6f, 0, 0));
+		EngineHost.Seconds(0.3f);
+		Assert.True(split.CurrentState);
+	}
+
+	[Fact]
+	public void PuppetActionsForceALookThatTriggersWithinTheAngleAndTiltsStopAtTheirRange() {
+		Puppeteer p = StartLevel().Puppeteer;
+		HeadLookTrigger sign = GameObject.Find("Sign").GetComponent<HeadLookTrigger>();
+		PuppetAction look = new GameObject("Look").AddComponent<PuppetAction>();
+		look.PointOrLook = PuppetAction.PuppetMode.Look;
+		look.TargetType = PuppetAction.PuppetTargetType.Point;
+		look.CurrentState = true;
+		// the sign is 17.4 degrees right of straight up from the head; looks 25 and 35 degrees further
+		foreach (float angle in new[] { 42.4f, 52.4f }) {
+			look.Point = p.HeadEnd.position + Quaternion.AngleAxis(-angle, Vector3.forward) * Vector3.up * 3;
+			EngineHost.Seconds(0.5f);
+			Assert.True(p.IsControllingHead);
+			Assert.Equal(angle < 45, sign.IsStarted);
+		}
+		look.CurrentState = false;
+		EngineHost.Frame();
+
+		// a negative threshold wants the head tilted the other way; the tilt stops at HeadTiltRange
+		HeadTiltTrigger tilt = new GameObject("Tilt").AddComponent<HeadTiltTrigger>();
+		tilt.Character = WhichCharacter.Snow;
+		tilt.AngleThreshold = -20;
+		tilt.Actions = new Action[0];
+		EngineHost.Hold(KeyCode.LeftShift, true);
+		PressOn(p.HeadEnd.position);
+		MouseAt(p.HeadEnd.position + new Vector3(3, 0, 0));
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(180 - 60, p.HeadTilt.transform.localEulerAngles.z, 1);
+		Assert.True(tilt.IsStarted);
+		Release();
+
+		// a point out of the arm's reach stretches the upper arm straight toward it
+		Vector3 point = MouseAt(new Vector3(-3, 1.4f, 0));
+		EngineHost.MouseButton(0, true);
+		EngineHost.Seconds(0.5f);
+		Vector3 shoulder = p.LeftArmJoint.position, elbow = p.LeftArmControl.transform.position;
+		Assert.Equal(0.5f, Dist2D(shoulder, elbow), 2);
+		Assert.Equal(0, Vector2.Angle((Vector2)(point - shoulder), (Vector2)(elbow - shoulder)), 0);
+	}
 }
