@@ -110,7 +110,7 @@ public static partial class Scenes
 		vitruvian.tag = "VitruvianCamera";
 		vitruvian.transform.position = new Vector3(0, 50, -12);
 		vitruvian.AddComponent<Camera>().enabled = false;
-		VitruvianManAction man = Place("Vitruvian Man", new Vector3(CutSceneX - 2, 2, 0)).gameObject.AddComponent<VitruvianManAction>();
+		VitruvianManAction man = Place("Vitruvian Man", new Vector3(CutSceneX - 5, 4, 0)).gameObject.AddComponent<VitruvianManAction>();
 		man.SourceScreen = WhichCharacter.Snow;
 		GameObject heart = Place("Vitruvian Heart", new Vector3(1, 51, 0)).gameObject;
 		heart.active = false;

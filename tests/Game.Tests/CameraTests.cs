@@ -368,4 +368,90 @@ public class CameraTests
 		Assert.Equal(0.5f, Dist2D(shoulder, elbow), 2);
 		Assert.Equal(0, Vector2.Angle((Vector2)(point - shoulder), (Vector2)(elbow - shoulder)), 0);
 	}
+
+	[Fact]
+	public void TheLevelCamerasFadeInZoomByTheWheelUntilWalkingAndKey8Pixelates() {
+		TestHost.Start();
+		EngineHost.LoadScene(Scenes.Level);
+		EngineHost.Seconds(1);
+		CameraLogic cam = CameraLogic.SnowCamera;
+		Assert.Equal(1f, cam.GetComponent<CCFadeEffect>().CurAlpha);	// until both characters are there
+		TestHost.Press(KeyCode.P);
+		EngineHost.Seconds(1.6f);
+		Assert.False(cam.GetComponent<CCFadeEffect>().enabled);
+		EngineHost.Scroll(1);
+		EngineHost.Seconds(0.6f);
+		Near(CharacterLogic.SnowCharacter.transform.position + cam.ZoomedInOffset, cam.transform.position);
+		EngineHost.Hold(KeyCode.D, true);
+		EngineHost.Frames(3);
+		Assert.False(cam.IsZoomed);
+		TestHost.Press(KeyCode.Alpha8);
+		Assert.True(cam.GetComponent<PixelEffect>().enabled);
+	}
+
+	[Fact]
+	public void TheSplitTakesTheLocalViewToItsHalfThenGrowsTheRemoteViewOutOfTheMirror() {
+		StartLevel();
+		ScreenRectAction snow = CameraLogic.SnowCamera.GetComponent<ScreenRectAction>();
+		Camera snowCam = snow.camera, sandCam = CameraLogic.SandCamera.camera;
+		Light sun = GameObject.Find("Sun").light;
+		HeadTiltTrigger tilt = GameObject.Find("Head Tilt Split").GetComponent<HeadTiltTrigger>();
+		Assert.False(sandCam.enabled);
+		tilt.StartGameTriggerActions();
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(0.25f, snowCam.rect.y, 2);
+		Assert.True(sandCam.enabled);
+		Assert.Equal(LightShadows.None, sun.shadows);
+		Assert.True(CharacterLogic.SandCharacter.GetComponent<CharacterTransformationEffect>().Emitter.emit);
+		EngineHost.Seconds(0.55f);
+		// the mirror markers as the local camera sees them, in screen parts
+		Vector3 ul = snowCam.WorldToViewportPoint(snow.MirrorUpLeft.transform.position), dr = snowCam.WorldToViewportPoint(snow.MirrorDownRight.transform.position);
+		Rect mirror = CameraLogic.SnowCamera.GetLocalMirrorScreenPoint();
+		Assert.Equal(new[] { ul.x, 0.5f + dr.y / 2, dr.x - ul.x, (ul.y - dr.y) / 2 }, new[] { mirror.x, mirror.y, mirror.width, mirror.height }, new Approx());
+		Assert.InRange(sandCam.GetComponent<InvisibilityOverlay>().ForceOverlay, 0.9f, 0.99f);	// fades as the remote view grows
+		EngineHost.Seconds(1);
+		Assert.Equal(new Rect(0, 0, 1, 0.5f), sandCam.rect);
+		Assert.Equal(LightShadows.Soft, sun.shadows);
+		tilt.StopGameTriggerActions();
+		tilt.StartGameTriggerActions();
+		EngineHost.Seconds(1.05f);
+		Assert.Equal(new Rect(0, 0, 1, 1), snowCam.rect);
+		Assert.False(sandCam.enabled);
+	}
+
+	class Approx : System.Collections.Generic.IEqualityComparer<float>
+	{
+		public bool Equals(float a, float b) { return Mathf.Abs(a - b) < 0.01f; }
+		public int GetHashCode(float f) { return 0; }
+	}
+
+	[Fact]
+	public void TheLampOnlySnowSeesIsOffWhileTheSandCameraRenders() {
+		StartLevel();
+		Light lamp = GameObject.Find("Snow Lamp").light;
+		GameObject.Find("Head Tilt Split").GetComponent<HeadTiltTrigger>().StartGameTriggerActions();
+		LampProbe sand = CameraLogic.SandCamera.gameObject.AddComponent<LampProbe>(), snow = CameraLogic.SnowCamera.gameObject.AddComponent<LampProbe>();
+		sand.Lamp = snow.Lamp = lamp;
+		EngineHost.Seconds(0.2f);
+		Assert.False(sand.OnWhileRendering);
+		Assert.True(snow.OnWhileRendering);
+		Assert.True(lamp.enabled);
+	}
+
+	[Fact]
+	public void CutScenesSendTheVitruvianFigureFromSnowsScreenAndTheHeartToItsPlace() {
+		StartLevel();
+		Camera vitruvian = GameObject.FindGameObjectWithTag("VitruvianCamera").camera, snowCam = CameraLogic.SnowCamera.camera;
+		Transform man = GameObject.Find("Vitruvian Man").transform;
+		Vector3 start = man.position;
+		Assert.Equal(0, Dist2D(snowCam.WorldToScreenPoint(new Vector3(Scenes.CutSceneX - 5, 4, 0)), vitruvian.WorldToScreenPoint(start)), 1);
+		CharacterLogic.SnowCharacter.transform.position = new Vector3(Scenes.CutSceneX, 0, 0);
+		CharacterLogic.SandCharacter.transform.position = new Vector3(Scenes.CutSceneX, 0, 0);
+		EngineHost.Seconds(0.5f);
+		Transform heart = GameObject.Find("Vitruvian Heart").transform;
+		Assert.InRange(Dist2D(vitruvian.WorldToViewportPoint(man.position), new Vector3(0.5f, 0.5f)), 0.05f, 0.5f);
+		EngineHost.Seconds(0.6f);
+		Assert.Equal(0, Dist2D(vitruvian.WorldToViewportPoint(man.position), new Vector3(0.5f, 0.5f)), 2);
+		Assert.InRange(Dist2D(vitruvian.WorldToScreenPoint(heart.position), CameraLogic.SandCamera.camera.WorldToScreenPoint(new Vector3(1, 51, 0))), 0, 3);
+	}
 }
