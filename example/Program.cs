@@ -57,7 +57,12 @@ public static partial class Program
 
 	/// Runs frames, then prints the screen when it changed.
 	public static void Step(int frames) {
-		for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Frame();
+		for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) {
+			string level = Application.loadedLevelName;
+			EngineHost.Frame();
+			// A level loaded at the end of the last frame has drawn nothing yet: show its first frame.
+			if (i == frames - 1 && level != Application.loadedLevelName && !EngineHost.QuitRequested) EngineHost.Frame();
+		}
 		PrintScreen(false);
 	}
 
@@ -116,6 +121,7 @@ public static partial class Program
 			p = new Vector2(item.Rect.x + item.Rect.width / 2, item.Rect.y + item.Rect.height / 2);
 		}
 		EngineHost.Mouse(p.x, UnityEngine.Screen.height - p.y);
+		EngineHost.Frame(); // the pointer rests over the control a frame before the button goes down, as a player's does
 		EngineHost.MouseButton(0, true);
 		Step(1);
 		EngineHost.MouseButton(0, false);
