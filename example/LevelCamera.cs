@@ -1,6 +1,7 @@
 // The camera pieces of "Level 1" a player meets: a camera view over the platform, a sign that pans
-// the cameras when a head looks at it, a head tilt that splits the screen, a lamp only Snow's camera
-// lights, a board to draw on with a bell that wipes it, and the vitruvian view the cut scenes end in.
+// (and zooms out) the cameras when a head looks at it, a head tilt that splits the screen, a lamp
+// only Snow's camera lights, a board to draw on with a bell that wipes it, and the vitruvian view
+// the cut scenes end in (Sand's also fades both cameras).
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -83,7 +84,11 @@ public static partial class Scenes
 			pan.CameraToPan = which;
 			pan.CameraPosition = Place(which + " Sign Pan Position", SignPos + new Vector3(0, -1, -7));
 			return (Action)pan;
-		}).ToArray();
+		}).Concat(Both.Select(which => {
+			ForceZoomoutAction zoomOut = new GameObject(which + " Sign Zoom Out").AddComponent<ForceZoomoutAction>();
+			zoomOut.CharacterToZoomOut = which;
+			return (Action)zoomOut;
+		})).ToArray();
 
 		HeadTiltTrigger tilt = new GameObject("Head Tilt Split").AddComponent<HeadTiltTrigger>();
 		tilt.BothCharacters = true;
@@ -118,7 +123,8 @@ public static partial class Scenes
 		heart.AddComponent<VitruvianPartAction>().DestinationScreen = WhichCharacter.Sand;
 		heart.GetComponent<VitruvianPartAction>().StartLocation = Place("Vitruvian Heart Start", new Vector3(CutSceneX, 2, 0));
 		GameObject.Find("Snow Cut Scene").GetComponent<CutScene>().Actions = new Action[] { man };
-		GameObject.Find("Sand Cut Scene").GetComponent<CutScene>().Actions = heart.GetComponents<BaseAction>();
+		GameObject.Find("Sand Cut Scene").GetComponent<CutScene>().Actions = heart.GetComponents<BaseAction>()
+			.Concat(new[] { new GameObject("Both Cameras Fade").AddComponent<CameraFadeAction>() }).ToArray();
 	}
 
 	[Command("scroll", "scroll N: turn the mouse wheel (up > 0 zooms in, down < 0 zooms out)")]
@@ -149,7 +155,7 @@ public static partial class Scenes
 		Puppeteer pup = me.Puppeteer;
 		yield return "  on screen: board " + Gui(local.camera, BoardPos) + ", sign " + Gui(local.camera, SignPos) + ", bell " + Gui(local.camera, BellPos)
 			+ ", " + me.WhichCharacterIsThis + "'s head " + Gui(local.camera, pup.HeadEnd.position) + ", hands " + Gui(local.camera, pup.LeftArmEnd.position) + " " + Gui(local.camera, pup.RightArmEnd.position);
-		string gesture = pup.IsTiltingHead ? "tilting the head" : pup.IsControllingHead ? "looking" : pup.IsMirroringArms ? "pointing both arms" : pup.IsControllingArms ? "pointing" : "";
+		string gesture = (pup.IsMirroringArms ? "pointing both arms " : pup.IsControllingArms ? "pointing " : "") + (pup.IsTiltingHead ? "tilting the head" : pup.IsControllingHead ? "looking" : "");
 		if (gesture != "") yield return "  " + me.WhichCharacterIsThis + " is " + gesture;
 	}
 }
