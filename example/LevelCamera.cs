@@ -157,6 +157,10 @@ public static partial class Scenes
 			+ ", " + me.WhichCharacterIsThis + "'s head " + Gui(local.camera, pup.HeadEnd.position) + ", hands " + Gui(local.camera, pup.LeftArmEnd.position) + " " + Gui(local.camera, pup.RightArmEnd.position);
 		string gesture = (pup.IsMirroringArms ? "pointing both arms " : pup.IsControllingArms ? "pointing " : "") + (pup.IsTiltingHead ? "tilting the head" : pup.IsControllingHead ? "looking" : "");
 		if (gesture != "") yield return "  " + me.WhichCharacterIsThis + " is " + gesture;
+		GameObject board = GameObject.Find("Board");
+		Texture2D tex = board == null ? null : board.renderer.material.mainTexture as Texture2D;
+		int painted = tex == null ? 0 : tex.GetPixels(0, 0, tex.width, tex.height).Count(c => c != board.GetComponent<DrawPlane>().BackgroundColor);
+		if (painted > 0) yield return "  board: " + painted + " pixels painted";
 	}
 }
 

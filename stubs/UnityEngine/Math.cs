@@ -12,7 +12,7 @@ namespace UnityEngine
 		public float sqrMagnitude { get { return x * x + y * y; } }
 		public static float Angle(Vector2 from, Vector2 to) {
 			float d = from.magnitude * to.magnitude;
-			if (d == 0) return 0;
+			if (d == 0) return 90;	// as the engine's: a zero vector normalizes to zero, and acos(0) is 90
 			return (float)Math.Acos(Mathf.Clamp((from.x * to.x + from.y * to.y) / d, -1, 1)) * Mathf.Rad2Deg;
 		}
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }

@@ -170,7 +170,7 @@ public class CameraTests
 	[Fact]
 	public void TheMousePointsAnArmThroughItsJointsMirrorsItAndTurnsTheHead() {
 		Puppeteer p = StartLevel().Puppeteer;
-		GameObject.Find("Sign").active = false;	// its pan would move the view
+		GameObject.Find("Sign").active = false;	// a look just starting may pass its angle and pan the view
 		EngineHost.Scroll(1);
 		EngineHost.Seconds(1);
 		Vector3 point = MouseAt(new Vector3(1, 1.6f, 0));
