@@ -112,7 +112,6 @@ public static partial class Scenes
 
 	static T SceneView<T>(T component) where T : Component {
 		NetworkView view = component.GetComponent<NetworkView>() ?? component.gameObject.AddComponent<NetworkView>();
-		view.viewID = Network.AllocateViewID();
 		return component;
 	}
 
@@ -268,6 +267,7 @@ public static partial class Scenes
 		p.MirrorTexture = Tex(n + "MirrorIcon", 32, 32);
 		p.HeadTiltTexture = Tex(n + "HeadTiltIcon", 32, 32);
 		root.AddComponent<OrderedUpdater>().ObjectsInOrder = order.ToArray();
+		foreach (GameObject part in order.Skip(1)) part.AddComponent<NetworkView>(); // each control and the head send their own state
 		return p;
 	}
 

@@ -60,13 +60,23 @@ public static class NetworkCommands
 		Program.Step(1);
 	}
 
-	[Command("servertime", "servertime T: the server tells its time T (to the level's NetworkTime)")]
+	[Command("clock", "clock T: the server tells its time T (to the level's NetworkTime)")]
 	static void ServerTime(string[] a) {
 		NetworkTime time = (NetworkTime)UnityEngine.Object.FindObjectOfType(typeof(NetworkTime));
 		if (time == null) { Console.WriteLine("no NetworkTime in this scene"); return; }
 		EngineHost.DeliverRpc(time.networkView.viewID, "SetServerTimeRPC", Value(a[0]));
 		Program.Step(1);
 		Console.WriteLine("server time here: " + time.ServerTime.ToString("F2", CultureInfo.InvariantCulture));
+	}
+
+	[Command("spawn", "the partner's game spawns its character at its spawn point (its Network.Instantiate)")]
+	static void Spawn(string[] a) {
+		if (GameLogic.Current == null) { Console.WriteLine("no level is loaded"); return; }
+		WhichCharacter which = GameLogic.Current.GetRemoteCharacter();
+		SpawnPoint best = ((SpawnPoint[])UnityEngine.Object.FindObjectsOfType(typeof(SpawnPoint)))
+			.Where(s => s.Character == which && !s.IsEditorSpawn).OrderByDescending(s => s.Priority).FirstOrDefault();
+		EngineHost.RemoteInstantiate(Scenes.CharacterPrefab(which), best != null ? best.transform.position : Vector3.zero, Quaternion.identity);
+		Program.Step(1);
 	}
 
 	[Command("views", "list the network views: object, id, owner")]

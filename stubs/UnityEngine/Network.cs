@@ -129,7 +129,7 @@ namespace UnityEngine
 		public NetworkPlayer? To;       // one player (buffered messages replayed to a new player), else every peer
 		public override string ToString() {
 			string args = string.Join(", ", Args.Select(a => Convert.ToString(a, CultureInfo.InvariantCulture)));
-			string body = Kind == "RPC" ? Name + "(" + args + ") " + Mode : Kind == "Instantiate" ? Name + " at " + args : "(" + args + ")";
+			string body = Kind == "RPC" ? Name + "(" + args + ") " + Mode : Kind == "Instantiate" ? Name + " at " + Args[0] : "(" + args + ")";
 			return Kind + " " + body + " [view " + View._id + ", group " + Group + ", prefix " + LevelPrefix + (To.HasValue ? ", to player " + To.Value : "") + "]";
 		}
 	}
@@ -162,6 +162,7 @@ namespace UnityEngine
 			isServer = isClient = false; player = new NetworkPlayer(0); connections = new NetworkPlayer[0];
 			isMessageQueueRunning = true; maxConnections = 0; _nextViewId = _nextSceneId = _levelPrefix = _port = 0; _nextPlayer = 1;
 			_lastSend = float.MinValue; _sendingOff.Clear(); Sent.Clear(); Buffered.Clear(); _inbox.Clear(); Joined = null;
+			EngineHost.PeerLevelPrefix = null;
 			MasterServer.ResetState();
 		}
 
