@@ -56,7 +56,7 @@ public class CameraTests
 		Assert.Equal(RenderingPath.Forward, sand.camera.renderingPath);
 	}
 
-	// Game logic (this machine is the server, so Snow is local), both characters at rest and their cameras.
+	// Game logic (the server: Snow is local), both characters at rest and their cameras.
 	static CameraLogic _snowCam;
 	static void Level(System.Action more = null) {
 		Scene(() => {
@@ -134,7 +134,7 @@ public class CameraTests
 		EngineHost.Seconds(1.6f);
 		Near(new Vector3(0, 1, -10), _snowCam.transform.position);
 
-		// after a death the camera drifts to where its character is over KilledMoveTime, then the death colour fades out
+		// after a death the camera drifts to its character over KilledMoveTime, then the death colour fades
 		_snowCam.StartDeathAlpha();
 		_snowCam.CharacterKilled();
 		CharacterLogic.SnowCharacter.transform.position = new Vector3(10, 0, 0);
@@ -145,7 +145,7 @@ public class CameraTests
 		Assert.InRange(fade.CurAlpha, 0.8f, 0.95f);
 	}
 
-	// "Level 1" as the network menu starts it, with both characters (P) and a cursor as the level's GUI places one.
+	// "Level 1" with both characters (P) and a cursor.
 	static CharacterLogic StartLevel() {
 		TestHost.Start();
 		EngineHost.LoadScene(Scenes.Level);
@@ -156,7 +156,7 @@ public class CameraTests
 		return CharacterLogic.SnowCharacter;
 	}
 
-	// The mouse over a world point as the local camera shows it; returns the point the puppeteer aims at.
+	// The mouse over a world point on the local screen; returns the point the puppeteer aims at.
 	static Vector3 MouseAt(Vector3 world) {
 		Camera cam = CameraLogic.LocalCamera.camera;
 		Vector3 s = cam.WorldToScreenPoint(world);
@@ -181,7 +181,7 @@ public class CameraTests
 		Vector3 elbow = p.RightArmControl.transform.position, hand = p.RightElbowControl.transform.position;
 		Assert.Equal((p.RightArmJoint.position - p.RightElbowJoint.position).magnitude, Dist2D(elbow, p.RightArmJoint.position), 2);
 		Assert.Equal((p.RightElbowJoint.position - p.RightArmEnd.position).magnitude, Dist2D(elbow, point), 2);
-		Assert.True(elbow.y < p.RightArmJoint.position.y, "elbow at " + elbow);	// the other meeting point is above, nearer the body
+		Assert.True(elbow.y < p.RightArmJoint.position.y);	// the other meeting point is above, nearer the body
 		Assert.Equal(0, Dist2D(hand, point), 2);
 		Assert.Equal(p.MouseGestureCollider.bounds.min.z, hand.z, 2);
 		Assert.NotNull(TestHost.Drawn("snowMirrorIcon"));
@@ -210,6 +210,14 @@ public class CameraTests
 		EngineHost.Seconds(0.5f);
 		Assert.True(p.IsTiltingHead);
 		Assert.Equal(180 + 40 * (p.HeadTilt.transform.position.x - point.x), p.HeadTilt.transform.localEulerAngles.z, 0);
+		Release();
+
+		// in the platform's view the head blinks every half HeadBlinkInterval
+		p.transform.position = new Vector3(Scenes.PlatformX, 2, 0);
+		EngineHost.Seconds(0.8f);
+		float blink = p.HeadBlink.material.GetFloat("_HighlightFactor");
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(1 - blink, p.HeadBlink.material.GetFloat("_HighlightFactor"));
 	}
 
 	static Texture2D Board(out DrawPlane board) {
@@ -238,7 +246,7 @@ public class CameraTests
 		EngineHost.MouseButton(0, false);
 		EngineHost.Frame();
 		var sent = EngineHost.NetSent.Where(m => m.Kind == "RPC" && m.View == board.networkView.viewID).ToList();
-		// board x -2.5..2.5 of -5..5 maps to pixels 383..127 (mirrored); the ray meets the board's front a little nearer
+		// board x -2.5..2.5 of -5..5 maps to pixels 383..127 (mirrored), less where the ray meets its front
 		Assert.Equal(new[] { "DrawPointRPC(381, 127, 1, 0, 0, 1) Others", "DrawLineRPC(381, 127, 126, 382, 1, 0, 0, 1) Others" },
 			sent.Select(m => m.Name + "(" + string.Join(", ", m.Args) + ") " + m.Mode));
 		Assert.Equal(Color.white, tex.GetPixel(381, 127));	// sent to the peer only
