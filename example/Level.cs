@@ -159,7 +159,8 @@ public static partial class Scenes
 		logic.DeathColor = new Color(0.6f, 0, 0, 1);
 		logic.WaitBeforeFadeIn = 0.5f;
 		ScreenRectAction rect = go.GetComponent<ScreenRectAction>();
-		rect.SplitRect = which == WhichCharacter.Snow ? new Rect(0, 0.5f, 1, 0.5f) : new Rect(0, 0, 1, 0.5f);
+		// Snow below, Sand above: CharacterGUI draws Snow's divider on its view's top edge and Sand's on its bottom edge.
+		rect.SplitRect = which == WhichCharacter.Snow ? new Rect(0, 0, 1, 0.5f) : new Rect(0, 0.5f, 1, 0.5f);
 		SceneView(logic);
 	}
 

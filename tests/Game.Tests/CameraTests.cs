@@ -397,7 +397,7 @@ public class CameraTests
 		Assert.False(sandCam.enabled);
 		tilt.StartGameTriggerActions();
 		EngineHost.Seconds(0.5f);
-		Assert.Equal(0.25f, snowCam.rect.y, 2);
+		Assert.Equal(0.75f, snowCam.rect.height, 2);
 		Assert.True(sandCam.enabled);
 		Assert.Equal(LightShadows.None, sun.shadows);
 		Assert.True(CharacterLogic.SandCharacter.GetComponent<CharacterTransformationEffect>().Emitter.emit);
@@ -405,10 +405,10 @@ public class CameraTests
 		// the mirror markers as the local camera sees them, in screen parts
 		Vector3 ul = snowCam.WorldToViewportPoint(snow.MirrorUpLeft.transform.position), dr = snowCam.WorldToViewportPoint(snow.MirrorDownRight.transform.position);
 		Rect mirror = CameraLogic.SnowCamera.GetLocalMirrorScreenPoint();
-		Assert.Equal(new[] { ul.x, 0.5f + dr.y / 2, dr.x - ul.x, (ul.y - dr.y) / 2 }, new[] { mirror.x, mirror.y, mirror.width, mirror.height }, new Approx());
+		Assert.Equal(new[] { ul.x, dr.y / 2, dr.x - ul.x, (ul.y - dr.y) / 2 }, new[] { mirror.x, mirror.y, mirror.width, mirror.height }, new Approx());
 		Assert.InRange(sandCam.GetComponent<InvisibilityOverlay>().ForceOverlay, 0.9f, 0.99f);	// fades as the remote view grows
 		EngineHost.Seconds(1);
-		Assert.Equal(new Rect(0, 0, 1, 0.5f), sandCam.rect);
+		Assert.Equal(new Rect(0, 0.5f, 1, 0.5f), sandCam.rect);
 		Assert.Equal(LightShadows.Soft, sun.shadows);
 		tilt.StopGameTriggerActions();
 		tilt.StartGameTriggerActions();
