@@ -449,4 +449,23 @@ public class CameraTests
 		Assert.Equal(0, Dist2D(vitruvian.WorldToViewportPoint(man.position), new Vector3(0.5f, 0.5f)), 2);
 		Assert.InRange(Dist2D(vitruvian.WorldToScreenPoint(heart.position), CameraLogic.SandCamera.camera.WorldToScreenPoint(new Vector3(1, 51, 0))), 0, 3);
 	}
+
+	[Fact]
+	public void FadeEffectActionCoversTheViewWhileOnAndUncoversItWhenOff() {
+		TestHost.Start(false);
+		GameObject cam = new GameObject("Fade Camera");
+		cam.AddComponent<Camera>();
+		FadeEffectAction fade = cam.AddComponent<FadeEffectAction>();
+		CCFadeEffect effect = cam.GetComponent<CCFadeEffect>();
+		EngineHost.Seconds(1.1f);	// starts off: the view uncovers from full
+		Assert.Equal(0f, effect.CurAlpha);
+		fade.OnGameTriggerEnter(null);
+		EngineHost.Seconds(0.5f);
+		Assert.InRange(effect.CurAlpha, 0.4f, 0.6f);
+		fade.OnGameTriggerExit(null);
+		EngineHost.Frame();
+		Assert.True(effect.CurAlpha > 0.9f);
+		EngineHost.Seconds(1.1f);
+		Assert.Equal(0f, effect.CurAlpha);
+	}
 }
