@@ -5,12 +5,6 @@ using Xunit;
 /// Cameras, split screen, per-camera lights, gestures and the drawing plane (J21-J27).
 public class CameraTests
 {
-	static void Scene(System.Action build) {
-		TestHost.Start(false);
-		EngineHost.RegisterScene("Test", build);
-		EngineHost.LoadScene("Test");
-	}
-
 	// Records whether the lamp was on while this camera rendered.
 	class LampProbe : MonoBehaviour
 	{
@@ -35,7 +29,7 @@ public class CameraTests
 	public void LightsOffForACharacterAreOffOnlyWhileItsCameraRendersAndLightingFollowsQuality() {
 		LampProbe sand = null, snow = null;
 		Light lamp = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			lamp = new GameObject("Lamp").AddComponent<PerCameraLight>().light;
 			lamp.GetComponent<PerCameraLight>().EnabledForSand = false;
 			sand = MagicCamera(WhichCharacter.Sand, lamp);
@@ -59,7 +53,7 @@ public class CameraTests
 	// Game logic (the server: Snow is local), both characters at rest and their cameras.
 	static CameraLogic _snowCam;
 	static void Level(System.Action more = null) {
-		Scene(() => {
+		TestHost.Scene(() => {
 			EngineHost.ExecutionOrder[typeof(CameraLogic)] = -100;
 			Physics.gravity = Vector3.zero;
 			new GameObject("Game Logic").AddComponent<GameLogic>();
@@ -145,15 +139,11 @@ public class CameraTests
 		Assert.InRange(fade.CurAlpha, 0.8f, 0.95f);
 	}
 
-	// "Level 1" with both characters (P) and a cursor.
+	// "Level 1" with both characters (P), settled for a second more.
 	static CharacterLogic StartLevel() {
-		TestHost.Start();
-		EngineHost.LoadScene(Scenes.Level);
-		if (Object.FindObjectOfType(typeof(Cursor)) == null) new GameObject("Cursor").AddComponent<Cursor>();
-		EngineHost.Frame();
-		TestHost.Press(KeyCode.P);
-		EngineHost.Seconds(2);
-		return CharacterLogic.SnowCharacter;
+		CharacterLogic snow = TestHost.Level(true);
+		EngineHost.Seconds(1);
+		return snow;
 	}
 
 	// The mouse over a world point on the local screen; returns the point the puppeteer aims at.

@@ -6,20 +6,6 @@ public class GuiTests
 {
 	const string MenuLabel = "Do you want to quit?";
 
-	static void StartLevel() {
-		TestHost.Start();
-		EngineHost.LoadScene(Scenes.Level);
-		EngineHost.Frame();
-	}
-
-	// The level with both characters spawned (P in a development build), Snow local.
-	static CharacterLogic StartLevelWithBoth() {
-		StartLevel();
-		TestHost.Press(KeyCode.P);
-		EngineHost.Seconds(1);
-		return CharacterLogic.LocalCharacter;
-	}
-
 	// The pointer rests over a control for a frame, as a player's does.
 	static void Hover(string text) {
 		Rect r = TestHost.Drawn(text).Rect;
@@ -60,7 +46,7 @@ public class GuiTests
 
 	[Fact]
 	public void EscapeTogglesThePauseMenuNoClosesItAndYesLeavesTheSessionForLevelZero() {
-		StartLevel();
+		TestHost.Level();
 		Assert.Null(TestHost.Drawn(MenuLabel));
 		OpenMenu();
 		Assert.NotNull(TestHost.Drawn(MenuLabel));
@@ -81,7 +67,7 @@ public class GuiTests
 
 	[Fact]
 	public void QualityTogglesSwitchLevelAndEasyJumpToggleFlipsThePersistedSetting() {
-		StartLevel();
+		TestHost.Level();
 		OpenMenu();
 		string[] names = QualitySettings.names;
 		int other = (QualitySettings.GetQualityLevel() + 1) % names.Length;
@@ -100,7 +86,7 @@ public class GuiTests
 
 	[Fact]
 	public void CharacterButtonsAndHotkeysSetTheEmotionAgainReturnsToNeutralZoomToggles() {
-		CharacterLogic snow = StartLevelWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		Assert.Equal(WhichCharacter.Snow, snow.WhichCharacterIsThis);
 		ClickButton("Happy");
 		Assert.Equal(EmotionState.Happy, snow.Emotioneer.EmotionState);
@@ -123,7 +109,7 @@ public class GuiTests
 
 	[Fact]
 	public void ButtonsAndDividerArePlacedByAlignmentInTheLocalViewportAndScaled() {
-		StartLevelWithBoth();
+		TestHost.Level(true);
 		EngineHost.SetScreen(1600, 900); // x 2, y 1.5
 		CameraLogic.LocalCamera.GetComponent<ScreenRectAction>().FullRect = new Rect(0.25f, 0.5f, 0.5f, 0.5f);
 		CharacterGUI.Buttons snow = CharacterGUI.Current.SnowButtons;
@@ -148,7 +134,7 @@ public class GuiTests
 
 	[Fact]
 	public void HoverIsReportedNextFrameTintFollowsFadeAndPuppeteerMenuHidesButtonsZoomBlinks() {
-		CharacterLogic snow = StartLevelWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		CharacterGUI gui = CharacterGUI.Current;
 		Hover("Happy");
 		Assert.False(gui.RespondedToInput);
@@ -182,7 +168,7 @@ public class GuiTests
 
 	[Fact]
 	public void CursorDrawsTheTypeAskedRotatedAwayFromTheCharacterFadedWhileMovingHiddenForScreenshots() {
-		CharacterLogic snow = StartLevelWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		Vector3 feet = CameraLogic.LocalCamera.camera.WorldToScreenPoint(snow.transform.position);
 		foreach (float angle in new[] { 90f, 270f, 0f }) { // right of, left of and above the character
 			float dx = angle == 90 ? 100 : angle == 270 ? -100 : 0;
@@ -216,7 +202,7 @@ public class GuiTests
 
 	[Fact]
 	public void LoadingIconSpinsUntilBothCharactersAreSpawnedAndWhileALevelLoads() {
-		StartLevel();
+		TestHost.Level();
 		EngineHost.Frame();
 		float before = TestHost.Drawn("LoadingIcon").Rotation;
 		EngineHost.Frame();

@@ -11,7 +11,6 @@ public class LevelTests
 		TestHost.Start();
 		EngineHost.IsEditor = editor;
 		EngineHost.LoadScene(Scenes.Level);
-		if (Object.FindObjectOfType(typeof(Cursor)) == null) new GameObject("Cursor").AddComponent<Cursor>();
 		if (before != null) before();
 		EngineHost.Frames(2);
 		if (both) TestHost.Press(KeyCode.P);

@@ -6,22 +6,6 @@ using Xunit;
 
 public class PresentationTests
 {
-	// Level 1 as the host program builds it, with a cursor for the screenshot to hide.
-	static void StartLevel() {
-		TestHost.Start(false);
-		EngineHost.LoadScene(Scenes.Level);
-		if (Cursor.Current == null) new GameObject("Cursor").AddComponent<Cursor>();
-		EngineHost.Frame();
-	}
-
-	// The level with both characters landed (P spawns Sand); Snow is the local one.
-	static CharacterLogic StartWithBoth() {
-		StartLevel();
-		TestHost.Press(KeyCode.P);
-		EngineHost.Seconds(1);
-		return CharacterLogic.SnowCharacter;
-	}
-
 	static void Hold(KeyCode key, float seconds) {
 		EngineHost.Hold(key, true);
 		EngineHost.Seconds(seconds);
@@ -51,7 +35,7 @@ public class PresentationTests
 		string old = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
 		try {
-			StartLevel();
+			TestHost.Level();
 			Light flash = Find<Light>("Screenshot Taker");
 			Assert.Equal(0f, flash.intensity);
 			TestHost.Press(KeyCode.C);
@@ -88,7 +72,7 @@ public class PresentationTests
 
 	[Fact]
 	public void GizmosOfEveryObjectAndTheSelectedOnesLinks() {
-		StartLevel();
+		TestHost.Level();
 		GameObject glow = GameObject.Find("Lamp Glow"), lamp = GameObject.Find("Lamp");
 		EngineHost.DrawGizmos();
 		Assert.Contains(EngineHost.Gizmos, g => g.StartsWith("icon:light intensity.png " + glow.transform.position));
@@ -104,7 +88,7 @@ public class PresentationTests
 
 	[Fact]
 	public void MouseToneHumsWhileTheRightButtonDragsAndMusicFadesIn() {
-		StartLevel();
+		TestHost.Level();
 		AudioSource hum = Find<AudioSource>("Mouse Tone");
 		EngineHost.Mouse(100, 100);
 		EngineHost.MouseButton(1, true);
@@ -131,7 +115,7 @@ public class PresentationTests
 
 	[Fact]
 	public void CharacterAnimationFollowsStandingWalkingJumpingEmotionAndDeath() {
-		CharacterLogic snow = StartWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		Assert.Equal(new[] { "face front", "no offset", "idle" }, Playing(snow));
 		EngineHost.Hold(KeyCode.A, true);
 		EngineHost.Seconds(0.3f);
@@ -162,7 +146,7 @@ public class PresentationTests
 
 	[Fact]
 	public void CharacterSoundsStepOnTheGroundJumpLandAndYellByEmotionAndGesture() {
-		CharacterLogic snow = StartWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		Assert.Equal(1, Heard("snow land"));
 		Assert.True(snow.GetComponent<AudioListener>().enabled);
 		Assert.False(CharacterLogic.SandCharacter.GetComponent<AudioListener>().enabled);
@@ -197,7 +181,7 @@ public class PresentationTests
 
 	[Fact]
 	public void EmotionsSetTheHeadMaterialAndWalkingResetsThem() {
-		CharacterLogic snow = StartWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		Renderer head = snow.transform.Find("Head").renderer;
 		snow.Emotioneer.SetEmotionState(EmotionState.Happy);
 		Assert.Equal("snow-head-happy", head.sharedMaterial.name);
@@ -214,7 +198,7 @@ public class PresentationTests
 
 	[Fact]
 	public void TheTorchBurnsWhileACharacterStandsByItAndTheLampGlowsAndFlaresNearby() {
-		CharacterLogic snow = StartWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		Light torch = Find<Light>("Torch Light"), lamp = Find<Light>("Lamp");
 		Assert.False(torch.enabled);
 		Assert.Equal(0.5f, lamp.intensity);
@@ -253,7 +237,7 @@ public class PresentationTests
 
 	[Fact]
 	public void TheTorchChangesTheLooksOfWhatItLights() {
-		CharacterLogic snow = StartWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		Material sign = Find<Renderer>("Torch Sign").material;
 		Renderer glow = Find<Renderer>("Torch Sign Glow"), secret = Find<Renderer>("Secret Path");
 		Assert.Equal("sign dark", sign.mainTexture.name);
@@ -290,7 +274,7 @@ public class PresentationTests
 
 	[Fact]
 	public void PlacementHelpersFollowTheirRulesAndTheTorchEventsPlaceThings() {
-		CharacterLogic snow = StartWithBoth(), sand = CharacterLogic.SandCharacter;
+		CharacterLogic snow = TestHost.Level(true), sand = CharacterLogic.SandCharacter;
 		Transform lantern = GameObject.Find("Lantern").transform, hills = GameObject.Find("Hills").transform;
 		Assert.Equal(sand.transform.position + new Vector3(0.5f, 1.2f, 0), lantern.position);
 		Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), hills.localScale);
@@ -319,7 +303,7 @@ public class PresentationTests
 
 	[Fact]
 	public void CharacterButtonsFadeAwayNearTheEndAndComeBackWhenLeft() {
-		CharacterLogic snow = StartWithBoth();
+		CharacterLogic snow = TestHost.Level(true);
 		snow.transform.position = new Vector3(Scenes.CutSceneX - 3, 0.1f, 0);
 		EngineHost.Seconds(0.5f);
 		Assert.InRange(TestHost.Drawn("Happy").Color.a, 0.3f, 0.7f);   // half way through its 1 s fade out

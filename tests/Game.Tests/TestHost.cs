@@ -17,6 +17,26 @@ public static class TestHost
 		if (loadFirstScene) EngineHost.LoadFirstScene();
 	}
 
+	/// A scene the test builds, loaded as the host loads one (objects wake after the builder returns).
+	public static void Scene(System.Action build) {
+		Start(false);
+		EngineHost.RegisterScene("Test", build);
+		EngineHost.LoadScene("Test");
+	}
+
+	/// "Level 1" as the host program builds it; with both, P (a development build) spawns the other
+	/// character and both land. Returns the local character (Snow).
+	public static CharacterLogic Level(bool both = false) {
+		Start();
+		EngineHost.LoadScene(Scenes.Level);
+		EngineHost.Frame();
+		if (both) {
+			Press(KeyCode.P);
+			EngineHost.Seconds(1);
+		}
+		return CharacterLogic.LocalCharacter;
+	}
+
 	public static DrawnItem Drawn(string textOrTexture) {
 		return EngineHost.Drawn.FirstOrDefault(d => d.Text == textOrTexture || d.Texture == textOrTexture);
 	}

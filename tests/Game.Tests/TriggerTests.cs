@@ -7,12 +7,6 @@ using Xunit;
 /// as the host builds one (objects wake after the builder returns, in the order they were made).
 public class TriggerTests
 {
-	static void Scene(System.Action build) {
-		TestHost.Start(false);
-		EngineHost.RegisterScene("Trigger Test", build);
-		EngineHost.LoadScene("Trigger Test");
-	}
-
 	static T Add<T>(string name, float x = 0) where T : Component {
 		GameObject go = new GameObject(name);
 		go.transform.position = new Vector3(x, 0, 0);
@@ -57,7 +51,7 @@ public class TriggerTests
 	[Fact]
 	public void SeveralTriggersCombineByAndOrXor() {
 		StateChangeAction and = null, or = null, xor = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			KeyTrigger a = Key(KeyCode.Alpha1), b = Key(KeyCode.Alpha2);
 			and = State<StateChangeAction>("And");
 			and.LogicalCombine = BaseAction.LogicalCombineMode.And;
@@ -80,7 +74,7 @@ public class TriggerTests
 	public void EachStateChangeModeFollowsEnterAndExit() {
 		var modes = (StateChangeAction.StateChangeMode[])System.Enum.GetValues(typeof(StateChangeAction.StateChangeMode));
 		StateChangeAction[] actions = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			KeyTrigger key = Key(KeyCode.Alpha1);
 			// EnterOff, ExitOff and HoldInverse start on, the others off.
 			actions = modes.Select(m => State<StateChangeAction>(m.ToString(), m, m.ToString().EndsWith("Off") || m.ToString().EndsWith("Inverse"))).ToArray();
@@ -100,7 +94,7 @@ public class TriggerTests
 	[Fact]
 	public void EventsFireOnEnterOrExitOnceOrRepeating() {
 		CountingEvent enter = null, once = null, exit = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			KeyTrigger key = Key(KeyCode.Alpha1);
 			enter = Add<CountingEvent>("Enter");
 			once = Add<CountingEvent>("Once");
@@ -119,7 +113,7 @@ public class TriggerTests
 	[Fact]
 	public void NetworkSensitiveActionsGoThroughOneRpcFromTheOwnerAndResetRestoresTheInitialState() {
 		EnableAction other = null, door = null, peers = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			KeyTrigger a = Key(KeyCode.Alpha1), b = Key(KeyCode.Alpha2);
 			ResetAction reset = Add<ResetAction>("Reset");
 			Key(KeyCode.R, reset);
@@ -156,7 +150,7 @@ public class TriggerTests
 		BaseTrigger inner = null;
 		KeyTrigger lamp = null;
 		GameObject children = null, root = null, rootChild = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			inner = Add<BaseTrigger>("Inner");
 			TriggerAction run = State<TriggerAction>("Run");
 			run.TriggersToControl = new[] { inner };
@@ -188,7 +182,7 @@ public class TriggerTests
 	[Fact]
 	public void LoopingSequenceEntersEachStepInTurnAndWraps() {
 		StateChangeAction[] steps = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			SequenceTrigger sequence = Add<SequenceTrigger>("Sequence");
 			steps = new[] { State<StateChangeAction>("Step 0"), State<StateChangeAction>("Step 1"), State<StateChangeAction>("Step 2") };
 			sequence.Sequence = steps.Select(s => new SequenceTrigger.SequencedAction { Actions = new Action[] { s }, TimeToNext = 1 }).ToArray();
@@ -207,7 +201,7 @@ public class TriggerTests
 	public void SequenceStoppedAfterEachStepAdvancesOneStepPerEvent() {
 		StateChangeAction[] steps = null;
 		SequenceStateAction state = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			SequenceEventAction next = Add<SequenceEventAction>("Sequence");
 			SequenceTrigger sequence = next.GetComponent<SequenceTrigger>();
 			state = next.gameObject.AddComponent<SequenceStateAction>();
@@ -237,7 +231,7 @@ public class TriggerTests
 	public void KeyframedObjectLoopsOnServerTimePausesResumesAndStopsAtChosenKeyframe() {
 		KeyframedObject platform = null;
 		StateChangeAction[] atKeyframe = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			Add<NetworkTime>("Network Time");
 			KeyTrigger run = Key(KeyCode.Alpha1);
 			platform = State<KeyframedObject>("Platform");
@@ -284,7 +278,7 @@ public class TriggerTests
 	[Fact]
 	public void MovingObjectTravelsToAndFromItsDestinationInTheTimesSet() {
 		MovingObject lift = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			Character(WhichCharacter.Sand, -10);
 			Character(WhichCharacter.Snow, -12);
 			GameObject scaled = new GameObject("Scaled Parent");
@@ -312,7 +306,7 @@ public class TriggerTests
 	public void RandomIntervalTriggerFiresWithinItsIntervalAndStateWatchFollowsAState() {
 		CountingEvent tick = null;
 		StateChangeAction watched = null, follower = null;
-		Scene(() => {
+		TestHost.Scene(() => {
 			RandomIntervalTrigger random = Add<RandomIntervalTrigger>("Random");
 			random.RandomIntervalMin = random.RandomIntervalMax = 0.5f;
 			random.Actions = new Action[] { tick = Add<CountingEvent>("Tick") };
