@@ -39,6 +39,7 @@ public static partial class Program
 			try { m.Invoke(null, new object[] { words.Skip(1).ToArray() }); }
 			catch (TargetInvocationException e) { Console.WriteLine("error: " + e.InnerException.Message); }
 		}
+		EngineHost.FinishWebRequests();
 		Console.WriteLine(EngineHost.QuitRequested ? "The game quit." : "End of input.");
 		return 0;
 	}
