@@ -100,8 +100,6 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public static void print(object message) { Debug.Log(message); }
-		public void Invoke(string methodName, float time) { StartCoroutine(InvokeLater(methodName, time)); }
-		IEnumerator InvokeLater(string methodName, float time) { yield return new WaitForSeconds(time); Engine.Call(this, methodName); }
 	}
 
 	public sealed class GameObject : Object
@@ -140,8 +138,6 @@ namespace UnityEngine
 				if (value) Engine.Activate(this); else Engine.Deactivate(this);
 			}
 		}
-		public bool activeSelf { get { return _active; } }
-		public void SetActive(bool value) { active = value; }
 		public void SetActiveRecursively(bool state) {
 			active = state;
 			foreach (Transform child in _transform._children.ToArray()) child._gameObject.SetActiveRecursively(state);
@@ -235,8 +231,6 @@ namespace UnityEngine
 				position = pos; rotation = rot;
 			}
 		}
-		public Transform root { get { return _gameObject.Root.transform; } }
-		public int childCount { get { return _children.Count; } }
 		public Matrix4x4 localToWorldMatrix {
 			get { return Matrix4x4.TRS(position, rotation, lossyScale); }
 		}
@@ -251,7 +245,6 @@ namespace UnityEngine
 			return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
 		}
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 		public Transform Find(string name) { return _children.FirstOrDefault(c => c.name == name); }
 		public IEnumerator GetEnumerator() { return _children.ToList().GetEnumerator(); }
 	}

@@ -105,7 +105,6 @@ namespace UnityEngine
 		public void SetTexture(string propertyName, Texture texture) { _props[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName); }
 		public void SetVector(string propertyName, Vector4 vector) { _props[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { return Get<Vector4>(propertyName); }
 		public void SetPass(int pass) { }
 	}
 
