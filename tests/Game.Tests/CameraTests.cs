@@ -139,13 +139,6 @@ public class CameraTests
 		Assert.InRange(fade.CurAlpha, 0.8f, 0.95f);
 	}
 
-	// "Level 1" with both characters (P), settled for a second more.
-	static CharacterLogic StartLevel() {
-		CharacterLogic snow = TestHost.Level(true);
-		EngineHost.Seconds(1);
-		return snow;
-	}
-
 	// The mouse over a world point on the local screen; returns the point the puppeteer aims at.
 	static Vector3 MouseAt(Vector3 world) {
 		Camera cam = CameraLogic.LocalCamera.camera;
@@ -159,7 +152,7 @@ public class CameraTests
 
 	[Fact]
 	public void TheMousePointsAnArmThroughItsJointsMirrorsItAndTurnsTheHead() {
-		Puppeteer p = StartLevel().Puppeteer;
+		Puppeteer p = TestHost.Level(true).Puppeteer;
 		GameObject.Find("Sign").active = false;	// a look just starting may pass its angle and pan the view
 		EngineHost.Scroll(1);
 		EngineHost.Seconds(1);
@@ -224,7 +217,7 @@ public class CameraTests
 
 	[Fact]
 	public void DraggingOverTheBoardSendsStrokesInTheLocalColourThePeerPaintsAndTheBellWipesIt() {
-		StartLevel();
+		TestHost.Level(true);
 		PartnerJoins();
 		DrawPlane board;
 		Texture2D tex = Board(out board);
@@ -258,7 +251,7 @@ public class CameraTests
 
 	[Fact]
 	public void LinesArePaintedByBresenhamWithoutTheirLastPixelAndSquaresAreClipped() {
-		StartLevel();
+		TestHost.Level(true);
 		PartnerJoins();
 		DrawPlane board;
 		Texture2D tex = Board(out board);
@@ -293,7 +286,7 @@ public class CameraTests
 
 	[Fact]
 	public void LookingAtTheSignPansTheCamerasAndTiltingTheHeadSplitsTheScreen() {
-		Puppeteer p = StartLevel().Puppeteer;
+		Puppeteer p = TestHost.Level(true).Puppeteer;
 		HeadLookTrigger sign = GameObject.Find("Sign").GetComponent<HeadLookTrigger>();
 		PressOn(p.HeadEnd.position);
 		MouseAt(Scenes.SignPos);
@@ -319,7 +312,7 @@ public class CameraTests
 
 	[Fact]
 	public void PuppetActionsForceALookThatTriggersWithinTheAngleAndTiltsStopAtTheirRange() {
-		Puppeteer p = StartLevel().Puppeteer;
+		Puppeteer p = TestHost.Level(true).Puppeteer;
 		HeadLookTrigger sign = GameObject.Find("Sign").GetComponent<HeadLookTrigger>();
 		PuppetAction look = new GameObject("Look").AddComponent<PuppetAction>();
 		look.PointOrLook = PuppetAction.PuppetMode.Look;
@@ -379,7 +372,7 @@ public class CameraTests
 
 	[Fact]
 	public void TheSplitTakesTheLocalViewToItsHalfThenGrowsTheRemoteViewOutOfTheMirror() {
-		StartLevel();
+		TestHost.Level(true);
 		ScreenRectAction snow = CameraLogic.SnowCamera.GetComponent<ScreenRectAction>();
 		Camera snowCam = snow.camera, sandCam = CameraLogic.SandCamera.camera;
 		Light sun = GameObject.Find("Sun").light;
@@ -415,7 +408,7 @@ public class CameraTests
 
 	[Fact]
 	public void TheLampOnlySnowSeesIsOffWhileTheSandCameraRenders() {
-		StartLevel();
+		TestHost.Level(true);
 		Light lamp = GameObject.Find("Snow Lamp").light;
 		GameObject.Find("Head Tilt Split").GetComponent<HeadTiltTrigger>().StartGameTriggerActions();
 		LampProbe sand = Probe(CameraLogic.SandCamera.gameObject, lamp), snow = Probe(CameraLogic.SnowCamera.gameObject, lamp);
@@ -427,7 +420,7 @@ public class CameraTests
 
 	[Fact]
 	public void CutScenesSendTheVitruvianFigureFromSnowsScreenAndTheHeartToItsPlace() {
-		StartLevel();
+		TestHost.Level(true);
 		Camera vitruvian = GameObject.FindGameObjectWithTag("VitruvianCamera").camera, snowCam = CameraLogic.SnowCamera.camera;
 		Transform man = GameObject.Find("Vitruvian Man").transform;
 		Vector3 start = man.position;

@@ -5,17 +5,6 @@ using Xunit;
 /// The level (J16–J20) through the host program's "Level 1" and its character prefabs.
 public class LevelTests
 {
-	// Loads the level as the network menu would, with a cursor as the level's GUI places one;
-	// `before` runs after the scene is built and before its first frame.
-	static void StartLevel(bool editor = false, System.Action before = null, bool both = true) {
-		TestHost.Start();
-		EngineHost.IsEditor = editor;
-		EngineHost.LoadScene(Scenes.Level);
-		if (before != null) before();
-		EngineHost.Frames(2);
-		if (both) TestHost.Press(KeyCode.P);
-	}
-
 	static void NoExceptions() { Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception")); }
 
 	static CharacterLogic Snow { get { return CharacterLogic.SnowCharacter; } }
@@ -33,7 +22,7 @@ public class LevelTests
 	// ------------------------------------------------------------------ J16
 	[Fact]
 	public void LevelStartSpawnsTheLocalCharacterAndPSpawnsTheOther() {
-		StartLevel(both: false);
+		TestHost.Level();
 		Assert.True(Network.isServer);
 		// alone, the character does not move yet
 		Hold(0.5f, KeyCode.D);
@@ -51,17 +40,17 @@ public class LevelTests
 	[Fact]
 	public void SpawnPriorityAndEditorSpawns() {
 		// the best priority wins; an editor spawn counts 1000 more, in the editor only
-		StartLevel(before: () => Find<SpawnPoint>("Snow Checkpoint").Priority = 5);
+		TestHost.Level(true, before: () => Find<SpawnPoint>("Snow Checkpoint").Priority = 5);
 		Assert.Equal(new Vector3(Scenes.PlatformX, 2, 0), Snow.transform.position);
-		StartLevel(editor: true, before: () => Find<SpawnPoint>("Snow Checkpoint").Priority = 5);
+		TestHost.Level(true, true, before: () => Find<SpawnPoint>("Snow Checkpoint").Priority = 5);
 		Assert.Equal(new Vector3(Scenes.PassthroughX, 0, 0), Snow.transform.position);
-		StartLevel(before: () => GameObject.Find("Snow Spawn").active = false);
+		TestHost.Level(true, before: () => GameObject.Find("Snow Spawn").active = false);
 		Assert.Equal(new Vector3(Scenes.PlatformX, 2, 0), Snow.transform.position);
 	}
 
 	[Fact]
 	public void BothCutScenesReachedLoadTheNextScene() {
-		StartLevel();
+		TestHost.Level(true);
 		Put(Snow, Scenes.CutSceneX);
 		EngineHost.Seconds(3);
 		Assert.Equal(Scenes.Level, Application.loadedLevelName);
@@ -75,7 +64,7 @@ public class LevelTests
 
 	[Fact]
 	public void NextSceneActionCountsForBothCharacters() {
-		StartLevel();
+		TestHost.Level(true);
 		new GameObject("Exit").AddComponent<NextSceneAction>().DoEvent();
 		EngineHost.Frames(2);
 		Assert.Equal(Scenes.Splash, Application.loadedLevelName);
@@ -84,7 +73,7 @@ public class LevelTests
 	// ------------------------------------------------------------------ J17
 	[Fact]
 	public void WalkingBrakingJumpingAndLanding() {
-		StartLevel();
+		TestHost.Level(true);
 		Put(Sand, 20);
 		Hold(0.5f, KeyCode.D);
 		float walked = Snow.transform.position.x;
@@ -110,7 +99,7 @@ public class LevelTests
 
 	[Fact]
 	public void JumpOnlyWithinTheWindowAfterTheGroundAndGravityAfterTheKickIn() {
-		StartLevel();
+		TestHost.Level(true);
 		Put(Snow, 0, 10);
 		EngineHost.Seconds(0.5f);
 		Hold(0.1f, KeyCode.Space);
@@ -124,7 +113,7 @@ public class LevelTests
 
 	[Fact]
 	public void EasyJumpKeepsTheDirectionUnlessTheSettingIsOff() {
-		StartLevel();
+		TestHost.Level(true);
 		Hold(0.2f, KeyCode.D, KeyCode.W);
 		EngineHost.Seconds(0.3f);
 		Assert.True(Snow.IsMovingRight);
@@ -138,7 +127,7 @@ public class LevelTests
 
 	[Fact]
 	public void StandingOnTheLiftCarriesTheCharacterUp() {
-		StartLevel();
+		TestHost.Level(true);
 		Put(Snow, Scenes.LiftX, 0.6f);
 		EngineHost.Seconds(3);
 		Assert.Equal(3.5f, Snow.transform.position.y, 1);
@@ -147,7 +136,7 @@ public class LevelTests
 
 	[Fact]
 	public void AttractorsSteerOrTakeOverInput() {
-		StartLevel();
+		TestHost.Level(true);
 		Put(Sand, 20);
 		CharacterAttractor a = new GameObject("Attractor").AddComponent<CharacterAttractor>();
 		a.transform.position = new Vector3(2, 0, 0);
@@ -160,7 +149,7 @@ public class LevelTests
 
 	[Fact]
 	public void YellAndTheKillKeys() {
-		StartLevel();
+		TestHost.Level(true);
 		TestHost.Press(KeyCode.S);
 		Assert.Contains(EngineHost.Sounds, s => s.StartsWith("Snow(Clone): snow yell"));
 		Hold(0.05f, KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.K);
@@ -170,7 +159,7 @@ public class LevelTests
 	// ------------------------------------------------------------------ J18
 	[Fact]
 	public void WalkingIntoTheBoxPushesItByItsHandleUntilLetGo() {
-		StartLevel();
+		TestHost.Level(true);
 		Put(Sand, 20);
 		GameObject box = GameObject.Find("Box");
 		Hold(1.5f, KeyCode.D);
@@ -200,7 +189,7 @@ public class LevelTests
 
 	[Fact]
 	public void PullReachBreakAndClickReach() {
-		StartLevel();
+		TestHost.Level(true);
 		Pullable box = Find<Pullable>("Box");
 		Put(Snow, Scenes.BoxX - 3);
 		EngineHost.Frames(2);
@@ -234,7 +223,7 @@ public class LevelTests
 	// ------------------------------------------------------------------ J19
 	[Fact]
 	public void TheKillerKillsThenTheCharacterBlinksIsRemovedAndRespawns() {
-		StartLevel();
+		TestHost.Level(true);
 		Put(Snow, 20);
 		CharacterLogic sand = Sand;
 		TestHost.Press(KeyCode.O);
@@ -261,12 +250,11 @@ public class LevelTests
 
 	[Fact]
 	public void TheCannonFiresEveryPauseTimePlusOneFramesUnlessHeldAndBulletsExpire() {
-		StartLevel();
+		TestHost.Level(true);
 		Projectile cannon = Find<Projectile>("Cannon");
 		int Bullets() { return EngineHost.SceneObjects.Count(g => g.name == "Bullet(Clone)"); }
-		EngineHost.Frames(57);
 		Assert.Equal(1, Bullets());
-		EngineHost.Frames(60);
+		EngineHost.Frames(58);
 		Assert.Equal(2, Bullets());
 		cannon.OnGameTriggerEnter(null);
 		EngineHost.Frames(91);
@@ -283,7 +271,7 @@ public class LevelTests
 	// ------------------------------------------------------------------ J20
 	[Fact]
 	public void PassthroughPlatformIsSolidOnlyUnderACharacterOnIt() {
-		StartLevel();
+		TestHost.Level(true);
 		Collider platform = GameObject.Find("Passthrough Platform").collider;
 		MovingObject lift = Find<MovingObject>("Lift");
 		platform.GetComponent<PlatformPassthrough>().Actions = new Action[] { lift };
@@ -316,7 +304,7 @@ public class LevelTests
 
 	[Fact]
 	public void CollisionTriggerCountsMatchingObjects() {
-		StartLevel();
+		TestHost.Level(true);
 		CollisionTrigger sensor = Find<CollisionTrigger>("Lift Sensor");
 		MovingObject lift = Find<MovingObject>("Lift");
 		Put(Snow, Scenes.LiftX - 0.5f, 0.6f);
@@ -357,7 +345,7 @@ public class LevelTests
 
 	[Fact]
 	public void PlatformAndPodiumSoundsPlayTheirClip() {
-		StartLevel();
+		TestHost.Level(true);
 		GameObject go = GameObject.Find("Platform");
 		go.AddComponent<AudioSource>();
 		PlatformSound platform = go.AddComponent<PlatformSound>();

@@ -14,19 +14,6 @@ public class NetworkTests
 		TestHost.Click("Start");
 	}
 
-	static void Playable() {
-		if (Object.FindObjectOfType(typeof(Cursor)) == null) new GameObject("Cursor").AddComponent<Cursor>();
-		if (GameMenu.Current == null) new GameObject("Game Menu").AddComponent<GameMenu>().PlayerLeftText = "Your partner left.";
-	}
-
-	// Hosts from the network menu; a player joins and the level starts.
-	static void ServerLevel() {
-		HostFromMenu();
-		EngineHost.PlayerJoins();
-		EngineHost.Frames(3);
-		Playable();
-	}
-
 	// Joins a listed game; its server then starts the level.
 	static void ClientLevel() {
 		TestHost.Start();
@@ -36,7 +23,6 @@ public class NetworkTests
 		EngineHost.Frame();
 		EngineHost.DeliverRpc(NetworkLevelLoader.Instance.networkView.viewID, "LoadLevelRPC", "Level 1", 1);
 		EngineHost.Frames(3);
-		Playable();
 	}
 
 	static NetMessage Sent(string name) { return EngineHost.NetSent.LastOrDefault(m => m.Name == name); }
@@ -186,7 +172,7 @@ public class NetworkTests
 
 	[Fact]
 	public void ServerSendsItsTimeAndClientsAverageTheLastOffsets() {
-		ServerLevel();
+		TestHost.Level(partner: true);
 		int before = EngineHost.NetSent.Count(m => m.Name == "SetServerTimeRPC");
 		EngineHost.Seconds(1f);
 		Assert.Equal(4, EngineHost.NetSent.Count(m => m.Name == "SetServerTimeRPC") - before);
@@ -227,7 +213,7 @@ public class NetworkTests
 		Assert.Equal(id, copy.viewID);
 		Assert.False(copy.isMine);
 
-		ServerLevel();
+		TestHost.Level(partner: true);
 		gem = new GameObject("Gem");
 		gem.AddComponent<NetworkView>();
 		spawner = new GameObject("Spawner").AddComponent<SpawnAction>();
@@ -240,7 +226,7 @@ public class NetworkTests
 
 	[Fact]
 	public void PartnerLeavingRemovesItsCharacterAndOpensTheMenuWhileTheLocalOneMovesOn() {
-		ServerLevel();
+		TestHost.Level(partner: true);
 		NetworkPlayer partner = EngineHost.Connections[0];
 		EngineHost.RemoteInstantiate(Scenes.CharacterPrefab(WhichCharacter.Sand), new Vector3(2, 0, 0), Quaternion.identity);
 		EngineHost.Frames(2);
@@ -286,7 +272,7 @@ public class NetworkTests
 
 	[Fact]
 	public void CharacterStateGoesToThePeerAndThePeersStateSnapsWhenFar() {
-		ServerLevel();
+		TestHost.Level(partner: true);
 		NetworkViewID sand = EngineHost.RemoteInstantiate(Scenes.CharacterPrefab(WhichCharacter.Sand), new Vector3(2, 0, 0), Quaternion.identity);
 		EngineHost.Seconds(0.2f);
 		NetworkViewID snow = CharacterLogic.SnowCharacter.networkView.viewID;

@@ -24,11 +24,18 @@ public static class TestHost
 		EngineHost.LoadScene("Test");
 	}
 
-	/// "Level 1" as the host program builds it; with both, P (a development build) spawns the other
-	/// character and both land. Returns the local character (Snow).
-	public static CharacterLogic Level(bool both = false) {
+	/// "Level 1" as the host program builds it (in the editor, or with a partner joined to our server first);
+	/// `before` runs before its first frame; with both, P (a development build) spawns the other character
+	/// and both land. Returns the local character (Snow).
+	public static CharacterLogic Level(bool both = false, bool editor = false, bool partner = false, System.Action before = null) {
 		Start();
+		EngineHost.IsEditor = editor;
+		if (partner) {
+			Network.InitializeServer(1, 25000, false);
+			EngineHost.PlayerJoins();
+		}
 		EngineHost.LoadScene(Scenes.Level);
+		if (before != null) before();
 		EngineHost.Frame();
 		if (both) {
 			Press(KeyCode.P);

@@ -326,18 +326,6 @@ public class TriggerTests
 		Assert.False(follower.CurrentState);
 	}
 
-	// "Level 1" as the network menu loads it, with the partner spawned (P).
-	static void StartLevel(bool partnerJoined = false) {
-		TestHost.Start();
-		if (partnerJoined) {
-			Network.InitializeServer(1, 25000, false);
-			EngineHost.PlayerJoins();
-		}
-		EngineHost.LoadScene(Scenes.Level);
-		EngineHost.Frames(2);
-		TestHost.Press(KeyCode.P);
-	}
-
 	static void Place(CharacterLogic character, float x) { character.transform.position = new Vector3(x, 0, 0); }
 	static bool Lit(string lamp) { return GameObject.Find(lamp + " Light") != null; }
 	static void Yell() {
@@ -348,7 +336,7 @@ public class TriggerTests
 
 	[Fact]
 	public void LevelLanternStartsAndStopsOnceThroughOneRpcEachToThePartner() {
-		StartLevel(true);
+		TestHost.Level(true, partner: true);
 		Place(CharacterLogic.SnowCharacter, Scenes.CallStoneX - 1);
 		Yell();
 		EngineHost.Seconds(6);
@@ -358,7 +346,7 @@ public class TriggerTests
 
 	[Fact]
 	public void LevelPathLampsLightInTurnAndTheFloatingPlatformRunsWhileSomeoneIsFarLeft() {
-		StartLevel();
+		TestHost.Level(true);
 		GameObject floating = GameObject.Find("Floating Platform");
 		Place(CharacterLogic.SnowCharacter, Scenes.PathSensorX);
 		Place(CharacterLogic.SandCharacter, Scenes.FarLeftX - 4);
@@ -380,7 +368,7 @@ public class TriggerTests
 
 	[Fact]
 	public void LevelCallStoneLightsTheLanternAfterItsDelayForItsDurationAndTheMeetingLampShowsWhenClose() {
-		StartLevel();
+		TestHost.Level(true);
 		CharacterLogic snow = CharacterLogic.SnowCharacter, sand = CharacterLogic.SandCharacter;
 		Place(snow, Scenes.CallStoneX - 3);
 		Place(sand, Scenes.CallStoneX - 4.5f);
