@@ -1,4 +1,4 @@
-// The level's scripting a player meets (J28-J30): lamps lighting the way to the platform, a call
+// The level's scripting a player meets: lamps lighting the way to the platform, a call
 // stone and its lantern, a floating platform that runs while someone is at the far left, and a
 // light that shows when the two characters meet.
 using System.Collections.Generic;

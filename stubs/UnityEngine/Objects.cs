@@ -1,6 +1,6 @@
 // Stand-in for the engine's object model (UnityEngine): Object, GameObject, Component, Behaviour,
 // MonoBehaviour, Transform, coroutines and the attributes. Not the real engine: it keeps the rules
-// the game's scripts rely on (see shared/ENGINE.md).
+// the game's scripts rely on.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
-// Stand-in for the engine's WWW (UnityEngine): web requests. See shared/ENGINE.md for the setting
-// that sends every request to the stand-in web server on this machine.
+// Stand-in for the engine's WWW (UnityEngine): web requests.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

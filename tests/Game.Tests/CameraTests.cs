@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// Cameras, split screen, per-camera lights, gestures and the drawing plane (J21-J27).
+/// Cameras, split screen, per-camera lights, gestures and the drawing plane.
 public class CameraTests
 {
 	// Records whether the lamp was on while this camera rendered.

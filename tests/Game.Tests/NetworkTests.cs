@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// Network play (J10–J15) with the host playing the other machine.
+/// Network play with the host playing the other machine.
 public class NetworkTests
 {
 	const string GameType = "WAY 1.3";

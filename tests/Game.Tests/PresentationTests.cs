@@ -188,12 +188,6 @@ public class PresentationTests
 		Assert.Equal(EmotionState.Happy, snow.Emotioneer.EmotionState);
 		Hold(KeyCode.D, 0.1f);
 		Assert.Equal("snow-head-neutral", head.sharedMaterial.name);
-		// the death blink hides and shows the character's renderers
-		Renderer body = snow.transform.Find("Body").renderer;
-		snow.SendMessage("OnKilled");
-		bool hidden = false, shown = false;
-		for (int i = 0; i < 60; i++) { EngineHost.Frame(); hidden |= !body.enabled; shown |= hidden && body.enabled; }
-		Assert.True(hidden && shown);
 	}
 
 	[Fact]

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// Triggers and actions (J28-J30): the rules the level's scripting rests on, in small scenes built
+/// Triggers and actions: the rules the level's scripting rests on, in small scenes built
 /// as the host builds one (objects wake after the builder returns, in the order they were made).
 public class TriggerTests
 {
