@@ -71,7 +71,7 @@ public static partial class Scenes
 
 		// A box to pull by either handle.
 		GameObject box = Box("Box", new Vector3(BoxX, 0.5f, 0), new Vector3(1, 1, 1));
-		box.AddComponent<Rigidbody>().mass = 2;
+		box.AddComponent<Rigidbody>();
 		SceneView(box.AddComponent<NetworkRigidbody>());
 		Pullable pullable = box.AddComponent<Pullable>();
 		PullHandle left = EngineHost.Child(box, "Handle Left", new Vector3(-0.5f, 0, 0)).AddComponent<PullHandle>();

@@ -21,14 +21,6 @@ public static class NetworkCommands
 		Program.Step(1);
 	}
 
-	[Command("unlist", "unlist NAME: that game goes off the master server")]
-	static void Unlist(string[] a) {
-		HostData game = EngineHost.ListedGames.FirstOrDefault(g => g.gameName == a[0] && g != EngineHost.OurListedGame);
-		if (game == null) Console.WriteLine("no game \"" + a[0] + "\" is listed");
-		else EngineHost.UnlistGame(game);
-		Program.Step(1);
-	}
-
 	[Command("join", "a player joins our server")]
 	static void Join(string[] a) {
 		NetworkPlayer? p = EngineHost.PlayerJoins();

@@ -131,9 +131,8 @@ namespace UnityEngine
 
 	public struct Keyframe
 	{
-		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+		public float time, value;
+		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	[Serializable]
@@ -146,7 +145,7 @@ namespace UnityEngine
 		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) {
 			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 		}
-		// Clamped at both ends, cubic Hermite between keys.
+		// Clamped at both ends, cubic Hermite between keys (flat tangents).
 		public float Evaluate(float time) {
 			if (keys == null || keys.Length == 0) return 0;
 			if (time <= keys[0].time) return keys[0].value;
@@ -154,9 +153,8 @@ namespace UnityEngine
 			int i = 0;
 			while (time > keys[i + 1].time) i++;
 			Keyframe a = keys[i], b = keys[i + 1];
-			float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
-			return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent
-				+ (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+			float t = (time - a.time) / (b.time - a.time), t2 = t * t, t3 = t2 * t;
+			return (2 * t3 - 3 * t2 + 1) * a.value + (-2 * t3 + 3 * t2) * b.value;
 		}
 	}
 

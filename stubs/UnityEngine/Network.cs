@@ -36,11 +36,9 @@ namespace UnityEngine
 
 	public struct NetworkMessageInfo
 	{
-		public NetworkPlayer sender { get; internal set; }
-		public double timestamp { get; internal set; }
 	}
 
-	public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
+	public enum RPCMode { Others = 1, All = 2 }
 	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
 	public enum NetworkConnectionError {
 		NoError = 0, CreateSocketOrThreadFailure = -2, ConnectionFailed = 15, AlreadyConnectedToAnotherServer = 16,
@@ -53,16 +51,13 @@ namespace UnityEngine
 		int _read;
 		internal BitStream(bool reading) { isReading = reading; }
 		public bool isReading { get; private set; }
-		public bool isWriting { get { return !isReading; } }
 		void Serialize<T>(ref T value) {
 			if (isReading) { if (_read < _values.Count) value = (T)Network.Convert(_values[_read++], typeof(T)); }
 			else _values.Add(value);
 		}
 		public void Serialize(ref bool value) { Serialize<bool>(ref value); }
-		public void Serialize(ref int value) { Serialize<int>(ref value); }
 		public void Serialize(ref float value) { Serialize<float>(ref value); }
 		public void Serialize(ref Vector3 value) { Serialize<Vector3>(ref value); }
-		public void Serialize(ref Quaternion value) { Serialize<Quaternion>(ref value); }
 	}
 
 	public sealed class HostData
@@ -106,8 +101,8 @@ namespace UnityEngine
 			Debug.LogError("RPC call failed because the function '" + name + "' does not exist in any script attached to '" + _gameObject.name + "'");
 		}
 		// Calls OnSerializeNetworkView on the object's scripts in order, writing or reading one stream.
-		internal void Serialize(BitStream stream, NetworkPlayer sender) {
-			var info = new NetworkMessageInfo { sender = sender, timestamp = Time.time };
+		internal void Serialize(BitStream stream) {
+			var info = new NetworkMessageInfo();
 			foreach (Component c in _gameObject._components.ToArray())
 				if (!c._destroyed && c._awoken) Engine.Call(c, "OnSerializeNetworkView", stream, info);
 		}
@@ -195,7 +190,7 @@ namespace UnityEngine
 				foreach (NetworkView v in Engine.LiveObjects().OfType<NetworkView>().ToList()) {
 					if (!v.isMine || v.gameObject.GetComponent<NetworkView>() != v) continue;
 					BitStream stream = new BitStream(false);
-					v.Serialize(stream, player);
+					v.Serialize(stream);
 					if (stream._values.Count > 0) Send(new NetMessage { Kind = "State", View = v.viewID, Args = stream._values.ToArray(), Group = v.group });
 				}
 			}
@@ -211,12 +206,8 @@ namespace UnityEngine
 		}
 
 		internal static void SendRpc(NetworkView view, string name, RPCMode mode, object[] args) {
-			bool buffered = mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered;
-			if (!(mode == RPCMode.Server && isServer))
-				Send(new NetMessage { Kind = "RPC", View = view.viewID, Name = name, Args = args, Mode = mode, Group = view.group }, buffered);
-			// Offline there is nobody else: All and Server run here.
-			bool local = mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && (isServer || !IsConnected));
-			if (local) view.Deliver(name, args);
+			Send(new NetMessage { Kind = "RPC", View = view.viewID, Name = name, Args = args, Mode = mode, Group = view.group });
+			if (mode == RPCMode.All) view.Deliver(name, args);
 		}
 
 		public static NetworkConnectionError InitializeServer(int connections, int listenPort, bool useNat) {
@@ -330,7 +321,6 @@ namespace UnityEngine
 		/// What a newly joining player would be sent first.
 		public static List<NetMessage> NetBuffered { get { return Network.Buffered; } }
 		public static HostData OurListedGame { get { return MasterServer.All().FirstOrDefault(g => g == MasterServer.Ours); } }
-		public static IEnumerable<HostData> ListedGames { get { return MasterServer.All(); } }
 		public static NetworkPlayer[] Connections { get { return Network.connections; } }
 
 		/// Another machine lists its game with the master server.
@@ -341,7 +331,6 @@ namespace UnityEngine
 			MasterServer.Games.Add(game);
 			return game;
 		}
-		public static void UnlistGame(HostData game) { MasterServer.Games.Remove(game); }
 
 		/// A player connects to this server: null when this is no server or it is full.
 		public static NetworkPlayer? PlayerJoins() {
@@ -393,13 +382,13 @@ namespace UnityEngine
 		}
 		/// The peer's state for one of its views, read by the view's OnSerializeNetworkView.
 		public static void DeliverState(NetworkViewID view, params object[] values) {
-			NetworkPlayer sender = Peer();
+			Peer();
 			Network.Enqueue(() => {
 				NetworkView v = NetworkView.Find(view);
 				if (v == null || v.isMine) return;
 				BitStream stream = new BitStream(true);
 				stream._values.AddRange(values);
-				v.Serialize(stream, sender);
+				v.Serialize(stream);
 			}, true);
 		}
 		/// The peer's Network.Instantiate: a copy whose views the peer owns. Returns the first view's id.
@@ -416,11 +405,6 @@ namespace UnityEngine
 						Group = group, Sender = sender, LevelPrefix = Network.levelPrefix });
 			}, true);
 			return ids.FirstOrDefault();
-		}
-		/// The peer's Network.Destroy of a view's object.
-		public static void RemoteDestroy(NetworkViewID view) {
-			Peer();
-			Network.Enqueue(() => { NetworkView v = NetworkView.Find(view); if (v != null) Object.Destroy(v.gameObject); }, true);
 		}
 	}
 }

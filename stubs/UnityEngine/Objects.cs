@@ -73,7 +73,6 @@ namespace UnityEngine
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public NetworkView networkView { get { return GetComponent<NetworkView>(); } }
-		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
 		public T GetComponent<T>() where T : Component { return _gameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() where T : Component { return _gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return _gameObject.GetComponentInChildren<T>(); }
@@ -112,7 +111,6 @@ namespace UnityEngine
 		public bool isStatic { get; set; }
 		public int layer { get; set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
 		internal GameObject(string name, bool asset) {
 			_name = name;
@@ -202,7 +200,6 @@ namespace UnityEngine
 		[NonSerialized] internal List<Transform> _children = new List<Transform>();
 
 		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value.Normalized; } }
 		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
 		public Vector3 position {
 			get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
@@ -217,9 +214,6 @@ namespace UnityEngine
 		public Vector3 lossyScale {
 			get { Vector3 s = _localScale; if (_parent != null) s.Scale(_parent.lossyScale); return s; }
 		}
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Transform parent {
 			get { return _parent; }
 			set {

@@ -27,7 +27,7 @@ namespace UnityEngine
 				tmin = Math.Max(tmin, Math.Min(t1, t2)); tmax = Math.Min(tmax, Math.Max(t1, t2));
 				if (tmin > tmax) return false;
 			}
-			hitInfo = new RaycastHit { point = ray.GetPoint(tmin), distance = tmin, collider = this };
+			hitInfo = new RaycastHit { point = ray.GetPoint(tmin) };
 			return true;
 		}
 	}
@@ -49,14 +49,12 @@ namespace UnityEngine
 		public float height { get; set; } = 2;
 		public float radius { get; set; } = 0.5f;
 		public Vector3 center { get; set; }
-		public Vector3 velocity { get; internal set; }
 		public bool isGrounded { get; internal set; }
 		public override Bounds bounds { get { return new Bounds(transform.position + center, new Vector3(radius * 2, height, radius * 2)); } }
 		// Moves axis by axis (y, x, z), stopping at the first solid collider on the way; each one
 		// stopped at gets OnControllerColliderHit sent to this object.
 		public CollisionFlags Move(Vector3 motion) {
 			CollisionFlags flags = CollisionFlags.None;
-			Vector3 start = transform.position;
 			var hits = new List<ControllerColliderHit>();
 			List<Collider> solids = Physics.SolidsFor(this);
 			foreach (int axis in new[] { 1, 0, 2 }) {
@@ -72,7 +70,6 @@ namespace UnityEngine
 				hits.Add(new ControllerColliderHit { collider = hit, point = point, normal = normal, moveDirection = motion.normalized });
 			}
 			isGrounded = (flags & CollisionFlags.Below) != 0;
-			velocity = Time.deltaTime > 0 ? (transform.position - start) / Time.deltaTime : Vector3.zero;
 			foreach (ControllerColliderHit h in hits) Engine.Send(_gameObject, "OnControllerColliderHit", new object[] { h });
 			return flags;
 		}
@@ -83,29 +80,19 @@ namespace UnityEngine
 	public sealed class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
-		public float mass { get; set; } = 1;
 		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
 		[NonSerialized] internal Vector3 _acceleration;
 		[NonSerialized] internal Vector3? _moveTo;
-		public void AddForce(Vector3 force, ForceMode mode) {
-			switch (mode) {
-				case ForceMode.Force: _acceleration += force / mass; break;
-				case ForceMode.Acceleration: _acceleration += force; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				case ForceMode.VelocityChange: velocity += force; break;
-			}
-		}
+		public void AddForce(Vector3 force, ForceMode mode) { _acceleration += force; }
 		// Taken at the next fixed step.
 		public void MovePosition(Vector3 position) { _moveTo = position; }
 	}
 
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Acceleration = 5 }
 
 	public class Collision
 	{
 		public GameObject gameObject { get; internal set; }
-		public Collider collider { get; internal set; }
 	}
 
 	public class ControllerColliderHit
@@ -176,7 +163,6 @@ namespace UnityEngine
 		internal static void Step(float dt) {
 			foreach (Rigidbody r in Engine.LiveObjects().OfType<Rigidbody>().ToList()) {
 				if (r._moveTo.HasValue) { r.transform.position = r._moveTo.Value; r._moveTo = null; }
-				if (r.isKinematic) { r._acceleration = Vector3.zero; continue; }
 				Vector3 v = r.velocity + ((r.useGravity ? gravity : Vector3.zero) + r._acceleration) * dt;
 				r._acceleration = Vector3.zero;
 				Collider own = r._gameObject.GetComponent<Collider>();
@@ -228,8 +214,8 @@ namespace UnityEngine
 				Engine.Send(a._gameObject, "OnTrigger" + what, new object[] { b });
 				if (b.IsLive) Engine.Send(b._gameObject, "OnTrigger" + what, new object[] { a });
 			} else {
-				Engine.Send(a._gameObject, "OnCollision" + what, new object[] { new Collision { gameObject = b._gameObject, collider = b } });
-				if (b.IsLive) Engine.Send(b._gameObject, "OnCollision" + what, new object[] { new Collision { gameObject = a._gameObject, collider = a } });
+				Engine.Send(a._gameObject, "OnCollision" + what, new object[] { new Collision { gameObject = b._gameObject } });
+				if (b.IsLive) Engine.Send(b._gameObject, "OnCollision" + what, new object[] { new Collision { gameObject = a._gameObject } });
 			}
 		}
 	}

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 
 		public static Camera main { get { return Engine.LiveObjects().OfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); } }
-		public static Camera current { get; private set; }
 		public static Camera[] allCameras { get { return Engine.LiveObjects().OfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
 		public Rect pixelRect { get { Rect r = rect; return new Rect(r.x * Screen.width, r.y * Screen.height, r.width * Screen.width, r.height * Screen.height); } }
@@ -45,20 +44,18 @@ namespace UnityEngine
 			return new Ray(near, near - transform.position);
 		}
 
-		internal static void ResetState() { EngineHost.Gizmos.Clear(); current = null; QualitySettings._level = 3; }
+		internal static void ResetState() { EngineHost.Gizmos.Clear(); QualitySettings._level = 3; }
 
 		// Each enabled camera in depth order: OnPreRender, OnRenderImage on its enabled image effects, OnPostRender.
 		internal static void RenderPass() {
 			foreach (Camera cam in allCameras.OrderBy(c => c.depth)) {
 				if (!cam.enabled || cam._destroyed) continue;
-				current = cam;
 				Behaviour[] scripts = cam._gameObject._components.OfType<MonoBehaviour>().ToArray();
 				foreach (Behaviour b in scripts) if (b.enabled) Engine.Call(b, "OnPreRender");
 				RenderTexture src = new RenderTexture(), dst = new RenderTexture();
 				foreach (Behaviour b in scripts) if (b.enabled) Engine.Call(b, "OnRenderImage", src, dst);
 				foreach (Behaviour b in scripts) if (b.enabled) Engine.Call(b, "OnPostRender");
 			}
-			current = null;
 		}
 	}
 
@@ -78,7 +75,6 @@ namespace UnityEngine
 			}
 			set { _shared = value; _instance = null; }
 		}
-		public Material[] materials { get { return material == null ? new Material[0] : new[] { material }; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -151,7 +147,6 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public bool loop { get; set; }
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 
 	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
@@ -161,7 +156,6 @@ namespace UnityEngine
 	public sealed class Light : Behaviour
 	{
 		public float intensity { get; set; } = 1;
-		public Color color { get; set; } = Color.white;
 		public LightShadows shadows { get; set; }
 	}
 
@@ -200,7 +194,6 @@ namespace UnityEngine
 		public static void DrawLine(Vector3 from, Vector3 to) { Add("line", from, matrix.MultiplyPoint(to)); }
 		public static void DrawRay(Vector3 from, Vector3 direction) { Add("ray", from, direction); }
 		public static void DrawSphere(Vector3 center, float radius) { Add("sphere", center, new Vector3(radius, radius, radius)); }
-		public static void DrawWireSphere(Vector3 center, float radius) { Add("wiresphere", center, new Vector3(radius, radius, radius)); }
 		public static void DrawCube(Vector3 center, Vector3 size) { Add("cube", center, size); }
 		public static void DrawWireCube(Vector3 center, Vector3 size) { Add("wirecube", center, size); }
 		public static void DrawIcon(Vector3 center, string name) { Add("icon:" + name, center, Vector3.zero); }
