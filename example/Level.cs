@@ -111,7 +111,7 @@ public static partial class Scenes
 	static partial void AddLevelPresentation();   // LevelPresentation.cs: sounds, looks, lights, helpers
 
 	static T SceneView<T>(T component) where T : Component {
-		NetworkView view = component.GetComponent<NetworkView>() ?? component.gameObject.AddComponent<NetworkView>();
+		if (component.GetComponent<NetworkView>() == null) component.gameObject.AddComponent<NetworkView>();
 		return component;
 	}
 
@@ -272,11 +272,10 @@ public static partial class Scenes
 		return p;
 	}
 
-	// Until the network menu draws its buttons, this is the way into the level for trying it.
 	[Command("level", "load \"Level 1\" directly (as the network menu's Start and G would)")]
 	static void LoadLevelCommand(string[] a) { Application.LoadLevel(Level); Program.Step(1); }
 
-	/// Where each character stands (for the host program's screen).
+	/// Where each character stands, then the cameras (for the host program's screen).
 	public static IEnumerable<string> Status() {
 		if (Application.loadedLevelName != Level) yield break;
 		foreach (WhichCharacter which in new[] { WhichCharacter.Snow, WhichCharacter.Sand }) {
@@ -290,5 +289,6 @@ public static partial class Scenes
 		}
 		GameObject box = GameObject.Find("Box");
 		if (box != null) yield return string.Format(CultureInfo.InvariantCulture, "  Box: at ({0:F2}, {1:F2})", box.transform.position.x, box.transform.position.y);
+		foreach (string line in CameraStatus()) yield return line;
 	}
 }

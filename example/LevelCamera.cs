@@ -163,9 +163,3 @@ public static partial class Scenes
 		if (painted > 0) yield return "  board: " + painted + " pixels painted";
 	}
 }
-
-/// Adds the cameras' lines to the host program's screen.
-public static class LevelCameraStatus
-{
-	public static IEnumerable<string> Status() { return Scenes.CameraStatus(); }
-}

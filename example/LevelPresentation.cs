@@ -23,11 +23,6 @@ public static partial class Scenes
 
 	static AnimationEvent Step(float time) { return new AnimationEvent { time = time, functionName = "PlayFootstepSound" }; }
 
-	static T Add<T>(GameObject go, Vector3 position) where T : Component {
-		go.transform.position = position;
-		return go.AddComponent<T>();
-	}
-
 	static partial void AddLevelPresentation() {
 		// Music fades in while the level runs.
 		GameObject music = new GameObject("Music");
@@ -136,7 +131,7 @@ public static partial class Scenes
 		lamp.transform.position = new Vector3(LampX, 4, -2);
 		lamp.AddComponent<Light>().intensity = 0.5f;
 		LightLogic lampLogic = lamp.AddComponent<LightLogic>();
-		PositionalLightIntensity lampGlow = Add<PositionalLightIntensity>(new GameObject("Lamp Glow"), new Vector3(LampX, 1, 0));
+		PositionalLightIntensity lampGlow = Place("Lamp Glow", new Vector3(LampX, 1, 0)).gameObject.AddComponent<PositionalLightIntensity>();
 		lampGlow.Lights = new[] { lampLogic };
 		lampGlow.InnerRadius = 1;
 		lampGlow.OuterRadius = 2.5f;
@@ -147,7 +142,7 @@ public static partial class Scenes
 		flare.Light = lampLogic;
 		flare.IntensityToAdd = 3;
 		flare.FadeUpTime = 0.5f;
-		CallTrigger call = Add<CallTrigger>(new GameObject("Lamp Call"), lampGlow.transform.position);
+		CallTrigger call = Place("Lamp Call", lampGlow.transform.position).gameObject.AddComponent<CallTrigger>();
 		call.BothCharacters = true;
 		call.Duration = 3;
 		call.Actions = new Action[] { flare };

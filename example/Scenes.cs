@@ -22,13 +22,6 @@ public static partial class Scenes
 		return new Texture(name) { width = width, height = height };
 	}
 
-	static GameObject MainCamera() {
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		return cam;
-	}
-
 	// Objects every screen keeps: the error reporter and the one network level loader.
 	static void Persistent() {
 		new GameObject("Error Reporter").AddComponent<ErrorReporter>();
@@ -46,7 +39,6 @@ public static partial class Scenes
 	}
 
 	public static void BuildSplashScreen() {
-		MainCamera();
 		Persistent();
 		ScreenElement title = Element("Title", new Rect(200, 150, 400, 200), 1f, 2f, Tex("Title", 400, 200));
 		ScreenElement way = Element("Way Logo", new Rect(250, 120, 300, 240), 1f, 0f, Tex("WayLogo1"), Tex("WayLogo2"), Tex("WayLogo3"));
@@ -63,7 +55,6 @@ public static partial class Scenes
 	}
 
 	public static void BuildAutomatchScreen() {
-		MainCamera();
 		AutomatchScreen screen = new GameObject("Automatch Screen").AddComponent<AutomatchScreen>();
 		screen.GameTypeName = GameTypeName;
 		screen.StartScene = Level;
@@ -79,7 +70,6 @@ public static partial class Scenes
 	}
 
 	public static void BuildNetworkMenu() {
-		MainCamera();
 		NetworkMenu menu = new GameObject("Network Menu").AddComponent<NetworkMenu>();
 		menu.GameTypeName = GameTypeName;
 		menu.GameName = "My Game";
@@ -88,7 +78,6 @@ public static partial class Scenes
 	}
 
 	public static void BuildVersionUpdateScreen() {
-		MainCamera();
 		VersionUpdateScreen screen = new GameObject("Version Update Screen").AddComponent<VersionUpdateScreen>();
 		screen.Background = Tex("UpdateBackground", 800, 600);
 		screen.MessageTextFormat = "A new version ({0}) is available.";
