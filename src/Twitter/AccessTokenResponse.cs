@@ -5,9 +5,28 @@ namespace Twitter
 {
     public class AccessTokenResponse
     {
-        public string Token { get; set; }
-        public string TokenSecret { get; set; }
-        public string UserId { get; set; }
-        public string ScreenName { get; set; }
+        public string Token
+        {
+            get;
+            set;
+        }
+
+        public string TokenSecret
+        {
+            get;
+            set;
+        }
+
+        public string UserId
+        {
+            get;
+            set;
+        }
+
+        public string ScreenName
+        {
+            get;
+            set;
+        }
     }
 }
