@@ -3,6 +3,7 @@
 // Sand's lantern, the fog and the parallax hills, the hush before the end, the screenshot camera
 // (key C) and the mouse tone. Blank placeholder art and sounds.
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -242,5 +243,25 @@ public static class PresentationStatus
 	static void DrawGizmos(string[] names) {
 		EngineHost.DrawGizmos(names.Select(n => GameObject.Find(n)).Where(g => g != null).ToArray());
 		foreach (string g in EngineHost.Gizmos) System.Console.WriteLine("  gizmo: " + g);
+	}
+
+	[Command("show", "show NAME: the named object and its children as a renderer shows them (material, renderer on, rotation, scale, volume)")]
+	static void Show(string[] name) {
+		GameObject go = GameObject.Find(string.Join(" ", name));
+		if (go == null) System.Console.WriteLine("no object named \"" + string.Join(" ", name) + "\"");
+		else Show(go.transform, "  ");
+	}
+
+	static void Show(Transform t, string indent) {
+		Renderer r = t.renderer;
+		Material m = r == null ? null : r.material;
+		Vector3 e = t.eulerAngles, s = t.localScale;
+		string line = indent + t.name + ":" + (m == null ? "" : string.Format(CultureInfo.InvariantCulture, " material {0} colour ({1:F2}, {2:F2}, {3:F2}) alpha {4:F2} texture {5},",
+				m.name, m.color.r, m.color.g, m.color.b, m.color.a, m.mainTexture == null ? "none" : m.mainTexture.name))
+			+ (r == null ? "" : " renderer " + (r.enabled && t.gameObject.active ? "on," : "off,"))
+			+ string.Format(CultureInfo.InvariantCulture, " rotation ({0:F0}, {1:F0}, {2:F0}) scale ({3:F2}, {4:F2}, {5:F2})", e.x, e.y, e.z, s.x, s.y, s.z)
+			+ (t.audio == null ? "" : ", volume " + t.audio.volume.ToString("F2", CultureInfo.InvariantCulture));
+		System.Console.WriteLine(line);
+		foreach (Transform child in t) Show(child, indent + "  ");
 	}
 }
