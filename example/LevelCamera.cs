@@ -1,7 +1,8 @@
 // The camera pieces of "Level 1" a player meets: a camera view over the platform, a sign that pans
 // (and zooms out) the cameras when a head looks at it, a head tilt that splits the screen, a lamp
 // only Snow's camera lights, a board to draw on with a bell that wipes it, and the vitruvian view
-// the cut scenes end in (Sand's also fades both cameras).
+// the cut scenes end in (Sand's also fades both cameras); a shaded hollow that darkens Snow's view,
+// Sand's magic camera, and a lookout where Snow points at the lamp.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -125,6 +126,38 @@ public static partial class Scenes
 		GameObject.Find("Snow Cut Scene").GetComponent<CutScene>().Actions = new Action[] { man };
 		GameObject.Find("Sand Cut Scene").GetComponent<CutScene>().Actions = heart.GetComponents<BaseAction>()
 			.Concat(new[] { new GameObject("Both Cameras Fade").AddComponent<CameraFadeAction>() }).ToArray();
+
+		// A shaded hollow between the lift and the spikes, its area drawn for the level designer:
+		// Snow's view goes dark while Snow is in it.
+		GameObject shade = new GameObject("Shade");
+		shade.transform.position = new Vector3(-11, 1.5f, 0);
+		shade.AddComponent<BoxCollider>().size = new Vector3(2, 3, 4);
+		shade.collider.isTrigger = true;
+		shade.AddComponent<DrawColliderGizmo>();
+		CollisionTrigger inShade = shade.AddComponent<CollisionTrigger>();
+		inShade.LayerMask = 1 << SnowLayer;
+		FadeEffectAction dark = GameObject.Find("Snow Camera").AddComponent<FadeEffectAction>();
+		dark.FadeColor = Color.black;
+		dark.enabled = false;	// unticked it still takes its trigger's calls; its Start would lift the opening fade at once
+		inShade.Actions = new Action[] { dark };
+
+		// Sand's magic camera over Sand's view: the lamp only Snow sees is off while it renders too.
+		GameObject magic = EngineHost.Child(GameObject.Find("Sand Camera"), "Sand Magic Camera", Vector3.zero);
+		magic.AddComponent<MagicCameraLogic>().WhichCharacterToTrack = WhichCharacter.Sand;
+		magic.camera.depth = 1;
+
+		// Passing under the lamp only Snow sees, Snow points up at it.
+		GameObject lookout = new GameObject("Lookout");
+		lookout.transform.position = new Vector3(4, 1.5f, 0);
+		lookout.AddComponent<BoxCollider>().size = new Vector3(2, 3, 4);
+		lookout.collider.isTrigger = true;
+		CollisionTrigger atLookout = lookout.AddComponent<CollisionTrigger>();
+		atLookout.LayerMask = 1 << SnowLayer;
+		PuppetAction point = lookout.AddComponent<PuppetAction>();
+		point.Character = WhichCharacter.Snow;
+		point.TargetType = PuppetAction.PuppetTargetType.Transform;
+		point.Transform = lamp.transform;
+		atLookout.Actions = new Action[] { point };
 	}
 
 	[Command("scroll", "scroll N: turn the mouse wheel (up > 0 zooms in, down < 0 zooms out)")]
