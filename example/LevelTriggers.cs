@@ -1,6 +1,8 @@
 // The level's scripting a player meets (J28-J30): lamps lighting the way to the platform, a call
-// stone and its lantern, a floating platform that runs while someone is at the far left, and a
-// light that shows when the two characters meet.
+// stone and its lantern, a floating platform that runs while someone is at the far left (lamps at
+// its keyframes), a circuit with a lamp and an owl that runs while both are there, the lift's
+// beacon, a call that lifts the shaded hollow's darkness, and a light that shows when the two
+// characters meet.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -46,7 +48,50 @@ public static partial class Scenes
 		platform.NextKeyFrame = top.AddComponent<KeyframedObject>();
 		platform.NextKeyFrame.IsKeyframe = true;
 		platform.NextKeyFrame.TimeToNext = 2;
-		snowLeft.Actions = sandLeft.Actions = new Action[] { platform };
+		// With both at the far left at once (And), the far-left circuit runs: its lamp lights and the
+		// owl is woken (enabled), to call at random times.
+		BaseTrigger circuit = new GameObject("Far Left Circuit").AddComponent<BaseTrigger>();
+		TriggerAction bothLeft = new GameObject("Both Far Left").AddComponent<TriggerAction>();
+		bothLeft.LogicalCombine = BaseAction.LogicalCombineMode.And;
+		bothLeft.TriggersToControl = new[] { circuit };
+		snowLeft.Actions = sandLeft.Actions = new Action[] { platform, bothLeft };
+		GameObject owl = new GameObject("Owl");
+		owl.transform.position = new Vector3(-11, 5, 0);
+		AudioEventAction hoot = owl.AddComponent<AudioEventAction>();
+		hoot.AudioSource = owl.AddComponent<AudioSource>();
+		hoot.SoundEffect = new RandomSoundEffect { Clips = new[] { new AudioClip("owl hoot", 0.5f) } };
+		RandomIntervalTrigger owlCalls = owl.AddComponent<RandomIntervalTrigger>();
+		owlCalls.Actions = new Action[] { hoot };
+		EnableAction wake = owl.AddComponent<EnableAction>();
+		wake.TargetComponent = owlCalls;
+		circuit.Actions = new Action[] { TriggerLamp("Far Left Lamp", new Vector3(-12, 4, 0)), wake };
+		// A lamp at each of its keyframes lights once the platform has passed it.
+		platform.gameObject.AddComponent<KeyframeTrigger>().KeyframeActions = new Action[] {
+			TriggerLamp("Floating Foot Lamp", new Vector3(FloatingPlatformX + 2, 1, 0)), TriggerLamp("Floating Top Lamp", new Vector3(FloatingPlatformX + 2, 4, 0)) };
+
+		// The lift's beacon beeps while the lift is called up: a watch on the lift's state runs a looping sequence.
+		MovingObject lift = GameObject.Find("Lift").GetComponent<MovingObject>();
+		GameObject beacon = new GameObject("Lift Beacon");
+		beacon.transform.position = new Vector3(LiftX, 4, 0);
+		AudioEventAction beep = beacon.AddComponent<AudioEventAction>();
+		beep.AudioSource = beacon.AddComponent<AudioSource>();
+		beep.SoundEffect = new RandomSoundEffect { Clips = new[] { new AudioClip("beacon beep", 0.2f) } };
+		SequenceStateAction beeping = beacon.AddComponent<SequenceStateAction>();
+		SequenceTrigger beeps = beacon.GetComponent<SequenceTrigger>();
+		beeps.Loop = true;
+		// Step 0, entered as the level starts, is the quiet one.
+		beeps.Sequence = new[] { new Action[0], new Action[] { beep } }.Select(step => new SequenceTrigger.SequencedAction { Actions = step, TimeToNext = 0.5f }).ToArray();
+		StateWatchTrigger liftWatch = beacon.AddComponent<StateWatchTrigger>();
+		liftWatch.StateToWatch = lift;
+		liftWatch.Actions = new Action[] { beeping };
+
+		// A call in the shaded hollow resets its darkness: Snow's view clears while Snow is still in it.
+		CallTrigger shadeCall = new GameObject("Shade Call").AddComponent<CallTrigger>();
+		shadeCall.transform.position = GameObject.Find("Shade").transform.position;
+		shadeCall.Character = WhichCharacter.Snow;
+		ResetAction lighten = shadeCall.gameObject.AddComponent<ResetAction>();
+		lighten.ActionsToReset = new Action[] { GameObject.Find("Snow Camera").GetComponent<FadeEffectAction>() };
+		shadeCall.Actions = new Action[] { lighten };
 
 		// A light between the two when they stand together.
 		CharacterProximityTrigger meeting = new GameObject("Meeting").AddComponent<CharacterProximityTrigger>();
