@@ -13,12 +13,6 @@ public class CameraTests
 		void OnPreRender() { OnWhileRendering = Lamp.enabled; }
 	}
 
-	static LampProbe MagicCamera(WhichCharacter which, Light lamp) {
-		GameObject go = new GameObject(which + " Camera");
-		go.AddComponent<MagicCameraLogic>().WhichCharacterToTrack = which;
-		return Probe(go, lamp);
-	}
-
 	static LampProbe Probe(GameObject camera, Light lamp) {
 		LampProbe probe = camera.AddComponent<LampProbe>();
 		probe.Lamp = lamp;
@@ -27,14 +21,9 @@ public class CameraTests
 
 	[Fact]
 	public void LightsOffForACharacterAreOffOnlyWhileItsCameraRendersAndLightingFollowsQuality() {
-		LampProbe sand = null, snow = null;
-		Light lamp = null;
-		TestHost.Scene(() => {
-			lamp = new GameObject("Lamp").AddComponent<PerCameraLight>().light;
-			lamp.GetComponent<PerCameraLight>().EnabledForSand = false;
-			sand = MagicCamera(WhichCharacter.Sand, lamp);
-			snow = MagicCamera(WhichCharacter.Snow, lamp);
-		});
+		TestHost.Level();
+		Light lamp = GameObject.Find("Snow Lamp").light;
+		LampProbe sand = Probe(GameObject.Find("Sand Magic Camera"), lamp), snow = Probe(CameraLogic.SnowCamera.gameObject, lamp);
 		QualitySettings.SetQualityLevel(5);
 		EngineHost.Frame();
 		Assert.False(sand.OnWhileRendering);
@@ -441,19 +430,16 @@ public class CameraTests
 	}
 
 	[Fact]
-	public void FadeEffectActionCoversTheViewWhileOnAndUncoversItWhenOff() {
-		TestHost.Start(false);
-		GameObject cam = new GameObject("Fade Camera");
-		cam.AddComponent<Camera>();
-		FadeEffectAction fade = cam.AddComponent<FadeEffectAction>();
-		CCFadeEffect effect = cam.GetComponent<CCFadeEffect>();
-		EngineHost.Seconds(1.1f);	// starts off: the view uncovers from full
-		Assert.Equal(0f, effect.CurAlpha);
-		fade.OnGameTriggerEnter(null);
+	public void TheShadeCoversSnowsViewWhileSnowIsInItAndUncoversItWhenLeft() {
+		CharacterLogic snow = TestHost.Level(true);
+		CCFadeEffect effect = CameraLogic.SnowCamera.GetComponent<CCFadeEffect>();
+		EngineHost.Seconds(1);
+		Assert.Equal(0f, effect.CurAlpha);	// the opening fade is over
+		snow.transform.position = new Vector3(-11, 0, 0);
 		EngineHost.Seconds(0.5f);
 		Assert.InRange(effect.CurAlpha, 0.4f, 0.6f);
-		fade.OnGameTriggerExit(null);
-		EngineHost.Frame();
+		snow.transform.position = Vector3.zero;
+		EngineHost.Frames(2);
 		Assert.True(effect.CurAlpha > 0.9f);
 		EngineHost.Seconds(1.1f);
 		Assert.Equal(0f, effect.CurAlpha);
