@@ -138,7 +138,7 @@ public static partial class Scenes
 		inShade.LayerMask = 1 << SnowLayer;
 		FadeEffectAction dark = GameObject.Find("Snow Camera").AddComponent<FadeEffectAction>();
 		dark.FadeColor = Color.black;
-		dark.enabled = false;	// unticked it still takes its trigger's calls; its Start would lift the opening fade at once
+		dark.enabled = false;	// unticked: its Start would lift the level's opening fade at once; its trigger still calls it
 		inShade.Actions = new Action[] { dark };
 
 		// Sand's magic camera over Sand's view: the lamp only Snow sees is off while it renders too.

@@ -48,6 +48,7 @@ public static partial class Scenes
 		platform.NextKeyFrame = top.AddComponent<KeyframedObject>();
 		platform.NextKeyFrame.IsKeyframe = true;
 		platform.NextKeyFrame.TimeToNext = 2;
+
 		// With both at the far left at once (And), the far-left circuit runs: its lamp lights and the
 		// owl is woken (enabled), to call at random times.
 		BaseTrigger circuit = new GameObject("Far Left Circuit").AddComponent<BaseTrigger>();
@@ -56,7 +57,7 @@ public static partial class Scenes
 		bothLeft.TriggersToControl = new[] { circuit };
 		snowLeft.Actions = sandLeft.Actions = new Action[] { platform, bothLeft };
 		GameObject owl = new GameObject("Owl");
-		owl.transform.position = new Vector3(-11, 5, 0);
+		owl.transform.position = new Vector3(FarLeftX, 5, 0);
 		AudioEventAction hoot = owl.AddComponent<AudioEventAction>();
 		hoot.AudioSource = owl.AddComponent<AudioSource>();
 		hoot.SoundEffect = new RandomSoundEffect { Clips = new[] { new AudioClip("owl hoot", 0.5f) } };
@@ -64,8 +65,8 @@ public static partial class Scenes
 		owlCalls.Actions = new Action[] { hoot };
 		EnableAction wake = owl.AddComponent<EnableAction>();
 		wake.TargetComponent = owlCalls;
-		circuit.Actions = new Action[] { TriggerLamp("Far Left Lamp", new Vector3(-12, 4, 0)), wake };
-		// A lamp at each of its keyframes lights once the platform has passed it.
+		circuit.Actions = new Action[] { TriggerLamp("Far Left Lamp", new Vector3(FarLeftX, 4, 0)), wake };
+		// A lamp at each of the floating platform's keyframes lights once the platform has passed it.
 		platform.gameObject.AddComponent<KeyframeTrigger>().KeyframeActions = new Action[] {
 			TriggerLamp("Floating Foot Lamp", new Vector3(FloatingPlatformX + 2, 1, 0)), TriggerLamp("Floating Top Lamp", new Vector3(FloatingPlatformX + 2, 4, 0)) };
 
