@@ -133,7 +133,8 @@ public static partial class Scenes
 	}
 
 	static void CutSceneFor(WhichCharacter which, int layer) {
-		GameObject go = Box(which + " Cut Scene", new Vector3(CutSceneX, 1.5f, 0), new Vector3(2, 3, 4));
+		// From CutSceneX - 1 to the right wall: a character whose input it takes can't slide out of it.
+		GameObject go = Box(which + " Cut Scene", new Vector3(CutSceneX + 2.5f, 1.5f, 0), new Vector3(7, 3, 4));
 		go.collider.isTrigger = true;
 		CutScene cut = go.AddComponent<CutScene>();
 		cut.WhoseCut = which;
@@ -248,6 +249,9 @@ public static partial class Scenes
 			Transform end = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Arm End", new Vector3(0.8f * side, 0.7f, 0)).transform;
 			AimControlMover arm = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Arm Control", elbow.localPosition).AddComponent<AimControlMover>();
 			AimControlMover elbowControl = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Elbow Control", end.localPosition).AddComponent<AimControlMover>();
+			// the rest pose the controls go back to when the mouse lets go
+			arm.TransformToFollow = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Arm Rest", elbow.localPosition).transform;
+			elbowControl.TransformToFollow = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Elbow Rest", end.localPosition).transform;
 			order.Add(arm.gameObject); order.Add(elbowControl.gameObject);
 			if (side < 0) { p.LeftArmControl = arm; p.LeftElbowControl = elbowControl; p.LeftArmJoint = joint; p.LeftElbowJoint = elbow; p.LeftArmEnd = end; }
 			else { p.RightArmControl = arm; p.RightElbowControl = elbowControl; p.RightArmJoint = joint; p.RightElbowJoint = elbow; p.RightArmEnd = end; }

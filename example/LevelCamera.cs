@@ -9,7 +9,7 @@ using UnityEngine;
 
 public static partial class Scenes
 {
-	public static readonly Vector3 BoardPos = new Vector3(-4, 2, 1), BellPos = new Vector3(-1.2f, 2.2f, 0), SignPos = new Vector3(1, 5, 0);
+	public static readonly Vector3 BoardPos = new Vector3(-4, 2, 1), BellPos = new Vector3(-1.2f, 2.2f, 0), SignPos = new Vector3(-4, 5, 0);
 	static readonly WhichCharacter[] Both = { WhichCharacter.Snow, WhichCharacter.Sand };
 
 	static Transform Place(string name, Vector3 position) {
@@ -76,6 +76,8 @@ public static partial class Scenes
 		PerCameraLight lamp = Place("Snow Lamp", new Vector3(SandSpawnX, 4, -1)).gameObject.AddComponent<PerCameraLight>();
 		lamp.EnabledForSand = false;
 
+		// Up to the left, well aside of straight up from the heads, where the look a press on the head
+		// starts points first: so only a look toward the sign starts its actions.
 		HeadLookTrigger sign = Place("Sign", SignPos).gameObject.AddComponent<HeadLookTrigger>();
 		sign.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material("Sign");
 		sign.BothCharacters = true;

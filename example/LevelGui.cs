@@ -36,8 +36,8 @@ public static partial class Scenes
 		cursor.PullCursor = Tex("PullCursor", 32, 32);
 		cursor.PaintCursor = Tex("PaintCursor", 32, 32);
 
-		// Standing on the raised platform makes the zoom button blink.
-		GameObject.Find("Platform").AddComponent<ZoomBlink>();
+		// Standing on the lift makes the zoom button blink.
+		GameObject.Find("Lift").AddComponent<ZoomBlink>();
 
 		LoadingIcon icon = new GameObject("Loading Icon").AddComponent<LoadingIcon>();
 		icon.Icon = new Texture2D(64, 64) { name = "LoadingIcon" };

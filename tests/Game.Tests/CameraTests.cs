@@ -160,7 +160,6 @@ public class CameraTests
 	[Fact]
 	public void TheMousePointsAnArmThroughItsJointsMirrorsItAndTurnsTheHead() {
 		Puppeteer p = StartLevel().Puppeteer;
-		GameObject.Find("Sign").active = false;	// a look just starting may pass its angle and pan the view
 		EngineHost.Scroll(1);
 		EngineHost.Seconds(1);
 		Vector3 point = MouseAt(new Vector3(1, 1.6f, 0));
@@ -184,7 +183,8 @@ public class CameraTests
 		Assert.Null(TestHost.Drawn("snowMirrorIcon"));
 		EngineHost.MouseButton(1, false);
 		EngineHost.MouseButton(0, false);
-		EngineHost.Frame();
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(0, Dist2D(p.RightArmEnd.position, p.transform.position + new Vector3(0.8f, 0.7f, 0)), 2);	// back at rest
 
 		// pressing on the head looks where the mouse goes; with Shift it tilts the head instead
 		MouseAt(p.HeadEnd.position);
@@ -325,12 +325,12 @@ public class CameraTests
 		look.PointOrLook = PuppetAction.PuppetMode.Look;
 		look.TargetType = PuppetAction.PuppetTargetType.Point;
 		look.CurrentState = true;
-		// the sign is 17.4 degrees right of straight up from the head; looks 25 and 35 degrees further
-		foreach (float angle in new[] { 42.4f, 52.4f }) {
-			look.Point = p.HeadEnd.position + Quaternion.AngleAxis(-angle, Vector3.forward) * Vector3.up * 3;
+		// the sign is 51.3 degrees left of straight up from the head; looks 25 and 35 degrees further
+		foreach (float angle in new[] { 76.3f, 86.3f }) {
+			look.Point = p.HeadEnd.position + Quaternion.AngleAxis(angle, Vector3.forward) * Vector3.up * 3;
 			EngineHost.Seconds(0.5f);
 			Assert.True(p.IsControllingHead);
-			Assert.Equal(angle < 45, sign.IsStarted);
+			Assert.Equal(angle < 80, sign.IsStarted);
 		}
 		look.CurrentState = false;
 		EngineHost.Frame();

@@ -159,7 +159,7 @@ public class GuiTests
 		Assert.Null(TestHost.Drawn("Happy"));
 		OpenMenu();
 
-		GameObject.Find("Ground").AddComponent<ZoomBlink>(); // the platform stood on
+		snow.SetPosition(new Vector3(Scenes.LiftX, 0.5f, 0)); // onto the lift, whose ZoomBlink makes the button blink
 		EngineHost.Seconds(1 - Time.time % 1 + 0.1f);
 		Assert.Equal("SnowZoom", TestHost.Drawn("Zoom").Style);
 		EngineHost.Seconds(0.5f);
