@@ -17,8 +17,8 @@ public static partial class Scenes
 
 	// The characters' layers: cut scenes and triggers can tell them apart by layer.
 	public const int SnowLayer = 8, SandLayer = 9;
-	// Where the level's pieces stand (x): spawn points, the box, the killer, the platforms, the cut scenes.
-	public const float SnowSpawnX = 0, SandSpawnX = 2, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CannonX = -26, CutSceneX = 24;
+	// Where the level's pieces stand (x): spawn points, the box, the killer, the platforms, the cannon, the exit, the cut scenes.
+	public const float SnowSpawnX = 0, SandSpawnX = 2, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CannonX = -26, ExitX = -29, CutSceneX = 24;
 
 	static readonly Dictionary<WhichCharacter, GameObject> _characterPrefabs = new Dictionary<WhichCharacter, GameObject>();
 
@@ -68,6 +68,9 @@ public static partial class Scenes
 		sensor.AddComponent<BoxCollider>().size = new Vector3(3, 1, 4);
 		sensor.collider.isTrigger = true;
 		sensor.AddComponent<CollisionTrigger>().Actions = new Action[] { mover };
+		// It clanks as a character steps on and off.
+		sensor.AddComponent<AudioSource>();
+		sensor.AddComponent<PlatformSound>().CollisionSoundEffect = new[] { new AudioClip("lift clank", 0.5f) };
 
 		// A box to pull by either handle.
 		GameObject box = Box("Box", new Vector3(BoxX, 0.5f, 0), new Vector3(1, 1, 1));
@@ -100,6 +103,16 @@ public static partial class Scenes
 		cannon.BulletSpeed = 6;
 		cannon.Direction = new Vector3(1, 0, 0);
 		cannon.PauseTime = 59;
+		// A switch under the cannon holds it while someone stands on it, and draws a character that comes near onto it.
+		GameObject cannonSwitch = Box("Cannon Switch", new Vector3(CannonX, 0.25f, 0), new Vector3(2, 0.5f, 4));
+		cannonSwitch.collider.isTrigger = true;
+		cannonSwitch.AddComponent<CollisionTrigger>().Actions = new Action[] { cannon };
+		cannonSwitch.AddComponent<CharacterAttractor>();
+
+		// The way out at the far left: either character walking into it ends the level for both.
+		GameObject exit = Box("Exit", new Vector3(ExitX, 1.5f, 0), new Vector3(1, 3, 4));
+		exit.collider.isTrigger = true;
+		exit.AddComponent<CollisionTrigger>().Actions = new Action[] { exit.AddComponent<NextSceneAction>() };
 
 		CutSceneFor(WhichCharacter.Snow, SnowLayer);
 		CutSceneFor(WhichCharacter.Sand, SandLayer);

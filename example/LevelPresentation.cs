@@ -1,7 +1,8 @@
 // The level's presentation, placed as a designer would: music, footsteps and yells, the torch and
 // what its light changes, a lamp that brightens as the characters come near and flares at a yell,
-// Sand's lantern, the fog and the parallax hills, the hush before the end, the screenshot camera
-// (key C) and the mouse tone. Blank placeholder art and sounds.
+// Sand's lantern, the fog and the parallax hills, the hush before the end, the lamps of the
+// passthrough platform and the box plate, the screenshot camera (key C) and the mouse tone. Blank
+// placeholder art and sounds.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -84,6 +85,7 @@ public static partial class Scenes
 		wheel.EndRotation = new Vector3(0, 0, 90);
 		wheel.Duration = 2;
 		GameObject moth = Shown("Moth", torch.transform.position + new Vector3(0, 1.5f, 0), "moth");
+		moth.AddComponent<NetworkView>();	// each copy gets the view id the server allocates
 		SpawnAction mothSpawn = SceneView(new GameObject("Moth Spawner").AddComponent<SpawnAction>());
 		mothSpawn.ObjectToSpawn = moth;
 		mothSpawn.Repeats = false;
@@ -95,6 +97,10 @@ public static partial class Scenes
 		point.Character = WhichCharacter.Snow;
 		point.Priority = -5;
 		MaxSpawnPriorityAction claim = checkpoint.AddComponent<MaxSpawnPriorityAction>();
+		MixpanelEventAction reached = checkpoint.AddComponent<MixpanelEventAction>();
+		reached.EventName = "checkpoint_torch";
+		reached.Character = WhichCharacter.Snow;
+		reached.SendCharacterProperty = reached.SetEventCheckpoint = true;
 
 		GameObject crackle = EngineHost.Child(torch, "Torch Crackle", Vector3.zero);
 		AudioSource crackleSource = crackle.AddComponent<AudioSource>();
@@ -116,6 +122,10 @@ public static partial class Scenes
 		podium.CharacterToReveal = WhichCharacter.Sand;
 		podium.SandTexture = Tex("podium sand");
 		podium.SnowTexture = Tex("podium snow");
+		podium.gameObject.AddComponent<BoxCollider>().size = new Vector3(1, 0.5f, 4);
+		podium.collider.isTrigger = true;
+		podium.gameObject.AddComponent<AudioSource>();
+		podium.gameObject.AddComponent<PodiumSound>().CollisionSoundEffect = new[] { Clip("podium step", 0.3f) };
 
 		GameObject area = Shown("Torch Area", new Vector3(TorchX, 1.5f, 0), "trigger area");
 		area.AddComponent<HideOnAwake>();
@@ -123,13 +133,14 @@ public static partial class Scenes
 		area.collider.isTrigger = true;
 		CollisionTrigger byTorch = area.AddComponent<CollisionTrigger>();
 		byTorch.LayerMask = (1 << SnowLayer) | (1 << SandLayer);
-		byTorch.Actions = new Action[] { torchAction, signColor, signFace, glow, wheel, mothSpawn, secret.GetComponent<VisibilityAction>(), claim,
+		byTorch.Actions = new Action[] { torchAction, signColor, signFace, glow, wheel, mothSpawn, secret.GetComponent<VisibilityAction>(), claim, reached,
 			crackling, whoosh, muralFade, podium, fog };
 
 		// A lantern Sand carries.
 		AttachToCharacter lantern = Shown("Lantern", Vector3.zero, "lantern").AddComponent<AttachToCharacter>();
 		lantern.ParentCharacter = WhichCharacter.Sand;
 		lantern.LocalPosition = new Vector3(0.5f, 1.2f, 0);
+		lantern.gameObject.AddComponent<NetworkOwner>().DesiredOwner = WhichCharacter.Sand;	// its view goes to whoever plays Sand
 
 		// A lamp whose light grows as a character comes near it.
 		GameObject lamp = new GameObject("Lamp");
@@ -175,6 +186,15 @@ public static partial class Scenes
 			freeze.Mode = StateChangeAction.StateChangeMode.HoldInverse;
 			cut.Actions = cut.Actions.Concat(new Action[] { freeze }).ToArray();
 		}
+
+		// A lamp over the passthrough platform lit while someone stands on it, and one at the raised
+		// platform's foot lit while the box rests on the plate there (the characters don't count).
+		GameObject.Find("Passthrough Platform").GetComponent<PlatformPassthrough>().Actions = new Action[] { TriggerLamp("Passthrough Lamp", new Vector3(PassthroughX, 5, 0)) };
+		GameObject plate = Box("Box Plate", new Vector3(PlatformX - 2.5f, 0.25f, 0), new Vector3(2, 0.5f, 4));
+		plate.collider.isTrigger = true;
+		CollisionTrigger boxOnPlate = plate.AddComponent<CollisionTrigger>();
+		boxOnPlate.SpecificObjectsOnly = new[] { GameObject.Find("Box") };
+		boxOnPlate.Actions = new Action[] { TriggerLamp("Box Plate Lamp", new Vector3(PlatformX - 2.5f, 1, 0)) };
 
 		// Footsteps on the ground, and the characters' clips step twice a cycle.
 		GameObject.Find("Ground").AddComponent<FootstepSound>().Sound = new RandomSoundEffect { Clips = new[] { Clip("step grass 1", 0.2f), Clip("step grass 2", 0.2f) } };
