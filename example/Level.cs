@@ -17,8 +17,8 @@ public static partial class Scenes
 
 	// The characters' layers: cut scenes and triggers can tell them apart by layer.
 	public const int SnowLayer = 8, SandLayer = 9;
-	// Where the level's pieces stand (x): spawn points, the box, the killer, the platforms, the cut scenes.
-	public const float SnowSpawnX = 0, SandSpawnX = 2, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CannonX = -26, CutSceneX = 24;
+	// Where the level's pieces stand (x): spawn points, the box, the killer, the platforms, the cannon, the exit, the cut scenes.
+	public const float SnowSpawnX = 0, SandSpawnX = 2, BoxX = 6, KillerX = -8, PlatformX = 12, PassthroughX = 16, LiftX = -14, CannonX = -26, ExitX = -29, CutSceneX = 24;
 
 	static readonly Dictionary<WhichCharacter, GameObject> _characterPrefabs = new Dictionary<WhichCharacter, GameObject>();
 
@@ -68,6 +68,9 @@ public static partial class Scenes
 		sensor.AddComponent<BoxCollider>().size = new Vector3(3, 1, 4);
 		sensor.collider.isTrigger = true;
 		sensor.AddComponent<CollisionTrigger>().Actions = new Action[] { mover };
+		// It clanks as a character steps on and off.
+		sensor.AddComponent<AudioSource>();
+		sensor.AddComponent<PlatformSound>().CollisionSoundEffect = new[] { new AudioClip("lift clank", 0.5f) };
 
 		// A box to pull by either handle.
 		GameObject box = Box("Box", new Vector3(BoxX, 0.5f, 0), new Vector3(1, 1, 1));
@@ -100,6 +103,16 @@ public static partial class Scenes
 		cannon.BulletSpeed = 6;
 		cannon.Direction = new Vector3(1, 0, 0);
 		cannon.PauseTime = 59;
+		// A switch under the cannon holds it while someone stands on it, and draws a character that comes near onto it.
+		GameObject cannonSwitch = Box("Cannon Switch", new Vector3(CannonX, 0.25f, 0), new Vector3(2, 0.5f, 4));
+		cannonSwitch.collider.isTrigger = true;
+		cannonSwitch.AddComponent<CollisionTrigger>().Actions = new Action[] { cannon };
+		cannonSwitch.AddComponent<CharacterAttractor>();
+
+		// The way out at the far left: either character walking into it ends the level for both.
+		GameObject exit = Box("Exit", new Vector3(ExitX, 1.5f, 0), new Vector3(1, 3, 4));
+		exit.collider.isTrigger = true;
+		exit.AddComponent<CollisionTrigger>().Actions = new Action[] { exit.AddComponent<NextSceneAction>() };
 
 		CutSceneFor(WhichCharacter.Snow, SnowLayer);
 		CutSceneFor(WhichCharacter.Sand, SandLayer);
@@ -133,7 +146,8 @@ public static partial class Scenes
 	}
 
 	static void CutSceneFor(WhichCharacter which, int layer) {
-		GameObject go = Box(which + " Cut Scene", new Vector3(CutSceneX, 1.5f, 0), new Vector3(2, 3, 4));
+		// From CutSceneX - 1 to the right wall: a character whose input it takes can't slide out of it.
+		GameObject go = Box(which + " Cut Scene", new Vector3(CutSceneX + 2.5f, 1.5f, 0), new Vector3(7, 3, 4));
 		go.collider.isTrigger = true;
 		CutScene cut = go.AddComponent<CutScene>();
 		cut.WhoseCut = which;
@@ -248,6 +262,9 @@ public static partial class Scenes
 			Transform end = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Arm End", new Vector3(0.8f * side, 0.7f, 0)).transform;
 			AimControlMover arm = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Arm Control", elbow.localPosition).AddComponent<AimControlMover>();
 			AimControlMover elbowControl = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Elbow Control", end.localPosition).AddComponent<AimControlMover>();
+			// the rest pose the controls go back to when the mouse lets go
+			arm.TransformToFollow = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Arm Rest", elbow.localPosition).transform;
+			elbowControl.TransformToFollow = EngineHost.Child(root, (side < 0 ? "Left" : "Right") + " Elbow Rest", end.localPosition).transform;
 			order.Add(arm.gameObject); order.Add(elbowControl.gameObject);
 			if (side < 0) { p.LeftArmControl = arm; p.LeftElbowControl = elbowControl; p.LeftArmJoint = joint; p.LeftElbowJoint = elbow; p.LeftArmEnd = end; }
 			else { p.RightArmControl = arm; p.RightElbowControl = elbowControl; p.RightArmJoint = joint; p.RightElbowJoint = elbow; p.RightArmEnd = end; }
