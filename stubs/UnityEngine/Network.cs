@@ -264,7 +264,7 @@ namespace UnityEngine
 		internal static void EndSession() {
 			if (Joined != null) Joined.connectedPlayers--;
 			Joined = null;
-			isServer = isClient = false; player = new NetworkPlayer(0); connections = new NetworkPlayer[0];
+			isServer = isClient = false; connections = new NetworkPlayer[0];
 			Buffered.Clear(); _inbox.Clear(); MasterServer.Ours = null;
 		}
 

@@ -263,6 +263,9 @@ public class NetworkTests
 		Assert.Null(CharacterLogic.SnowCharacter);
 		Assert.NotNull(CharacterLogic.SandCharacter);
 		Assert.True(GameMenu.Current.ShowMenu);
+		EngineHost.Press(KeyCode.L);
+		EngineHost.Seconds(0.5f);
+		Assert.True(CharacterLogic.SandCharacter.transform.position.x > 2.5f);
 	}
 
 	[Fact]
