@@ -51,7 +51,7 @@ public class NetworkTests
 		Assert.NotNull(TestHost.Drawn("Started server.\nWaiting for client to connect."));
 
 		EngineHost.PlayerJoins();
-		EngineHost.Frames(2);
+		EngineHost.Frames(3);
 		Assert.Equal("Level 1", Application.loadedLevelName);
 		Assert.Equal(new object[] { "Level 1", 1 }, Sent("LoadLevelRPC").Args);
 		// the level closes the game: nobody else can join
@@ -172,6 +172,10 @@ public class NetworkTests
 		EngineHost.RemoteInstantiate(snow, Vector3.zero, Quaternion.identity);  // sent before the load: dropped
 		EngineHost.PeerLevelPrefix = 1;
 		NetworkViewID kept = EngineHost.RemoteInstantiate(snow, Vector3.one, Quaternion.identity); // held until loaded
+		EngineHost.Frame();
+		// the load lasts a frame: the old scene runs on with the queue paused
+		Assert.True(loader.IsLoadingLevel && !Network.isMessageQueueRunning);
+		Assert.Equal(Scenes.Splash, Application.loadedLevelName);
 		EngineHost.Frame();
 		Assert.True(loader.IsLoadingLevel == false && Network.isMessageQueueRunning);
 		Assert.Equal("Level 1", Application.loadedLevelName);
