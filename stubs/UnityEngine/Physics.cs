@@ -152,7 +152,7 @@ namespace UnityEngine
 		}
 		// How far a box can go along one axis before it meets a solid collider (the nearest one hit).
 		// A box whose bottom is already inside the top half of a collider below (one that rose into
-		// it) stands where it is.
+		// it) goes at least back onto its top, which stops it only when it was moving down.
 		internal static float Sweep(Bounds a, int axis, float d, List<Collider> solids, out Collider hit) {
 			hit = null;
 			foreach (Collider c in solids) {
@@ -164,9 +164,12 @@ namespace UnityEngine
 				if (d > 0 && bMin >= aMax - Skin) {
 					float allowed = Math.Max(0, bMin - aMax);
 					if (allowed < d) { d = allowed; hit = c; }
-				} else if (d < 0 && (bMax <= aMin + Skin || axis == 1 && aMin >= b.center.y && aMin < bMax)) {
-					float allowed = bMax <= aMin + Skin ? Math.Min(0, bMax - aMin) : 0;
+				} else if (d < 0 && bMax <= aMin + Skin) {
+					float allowed = Math.Min(0, bMax - aMin);
 					if (allowed > d) { d = allowed; hit = c; }
+				} else if (axis == 1 && aMin >= b.center.y && aMin < bMax && bMax - aMin > d) {
+					if (d < 0) hit = c;
+					d = bMax - aMin;
 				}
 			}
 			return d;

@@ -143,6 +143,13 @@ public class LevelTests
 		EngineHost.Seconds(3);
 		Assert.Equal(3.5f, Snow.transform.position.y, 1);
 		Assert.True(Snow.GetComponent<CharacterController>().isGrounded);
+		// walking on it while it rises she stays on its top
+		StartLevel();
+		Put(Snow, Scenes.LiftX + 1, 0.6f);
+		EngineHost.Seconds(0.5f);
+		Hold(0.5f, KeyCode.A);
+		EngineHost.Seconds(2);
+		Assert.Equal(3.5f, Snow.transform.position.y, 2);
 	}
 
 	[Fact]
