@@ -188,6 +188,11 @@ public class ScreenRectAction : StateChangeAction
 		_startSpliting = true;
 	}
 	
+	public override void StateOff() {
+		_remoteSplitFactor = 0;
+		_startMirrorRect = new Rect();
+	}
+	
 	//map screen points for mirror setup
 	private void setMirrorRect() {
 		if (MirrorUpLeft != null && MirrorDownRight != null && this.isLocalCamera()) {

@@ -405,6 +405,12 @@ public class CameraTests
 		EngineHost.Seconds(1.05f);
 		Assert.Equal(new Rect(0, 0, 1, 1), snowCam.rect);
 		Assert.False(sandCam.enabled);
+		Assert.Equal(LightShadows.Soft, sun.shadows);
+		// a second split hides the remote view again until it can grow out of the mirror
+		tilt.StopGameTriggerActions();
+		tilt.StartGameTriggerActions();
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(new Rect(0, 0, 0.01f, 0.01f), sandCam.rect);
 	}
 
 	class Approx : System.Collections.Generic.IEqualityComparer<float>
