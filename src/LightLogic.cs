@@ -30,7 +30,7 @@ public class LightLogic : BaseScript
         {
             _curIntensityModifier = Mathf.Max(intensity, _curIntensityModifier);
         }
-        else
+        else if(intensity < 0)
         {
             _curIntensityModifier = Mathf.Min(intensity, _curIntensityModifier);
         }

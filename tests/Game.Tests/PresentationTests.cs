@@ -222,6 +222,12 @@ public class PresentationTests
 			frames.Add(now);
 		}
 		Assert.Equal(3, frames.Count);
+		// a yell here, within the lamp's call (3) but outside its glow (2.5), makes it flare after the call's delay
+		Assert.InRange((snow.transform.position - GameObject.Find("Lamp Call").transform.position).magnitude, 2.5f, 3);
+		Hold(KeyCode.S, 0.05f);
+		EngineHost.Seconds(1);
+		Assert.Equal(0.5f + 3, lamp.intensity, 3);
+		EngineHost.Seconds(4);
 
 		// nearer the lamp it brightens: distance d gives 0.5 + Hermite(0, 1.5, 1 - (d - 1) / 1.5)
 		WalkTo(snow, Scenes.LampX + 0.8f);
