@@ -37,7 +37,7 @@ public class NetworkTests
 		Assert.NotNull(TestHost.Drawn("Started server.\nWaiting for client to connect."));
 
 		EngineHost.PlayerJoins();
-		EngineHost.Frames(2);
+		EngineHost.Frames(3);
 		Assert.Equal("Level 1", Application.loadedLevelName);
 		Assert.Equal(new object[] { "Level 1", 1 }, Sent("LoadLevelRPC").Args);
 		// the level closes the game: nobody else can join
@@ -159,6 +159,10 @@ public class NetworkTests
 		EngineHost.PeerLevelPrefix = 1;
 		NetworkViewID kept = EngineHost.RemoteInstantiate(snow, Vector3.one, Quaternion.identity); // held until loaded
 		EngineHost.Frame();
+		// the load lasts a frame: the old scene runs on with the queue paused
+		Assert.True(loader.IsLoadingLevel && !Network.isMessageQueueRunning);
+		Assert.Equal(Scenes.Splash, Application.loadedLevelName);
+		EngineHost.Frame();
 		Assert.True(loader.IsLoadingLevel == false && Network.isMessageQueueRunning);
 		Assert.Equal("Level 1", Application.loadedLevelName);
 		Assert.Null(CharacterLogic.SnowCharacter);
@@ -249,6 +253,9 @@ public class NetworkTests
 		Assert.Null(CharacterLogic.SnowCharacter);
 		Assert.NotNull(CharacterLogic.SandCharacter);
 		Assert.True(GameMenu.Current.ShowMenu);
+		EngineHost.Press(KeyCode.L);
+		EngineHost.Seconds(0.5f);
+		Assert.True(CharacterLogic.SandCharacter.transform.position.x > 2.5f);
 	}
 
 	[Fact]
