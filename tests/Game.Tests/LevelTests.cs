@@ -133,7 +133,7 @@ public class LevelTests
 		Assert.Equal(3.5f, Snow.transform.position.y, 1);
 		Assert.True(Snow.GetComponent<CharacterController>().isGrounded);
 		// walking on it while it rises she stays on its top
-		StartLevel();
+		TestHost.Level(true);
 		Put(Snow, Scenes.LiftX + 1, 0.6f);
 		EngineHost.Seconds(0.5f);
 		Hold(0.5f, KeyCode.A);
