@@ -46,9 +46,7 @@ namespace UnityEngine
 		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator *(float d, Vector3 a) { return a * d; }
 		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 		public static bool operator ==(Vector3 lhs, Vector3 rhs) { return (lhs - rhs).sqrMagnitude < 1e-10f; }
 		public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
@@ -59,8 +57,8 @@ namespace UnityEngine
 
 	public struct Vector4
 	{
-		public float x, y, z, w;
-		public Vector4(float x, float y) { this.x = x; this.y = y; z = 0; w = 0; }
+		public float x, y;
+		public Vector4(float x, float y) { this.x = x; this.y = y; }
 	}
 
 	public struct Quaternion
@@ -189,12 +187,12 @@ namespace UnityEngine
 		public Rect(float left, float top, float width, float height) { _x = left; _y = top; _w = width; _h = height; }
 		public float x { get { return _x; } set { _x = value; } }
 		public float y { get { return _y; } set { _y = value; } }
-		public float width { get { return _w; } set { _w = value; } }
-		public float height { get { return _h; } set { _h = value; } }
+		public float width { get { return _w; } }
+		public float height { get { return _h; } }
 		public float xMin { get { return _x; } }
 		public float xMax { get { return _x + _w; } }
-		public float yMin { get { return _y; } set { _h += _y - value; _y = value; } }
-		public float yMax { get { return _y + _h; } set { _h = value - _y; } }
+		public float yMin { get { return _y; } }
+		public float yMax { get { return _y + _h; } }
 		public bool Contains(Vector2 point) { return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax; }
 		public bool Contains(Vector3 point) { return Contains((Vector2)point); }
 		public static bool operator ==(Rect a, Rect b) { return a._x == b._x && a._y == b._y && a._w == b._w && a._h == b._h; }
@@ -274,9 +272,7 @@ namespace UnityEngine
 	{
 		public Vector3 center, extents;
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-		public Vector3 size { get { return extents * 2; } }
-		public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
-		void SetMinMax(Vector3 mn, Vector3 mx) { extents = (mx - mn) * 0.5f; center = mn + extents; }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
 	}
 }
