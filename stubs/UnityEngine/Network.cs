@@ -41,7 +41,7 @@ namespace UnityEngine
 	public enum RPCMode { Others = 1, All = 2 }
 	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
 	public enum NetworkConnectionError {
-		NoError = 0, CreateSocketOrThreadFailure = -2, ConnectionFailed = 15, AlreadyConnectedToAnotherServer = 16,
+		NoError = 0, ConnectionFailed = 15, AlreadyConnectedToAnotherServer = 16,
 		TooManyConnectedPlayers = 18
 	}
 

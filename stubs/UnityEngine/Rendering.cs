@@ -59,7 +59,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RenderingPath { UsePlayerSettings = -1, VertexLit = 0, Forward = 1, DeferredLighting = 2 }
+	public enum RenderingPath { UsePlayerSettings = -1, Forward = 1, DeferredLighting = 2 }
 
 	public class Renderer : Component
 	{
@@ -149,9 +149,9 @@ namespace UnityEngine
 		public void Play() { isPlaying = true; }
 	}
 
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum FilterMode { Trilinear = 2 }
+	public enum TextureWrapMode { Clamp = 1 }
+	public enum TextureFormat { ARGB32 = 5 }
 
 	public sealed class Light : Behaviour
 	{
@@ -159,7 +159,7 @@ namespace UnityEngine
 		public LightShadows shadows { get; set; }
 	}
 
-	public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
+	public enum LightShadows { None = 0, Soft = 2 }
 
 	public sealed class GL
 	{
