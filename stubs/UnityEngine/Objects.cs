@@ -64,7 +64,7 @@ namespace UnityEngine
 		[NonSerialized] internal bool _awoken, _started;
 		public Transform transform { get { return _gameObject.transform; } }
 		public GameObject gameObject { get { return _gameObject; } }
-		public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+		public string tag { get { return _gameObject.tag; } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -105,10 +105,9 @@ namespace UnityEngine
 	{
 		[NonSerialized] internal List<Component> _components = new List<Component>();
 		[NonSerialized] internal bool _active = true, _asset, _keepOnLoad;
-		[NonSerialized] internal long _order;
 		Transform _transform;
 		public string tag = "Untagged";
-		public bool isStatic { get; set; }
+		public bool isStatic { get; }
 		public int layer { get; set; }
 
 		public GameObject(string name) : this(name, false) { }
@@ -126,7 +125,6 @@ namespace UnityEngine
 		internal bool IsLiveActive { get { return !_destroyed && _active && !IsAsset; } }
 
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool active {
 			get { return _active; }
 			set {
