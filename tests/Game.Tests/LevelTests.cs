@@ -65,8 +65,8 @@ public class LevelTests
 	[Fact]
 	public void NextSceneActionCountsForBothCharacters() {
 		TestHost.Level(true);
-		new GameObject("Exit").AddComponent<NextSceneAction>().DoEvent();
-		EngineHost.Frames(2);
+		Put(Snow, Scenes.ExitX);
+		EngineHost.Frames(3);
 		Assert.Equal(Scenes.Splash, Application.loadedLevelName);
 	}
 
@@ -145,13 +145,12 @@ public class LevelTests
 	public void AttractorsSteerOrTakeOverInput() {
 		TestHost.Level(true);
 		Put(Sand, 20);
-		CharacterAttractor a = new GameObject("Attractor").AddComponent<CharacterAttractor>();
-		a.transform.position = new Vector3(2, 0, 0);
+		Put(Snow, Scenes.CannonX + 2);
 		EngineHost.Seconds(1);
-		Assert.Equal(2, Snow.transform.position.x, 0);
-		a.OverridePlayerInput = true;
-		Hold(0.5f, KeyCode.A);
-		Assert.Equal(2, Snow.transform.position.x, 0);
+		Assert.Equal(Scenes.CannonX, Snow.transform.position.x, 0);
+		Find<CharacterAttractor>("Cannon Switch").OverridePlayerInput = true;
+		Hold(0.5f, KeyCode.D);
+		Assert.Equal(Scenes.CannonX, Snow.transform.position.x, 0);
 	}
 
 	[Fact]
@@ -350,26 +349,15 @@ public class LevelTests
 	[Fact]
 	public void PlatformAndPodiumSoundsPlayTheirClip() {
 		TestHost.Level(true);
-		GameObject go = GameObject.Find("Platform");
-		go.AddComponent<AudioSource>();
-		PlatformSound platform = go.AddComponent<PlatformSound>();
-		platform.CollisionSoundEffect = new[] { new AudioClip("a", 1), new AudioClip("b", 1) };
-		platform.PlayIndex = 1;
-		GameObject podiumObject = new GameObject("Podium");
-		podiumObject.AddComponent<BoxCollider>().isTrigger = true;
-		podiumObject.AddComponent<AudioSource>();
-		PodiumSound podium = podiumObject.AddComponent<PodiumSound>();
-		podium.CollisionSoundEffect = new[] { new AudioClip("c", 1) };
-		go.collider.isTrigger = true;
-		Put(Snow, Scenes.PlatformX, 1.5f);
+		Put(Snow, Scenes.LiftX, 0.6f);
 		EngineHost.Frames(3);
 		Put(Snow, 0);
 		EngineHost.Frames(3);
-		Assert.Equal(2, EngineHost.Sounds.Count(s => s.StartsWith("Platform: b")));
-		Put(Snow, 0, 0);
+		Assert.Equal(2, EngineHost.Sounds.Count(s => s.StartsWith("Lift Sensor: lift clank")));
+		Put(Snow, Scenes.TorchX + 1);
 		EngineHost.Frames(3);
-		Put(Snow, 3);
+		Put(Snow, 0);
 		EngineHost.Frames(3);
-		Assert.Equal(1, EngineHost.Sounds.Count(s => s.StartsWith("Podium: c")));
+		Assert.Equal(1, EngineHost.Sounds.Count(s => s.StartsWith("Sand Podium: podium step")));
 	}
 }

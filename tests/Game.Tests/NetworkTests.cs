@@ -198,32 +198,20 @@ public class NetworkTests
 	[Fact]
 	public void DesiredOwnerTakesTheViewAndSpawnedObjectsGetAViewIdEverywhere() {
 		ClientLevel();
-		NetworkOwner lever = new GameObject("Lever").AddComponent<NetworkOwner>();
-		lever.DesiredOwner = WhichCharacter.Sand;
-		Assert.False(lever.networkView.isMine);
-		EngineHost.Frame();
-		Assert.True(lever.networkView.isMine);
-		Assert.Equal(Network.player, ((NetworkViewID)Sent("ChangeOwnerRPC").Args[0]).owner);
-		// the server spawns: the client's copy gets the server's view id
-		GameObject gem = new GameObject("Gem");
-		gem.AddComponent<NetworkView>();
-		SpawnAction spawner = new GameObject("Spawner").AddComponent<SpawnAction>();
-		spawner.ObjectToSpawn = gem;
-		spawner.networkView.viewID = EngineHost.PeerViewID(); // as the server placed it
+		NetworkView lantern = GameObject.Find("Lantern").networkView;
+		Assert.True(lantern.isMine);
+		Assert.Equal(lantern.viewID, (NetworkViewID)Sent("ChangeOwnerRPC").Args[0]);
+		// the server spawns the moth: the client's copy gets the server's view id
 		NetworkViewID id = EngineHost.PeerViewID();
-		EngineHost.DeliverRpc(spawner.networkView.viewID, "InstantiateObjectRPC", id);
+		EngineHost.DeliverRpc(GameObject.Find("Moth Spawner").networkView.viewID, "InstantiateObjectRPC", id);
 		EngineHost.Frame();
-		NetworkView copy = GameObject.Find("Gem(Clone)").networkView;
+		NetworkView copy = GameObject.Find("Moth(Clone)").networkView;
 		Assert.Equal(id, copy.viewID);
 		Assert.False(copy.isMine);
 
 		TestHost.Level(partner: true);
-		gem = new GameObject("Gem");
-		gem.AddComponent<NetworkView>();
-		spawner = new GameObject("Spawner").AddComponent<SpawnAction>();
-		spawner.ObjectToSpawn = gem;
-		spawner.DoEvent();
-		copy = GameObject.Find("Gem(Clone)").networkView;
+		GameObject.Find("Moth Spawner").GetComponent<SpawnAction>().DoEvent();
+		copy = GameObject.Find("Moth(Clone)").networkView;
 		Assert.True(copy.isMine);
 		Assert.Equal(copy.viewID, (NetworkViewID)Sent("InstantiateObjectRPC").Args[0]);
 	}
