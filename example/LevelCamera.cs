@@ -131,8 +131,7 @@ public static partial class Scenes
 
 		// A shaded hollow between the lift and the spikes, its area drawn for the level designer:
 		// Snow's view goes dark while Snow is in it.
-		GameObject shade = new GameObject("Shade");
-		shade.transform.position = new Vector3(-11, 1.5f, 0);
+		GameObject shade = Place("Shade", new Vector3(-11, 1.5f, 0)).gameObject;
 		shade.AddComponent<BoxCollider>().size = new Vector3(2, 3, 4);
 		shade.collider.isTrigger = true;
 		shade.AddComponent<DrawColliderGizmo>();
@@ -149,8 +148,7 @@ public static partial class Scenes
 		magic.camera.depth = 1;
 
 		// Passing under the lamp only Snow sees, Snow points up at it.
-		GameObject lookout = new GameObject("Lookout");
-		lookout.transform.position = new Vector3(4, 1.5f, 0);
+		GameObject lookout = Place("Lookout", new Vector3(4, 1.5f, 0)).gameObject;
 		lookout.AddComponent<BoxCollider>().size = new Vector3(2, 3, 4);
 		lookout.collider.isTrigger = true;
 		CollisionTrigger atLookout = lookout.AddComponent<CollisionTrigger>();

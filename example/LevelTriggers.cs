@@ -56,11 +56,10 @@ public static partial class Scenes
 		bothLeft.LogicalCombine = BaseAction.LogicalCombineMode.And;
 		bothLeft.TriggersToControl = new[] { circuit };
 		snowLeft.Actions = sandLeft.Actions = new Action[] { platform, bothLeft };
-		GameObject owl = new GameObject("Owl");
-		owl.transform.position = new Vector3(FarLeftX, 5, 0);
+		GameObject owl = Place("Owl", new Vector3(FarLeftX, 5, 0)).gameObject;
 		AudioEventAction hoot = owl.AddComponent<AudioEventAction>();
 		hoot.AudioSource = owl.AddComponent<AudioSource>();
-		hoot.SoundEffect = new RandomSoundEffect { Clips = new[] { new AudioClip("owl hoot", 0.5f) } };
+		hoot.SoundEffect = new RandomSoundEffect { Clips = new[] { Clip("owl hoot", 0.5f) } };
 		RandomIntervalTrigger owlCalls = owl.AddComponent<RandomIntervalTrigger>();
 		owlCalls.Actions = new Action[] { hoot };
 		EnableAction wake = owl.AddComponent<EnableAction>();
@@ -72,11 +71,10 @@ public static partial class Scenes
 
 		// The lift's beacon beeps while the lift is called up: a watch on the lift's state runs a looping sequence.
 		MovingObject lift = GameObject.Find("Lift").GetComponent<MovingObject>();
-		GameObject beacon = new GameObject("Lift Beacon");
-		beacon.transform.position = new Vector3(LiftX, 4, 0);
+		GameObject beacon = Place("Lift Beacon", new Vector3(LiftX, 4, 0)).gameObject;
 		AudioEventAction beep = beacon.AddComponent<AudioEventAction>();
 		beep.AudioSource = beacon.AddComponent<AudioSource>();
-		beep.SoundEffect = new RandomSoundEffect { Clips = new[] { new AudioClip("beacon beep", 0.2f) } };
+		beep.SoundEffect = new RandomSoundEffect { Clips = new[] { Clip("beacon beep", 0.2f) } };
 		SequenceStateAction beeping = beacon.AddComponent<SequenceStateAction>();
 		SequenceTrigger beeps = beacon.GetComponent<SequenceTrigger>();
 		beeps.Loop = true;
