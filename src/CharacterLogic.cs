@@ -636,7 +636,14 @@ public class CharacterLogic : BaseScript
 		{
 			throw new Exception("Cannot control a non-owned character.");
 		}
-		networkView.RPC("SetPositionRPC", RPCMode.All, pos);
+		if (Network.isClient || Network.isServer)
+		{
+			networkView.RPC("SetPositionRPC", RPCMode.All, pos);
+		}
+		else
+		{
+			SetPositionRPC(pos);
+		}
 	}
 
 	public void SetVelocity(Vector3 vel)
@@ -766,7 +773,10 @@ public class CharacterLogic : BaseScript
 	{
 		if (!IsDead)
 		{
-			CharacterAnimator.KillCharacter();
+			if (CharacterAnimator != null)
+			{
+				CharacterAnimator.KillCharacter();
+			}
 			IsDead = true;
 		}
 	}

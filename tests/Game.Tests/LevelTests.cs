@@ -158,6 +158,7 @@ public class LevelTests
 		TestHost.Level(true);
 		TestHost.Press(KeyCode.S);
 		Assert.Contains(EngineHost.Sounds, s => s.StartsWith("Snow(Clone): snow yell"));
+		Snow.CharacterAnimator = null;	// a character with no animator still dies
 		Hold(0.05f, KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.K);
 		Assert.True(Snow.IsDead);
 	}
