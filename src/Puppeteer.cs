@@ -448,7 +448,7 @@ public partial class Puppeteer : BaseScript
 			}
 		}
 		
-		if (IsControlling)
+		if (IsControlling && Cursor.Current != null)
 		{
 			Cursor.Current.IsFaded = true;
 		}

@@ -167,6 +167,15 @@ public class CameraTests
 		EngineHost.MouseButton(0, false);
 		EngineHost.Seconds(0.5f);
 		Assert.Equal(0, Dist2D(p.RightArmEnd.position, p.transform.position + new Vector3(0.8f, 0.7f, 0)), 2);	// back at rest
+		// with no cursor in the scene the arm still points and comes back
+		GameObject.Destroy(GameObject.Find("Cursor"));
+		EngineHost.MouseButton(0, true);
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(0, Dist2D(p.RightElbowControl.transform.position, point), 2);
+		EngineHost.MouseButton(0, false);
+		EngineHost.Seconds(0.5f);
+		Assert.Equal(0, Dist2D(p.RightArmEnd.position, p.transform.position + new Vector3(0.8f, 0.7f, 0)), 2);
+		Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("Exception"));
 
 		// pressing on the head looks where the mouse goes; with Shift it tilts the head instead
 		MouseAt(p.HeadEnd.position);
