@@ -87,6 +87,7 @@ public static partial class Scenes
 		mothSpawn.Repeats = false;
 		GameObject secret = Shown("Secret Path", new Vector3(TorchX - 2, 1, 0), "secret path");
 		secret.AddComponent<VisibilityAction>();
+		secret.GetComponent<VisibilityController>().ShowToWho = WhichCharacter.Sand;	// Sand's path: the torch reveals it to Snow
 		GameObject checkpoint = new GameObject("Torch Checkpoint");
 		checkpoint.transform.position = torch.transform.position;
 		SpawnPoint point = checkpoint.AddComponent<SpawnPoint>();

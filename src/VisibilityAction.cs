@@ -8,7 +8,7 @@ public class VisibilityAction : StateChangeAction {
 	
 	public override void StateOn() {
 		VisibilityController controller = GetComponent<VisibilityController>();
-		bool tempReveal = (SetSnowVisibility && controller.ShowToWho == WhichCharacter.None)
+		bool tempReveal = (SetSnowVisibility && controller.ShowToWho == WhichCharacter.Sand)
 			|| (SetSandVisibility && controller.ShowToWho == WhichCharacter.Snow);
 		
 		controller.SetTempReveal(tempReveal);
