@@ -70,7 +70,7 @@ public class AutomatchScreen : BaseGUI
 
     public void Update()
     {
-        if (Time.time > _startTime+SearchTimeMax && !Network.isServer && !_joining)
+        if (Time.time > _startTime+SearchTimeMax && !Network.isServer && !_joining && !_connected)
         {
             Network.InitializeServer(1, 25004, !Network.HavePublicAddress());
             MasterServer.RegisterHost(GetFullGameTypeName(), _gameName, "automatch");
