@@ -81,8 +81,8 @@ public class CallTrigger : BaseTrigger {
 		if (_actionsStarted) {
 			StopGameTriggerActions();
 			_actionsStarted = false;
-			_startActionsAt = null;
 		}
+		_startActionsAt = null;
 	}
 
 	public void Update() {

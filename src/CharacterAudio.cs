@@ -110,6 +110,8 @@ public class CharacterAudio : BaseScript {
 			callTrigger.OnCall(Character);	
 		}
 
-		Animator.Shout();
+		if (Animator != null) {
+			Animator.Shout();
+		}
 	}
 }

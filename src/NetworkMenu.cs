@@ -46,6 +46,7 @@ public class NetworkMenu : BaseGUI {
 					_levelToLoad = level;
 					Network.InitializeServer(1, 25004, !Network.HavePublicAddress());					
 					MasterServer.RegisterHost(GetFullGameTypeName(), GameName, level);
+					GUILayout.EndHorizontal();
 					break;
 				}
 				
@@ -70,6 +71,7 @@ public class NetworkMenu : BaseGUI {
 					else {
 						if (GUILayout.Button(game.gameName)) {
 							Network.Connect(game);
+							GUILayout.EndHorizontal();
 							break;
 						}
 						GUILayout.Label(game.comment);
