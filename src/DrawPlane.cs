@@ -17,10 +17,11 @@ public class DrawPlane : EventAction
 {
     /// <summary>
     /// Static, so every DrawPlane shares one stroke: the previous and current hit points, both null
-    /// while the left button is up.
+    /// while the left button is up. Only _strokePlane, the plane they were last recorded on, paints them.
     /// </summary>
     private static Vector3? _lastWorldPoint;
     private static Vector3? _curWorldPoint;
+    private static DrawPlane _strokePlane;
     private static bool _hasIntersectedMouse;
     private Texture2D _tex;
 
@@ -74,11 +75,12 @@ public class DrawPlane : EventAction
             Cursor.Current.CursorToShow = Cursor.CursorType.Paint;
             
             // Only the first plane hit while the button is held records a point. Shifting current
-            // to last forms the segment that LateUpdate draws.
+            // to last on the same plane forms the segment that LateUpdate draws.
             if(_hasIntersectedMouse == false && Input.GetMouseButton(0))
             {
-                _lastWorldPoint = _curWorldPoint;
+                _lastWorldPoint = _strokePlane == this ? _curWorldPoint : null;
                 _curWorldPoint = hit.point;
+                _strokePlane = this;
                 _hasIntersectedMouse = true;
             }
         }
@@ -86,7 +88,7 @@ public class DrawPlane : EventAction
 
     public void LateUpdate()
     {
-        if(_curWorldPoint != null)
+        if(_curWorldPoint != null && _strokePlane == this)
         {
             // The stroke color depends on which character the local player controls.
             Color color = GameLogic.Current.GetLocalCharacter() == WhichCharacter.Sand ? SandColor : SnowColor;
