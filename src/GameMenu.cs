@@ -39,6 +39,9 @@ public class GameMenu: MonoBehaviour
     public string QualityText;
     public Rect QualityRect;
 
+    // Set when this player presses Yes, so that its own disconnect is not taken for the partner's.
+    private bool _quitting;
+
     /// <summary>
     /// Only the first enabled instance is kept, and disabling clears it only when the disabled
     /// instance is the one held.
@@ -116,6 +119,7 @@ public class GameMenu: MonoBehaviour
         {
             if(Network.isServer || Network.isClient)
             {
+                _quitting = true;
                 Network.Disconnect();
             }
 
@@ -165,10 +169,15 @@ public class GameMenu: MonoBehaviour
 
     /// <summary>
     /// Fires when this player, as a client, loses the host, and gives the same label and event as a
-    /// partner leaving a host.
+    /// partner leaving a host, unless this player left by pressing Yes.
     /// </summary>
     public void OnDisconnectedFromServer(NetworkDisconnection info)
     {
+        if(_quitting)
+        {
+            return;
+        }
+
 		LabelText = PlayerLeftText;
         ShowMenu = true;
 
