@@ -95,6 +95,6 @@ public class NetworkTime : BaseScript
         }
 
         // Take the average of all the times in the buffer
-        _avgOffset = _totalOffsets / (float)(_offsets.Count);
+        _avgOffset = _totalOffsets / _offsets.Count;
     }
 }

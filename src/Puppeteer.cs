@@ -615,7 +615,7 @@ public partial class Puppeteer : BaseScript
 				
 				if (!areIntersections)
 				{
-					ret0 = armJoint.position + ((Vector3)worldPos - armJoint.position).normalized * radius0;
+					ret0 = armJoint.position + (worldPos - armJoint.position).normalized * radius0;
 					ret1 = ret0;
 				}
 			

@@ -14,7 +14,7 @@ public class TextureSequence : ScriptableObject {
 	{
 		if(Textures != null && Interval != 0)
 		{
-			int todo = (int)Mathf.Repeat(time / Interval, (float)Textures.Length);
+			int todo = (int)Mathf.Repeat(time / Interval, Textures.Length);
 			return Textures[todo];
 		}
 		return null;
@@ -24,7 +24,7 @@ public class TextureSequence : ScriptableObject {
 	{
 		if(Textures != null && Interval != 0)
 		{
-			int todo = (int)Mathf.Repeat((time / Interval) + 1, (float)Textures.Length);
+			int todo = (int)Mathf.Repeat((time / Interval) + 1, Textures.Length);
 			return Textures[todo];
 		}
 		return null;

@@ -36,7 +36,7 @@ public class VitruvianManAction : EventAction {
 		Vector3 vitruvianStartInWorld = _vitruvianCam.ScreenToWorldPoint(vitruvianStart);
 		
 		if (_started) {
-			Vector3 vitruvianEnd = (Vector3)DestinationInViewport;
+			Vector3 vitruvianEnd = DestinationInViewport;
 			vitruvianEnd.z = vitruvianStart.z;
 			Vector3 vitruvianEndInWorld = _vitruvianCam.ViewportToWorldPoint(vitruvianEnd);
 			
