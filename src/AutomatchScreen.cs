@@ -40,7 +40,7 @@ public class AutomatchScreen : BaseGUI
 
     private Twitter.RequestTokenResponse _twitterRequestTokenResponse;
     private Twitter.AccessTokenResponse _twitterAccessTokenResponse;
-    private bool _isExpectingzPIN;
+    private bool _isExpectingPIN;
     private string _pin = string.Empty;
 
     private string _tweet;
@@ -228,7 +228,7 @@ public class AutomatchScreen : BaseGUI
         GUILayout.BeginArea(layoutRect);
         GUILayout.FlexibleSpace();
 
-        if (_isExpectingzPIN)
+        if (_isExpectingPIN)
         {
             GUILayout.Label("After authorizing \"WAY Game\" to access your Twitter account, enter the PIN here:");
             _pin = GUILayout.TextField(_pin);
@@ -296,7 +296,7 @@ public class AutomatchScreen : BaseGUI
         {
             _twitterRequestTokenResponse = response;
             Twitter.API.OpenAuthorizationPage(response.Token);
-            _isExpectingzPIN = true;
+            _isExpectingPIN = true;
         }
         else
         {
@@ -315,7 +315,7 @@ public class AutomatchScreen : BaseGUI
             PlayerPrefs.SetString(PLAYER_PREFS_TWITTER_USER_TOKEN, response.Token);
             PlayerPrefs.SetString(PLAYER_PREFS_TWITTER_USER_TOKEN_SECRET, response.TokenSecret);
 
-            _isExpectingzPIN = false;
+            _isExpectingPIN = false;
 
             Mixpanel.SendEvent("twitter_linked");
         }

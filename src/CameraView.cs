@@ -62,7 +62,7 @@ public class CameraView : BaseScript {
 		}
 		
 		pos = transform.InverseTransformPoint(pos);
-		float dist = pos.sqrMagnitude;
-		return dist <= InnerRadius * InnerRadius;
+		float distSqr = pos.sqrMagnitude;
+		return distSqr <= InnerRadius * InnerRadius;
 	}
 }

@@ -44,8 +44,8 @@ public class CharacterAttractor : BaseScript {
         Gizmos.color = new Color(0.0f, 1.0f, 0.0f, 0.25f);
         Gizmos.DrawCube(transform.position, new Vector3(HorizontalRange * 2.0f, VerticalRange * 2.0f));
 		
-		Vector3 targetOffset = transform.position + new Vector3(TargetOffset, 0.0f, 0.0f);
-		Gizmos.DrawCube(targetOffset, new Vector3(CloseEnoughDist * 2.0f, VerticalRange * 2.0f));
+		Vector3 targetPosition = transform.position + new Vector3(TargetOffset, 0.0f, 0.0f);
+		Gizmos.DrawCube(targetPosition, new Vector3(CloseEnoughDist * 2.0f, VerticalRange * 2.0f));
     }
 
     #endregion

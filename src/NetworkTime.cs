@@ -80,10 +80,10 @@ public class NetworkTime : BaseScript
     private void SetServerTimeRPC(float serverTime)
     {
         // Compute the new offset on a one time sample
-        float averageTimeOffset = serverTime - Time.time;
+        float timeOffset = serverTime - Time.time;
 
-        _offsets.Enqueue(averageTimeOffset);
-        _totalOffsets += averageTimeOffset;
+        _offsets.Enqueue(timeOffset);
+        _totalOffsets += timeOffset;
 
         // Remove old entries if we have more than the buffer size allows
         if (_offsets.Count > BufferSize)

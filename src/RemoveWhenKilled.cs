@@ -37,7 +37,7 @@ public class RemoveWhenKilled : BaseScript
     private float _blinkCount;
 
     // Our kill object, determined at startup
-    private GameObject _objToMove;
+    private GameObject _objToRemove;
 
     // Render component for character
     private CharacterRender _chaRender;
@@ -48,14 +48,14 @@ public class RemoveWhenKilled : BaseScript
     /// </summary>
     public void Start()
     {
-        // Determine object to move
+        // Determine object to remove
         if (ObjectToRemove != null)
-            _objToMove = ObjectToRemove;
+            _objToRemove = ObjectToRemove;
         else
-            _objToMove = gameObject;
+            _objToRemove = gameObject;
 
         // Get render component for character
-        _chaRender = _objToMove.GetComponent<CharacterRender>();
+        _chaRender = _objToRemove.GetComponent<CharacterRender>();
     }
 
     /// <summary>
@@ -108,7 +108,7 @@ public class RemoveWhenKilled : BaseScript
                 checkCharacterKilled();
 
                 // Get rid of our object using appropriate reference
-                Destroy(_objToMove);
+                Destroy(_objToRemove);
                 // Clearing the flag stops the countdown, so Destroy and the camera notification
                 // happen only once.
                 _waitOnKill = false;
@@ -124,7 +124,7 @@ public class RemoveWhenKilled : BaseScript
     {
         // Set dependent on what control we can use
         if (_chaRender == null)
-            _objToMove.renderer.enabled = flag;
+            _objToRemove.renderer.enabled = flag;
         else
             _chaRender.SetVisible(flag);
     }
@@ -156,7 +156,7 @@ public class RemoveWhenKilled : BaseScript
         if (_chaRender != null)
         {
             // Get our character logic for defined character
-            CharacterLogic cha = _objToMove.GetComponent<CharacterLogic>();
+            CharacterLogic cha = _objToRemove.GetComponent<CharacterLogic>();
             // A CharacterLogic is needed on the same target whenever a CharacterRender is there.
             CameraLogic cl = CameraLogic.GetCamera(cha.WhichCharacterIsThis);
 
@@ -177,7 +177,7 @@ public class RemoveWhenKilled : BaseScript
         if (_chaRender != null)
         {
             // Get our character logic for defined character
-            CharacterLogic cha = _objToMove.GetComponent<CharacterLogic>();
+            CharacterLogic cha = _objToRemove.GetComponent<CharacterLogic>();
             CameraLogic cl = CameraLogic.GetCamera(cha.WhichCharacterIsThis);
 
             // Tell character that we should kill.

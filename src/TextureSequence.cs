@@ -14,8 +14,8 @@ public class TextureSequence : ScriptableObject {
 	{
 		if(Textures != null && Interval != 0)
 		{
-			int todo = (int)Mathf.Repeat(time / Interval, Textures.Length);
-			return Textures[todo];
+			int index = (int)Mathf.Repeat(time / Interval, Textures.Length);
+			return Textures[index];
 		}
 		return null;
 	}
@@ -24,8 +24,8 @@ public class TextureSequence : ScriptableObject {
 	{
 		if(Textures != null && Interval != 0)
 		{
-			int todo = (int)Mathf.Repeat((time / Interval) + 1, Textures.Length);
-			return Textures[todo];
+			int index = (int)Mathf.Repeat((time / Interval) + 1, Textures.Length);
+			return Textures[index];
 		}
 		return null;
 	}
