@@ -8,10 +8,6 @@ public class CharacterTransformationEffect : BaseScript
 	private CharacterLogic _character;
 	private ScreenRectAction _screenRectAction;
 
-	public CharacterTransformationEffect()
-	{
-	}
-
 	public void Awake()
 	{
 		_character = GetComponent<CharacterLogic>();

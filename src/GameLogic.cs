@@ -113,8 +113,8 @@ public class GameLogic : BaseScript {
 	}
 	
 	public static GameLogic GetGameLogic() {
-		GameObject gameObject = GameObject.FindGameObjectWithTag("GameLogic");
-		return gameObject.GetComponent<GameLogic>();
+		GameObject gameLogicObject = GameObject.FindGameObjectWithTag("GameLogic");
+		return gameLogicObject.GetComponent<GameLogic>();
 	}
 	
 	private GameObject GetCharacterPrefabFor(WhichCharacter whichCharacter) {

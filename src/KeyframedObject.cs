@@ -96,11 +96,11 @@ public class KeyframedObject : StateChangeAction
 
     public void OnSerializeNetworkView(BitStream stream, NetworkMessageInfo info)
     {
-        bool enabled = base.enabled;
+        bool isEnabled = enabled;
         // BitStream.Serialize writes when sending and reads when receiving, so one method does
         // both. The field order must match on both sides.
-        stream.Serialize(ref enabled);
-        base.enabled = enabled;
+        stream.Serialize(ref isEnabled);
+        enabled = isEnabled;
         stream.Serialize(ref _additionalOffset);
         stream.Serialize(ref _shouldStop);
     }
